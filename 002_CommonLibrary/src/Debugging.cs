@@ -684,5 +684,148 @@ namespace CommonLibrary
             }
             return isClosed;
         }
+            /// <summary>
+        /// Same as TRACE_EVENT(TraceEventType, int, string), with the line number of the caller's
+        /// frame as the event id.
+        /// </summary>
+        [Conditional("TRACE")]
+        public static void TRACE_EVENT(TraceEventType traceEventType, StackTrace stackTrace, string message)
+        {
+            StackFrame frame = (stackTrace == null) ? null : stackTrace.GetFrame(0);
+            TRACE_EVENT(traceEventType, (frame == null) ? 0 : frame.GetFileLineNumber(), message);
+        }
+
+        #region Trace event ids
+        // Event ids the callers pass to TRACE_EVENT. Severity names carry the flag value of their
+        // TraceEventType, as TRACE_TEST writes them: Critical 1, Error 2, Warning 4,
+        // Information 8, Verbose 16, Start 256, Stop 512, Resume 2048.
+        public const int mCRITICAL = 1;
+        public const int mTRACE_ERROR = 2;
+        public const int mTRACE_VERBOSE = 16;
+        public const int mTRACE_START = 256;
+        public const int mTRACE_STOP = 512;
+
+        public const int ID_METHOD = 16;
+        public const int ID_BAD_PARAMETER = 2;
+        public const int ResultSuccess = 16;
+        public const int ResultConstraintError = 4;
+        public const int ERROR = 2;
+        public const int WARNING = 4;
+        public const int STOP = 512;
+        public const int EXCEPTION = 2;
+        public const int FAILED_ASSERT = 2;
+        public const int MAX_TRACE = 16;
+        public const int NORMAL_TRACE = 8;
+        public const int ERROR_TRACE = 2;
+        public const int TRACE_CRITICAL = 1;
+        public const int TRACE_ERROR = 2;
+        public const int TRACE_INFO = 8;
+        public const int TRACE_POINT = 16;
+        public const int TRACE_SIP = 16;
+        public const int TRACE_FSM = 16;
+        public const int TRACE_STATUS_ERROR = 2;
+        public const int TRACE_STATUS_PARAM_ERR = 2;
+        public const int TRACE_STATUS_NORMAL = 8;
+        public const int TRACE_STATUS_ASSERTED = 16;
+        public const int TRACE_STATUS_CLOSE = 512;
+        public const int DEBUG = 16;
+        public const int FEC = 16;
+        public const int TALK = 8;
+        public const int DEBUG_ERROR = 2;
+        public const int DEBUG_USER_ERROR = 2;
+        public const int DEBUG_IO = 16;
+        public const int DEBUG_PARAMETERS = 16;
+        public const int DEBUG_DEEP_INFO = 16;
+        public const int DEBUG_VERY_DEEP_INFO = 16;
+        public const int LOW_VERBOSITY = 16;
+        public const int MEDIUM_VERBOSITY = 8;
+        public const int HIGH_VERBOSITY = 4;
+        public const int MOST_VERBOSITY = 2;
+        public const int EVENT_GENERIC_MESSAGE = 16;
+        public const int EVENT_COMPLETED_OK = 8;
+        public const int TraceEventIdMethodStartEnd = 16;
+        public const int TraceEventIdWarning = 4;
+        public const int debugTraceEventIdMethodException = 2;
+
+        public static class TRACE_MSGTYPE
+        {
+            public const int APPLICATION_ERROR = 2;
+            public const int APPLICATION_EXCEPTION = 2;
+            public const int APPLICATION_INFO = 8;
+            public const int METHOD_ENTER = 16;
+            public const int APPLICATION_START = 256;
+            public const int APPLICATION_STOP = 512;
+            public const int APPLICATION_RESUME = 2048;
+        }
+
+        public static class EventIdentifier
+        {
+            public const int MethodError = 2;
+            public const int MethodParameterValidation = 4;
+            public const int MethodEnter = 16;
+        }
+
+        public static class TraceEventCode
+        {
+            public const int exception = 2;
+            public const int operationFailed = 4;
+            public const int operation = 8;
+            public const int function = 16;
+        }
+
+        public enum TraceEventIds { ERROR = 2, WARNING = 4, USER_INTERFACE = 16 }
+
+        public enum peTRACE_MESSAGE_TYPES { MSG_ERROR = 2, MSG_WARNING = 4, MSG_INFORMATION = 8, MSG_METHODS_START_STOP = 16 }
+
+        public static class EventIdNumber
+        {
+            public const int NotifyUser = 4;
+            public const int StatusBrokered = 8;
+            public const int EnteringRoutine = 16;
+            public const int NotifyProgrammer = 16;
+        }
+
+        public static class EventID
+        {
+            public const int DEFAULT_INITIALIZATION = 8;
+            public const int METHOD_ENTRY = 16;
+            public const int METHOD_EXIT = 16;
+        }
+
+        public enum PermissionLevel { Critical = 1, Error = 2, Warning = 4, Information = 8, Verbose = 16, Start = 256, Stop = 512 }
+
+        public static class Constants
+        {
+            public const int TRACE_EVENT_ERROR = 2;
+            public const int TRACE_EVENT_WARNING = 4;
+            public const int TRACE_EVENT_INFORMATION = 8;
+            public const int TRACE_EVENT_VERBOSE_METHODNAMES = 16;
+            public const int TRACE_EVENT_START = 256;
+            public const int TRACE_EVENT_STOP = 512;
+        }
+
+        public enum EventIdEnum { GenericError = 2, GenericWarning = 4, GenericData = 16 }
+
+        public static class TRC_LVL
+        {
+            public const int CRITICAL_ERROR = 1;
+            public const int ERROR = 2;
+            public const int COMMUNICATIONS = 8;
+            public const int SUBROUTINE = 16;
+        }
+
+        public static class MyEventEntry
+        {
+            public const int Warning = 4;
+            public const int Test = 8;
+            public const int Component = 16;
+            public const int Param = 16;
+        }
+
+        public static class MsgId
+        {
+            public const int LIB_SOCKET_ADDRESS_NOTIFICATION_ADDED = 16;
+        }
+        #endregion
     }
 }

@@ -10,9 +10,7 @@ using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Diagnostics;
 
-using AL = CommonLibrary.Apps;
 using DBG = CommonLibrary.Debugging;
-using DLG = CommonLibrary.Dialogs;
 using DSP = NAudio.Telvotec.Dsp;
 using WAV = NAudio.Wave;
 

@@ -19,6 +19,12 @@ namespace CommonControls.Properties
             }
         }
 
+        public override void Save()
+        {
+            CommonLibrary.DataManager.SetAllValues(this);
+            base.Save();
+        }
+
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("0, 0")]
         public Point SettingFormMainPosition
         {

@@ -9,6 +9,7 @@ using CommonControls.Components.ToolStripControlHosts;
 using CommonControls.ToolStrips;
 using CommonLibrary;
 using NAudio;
+using DataManager = NAudio.DataManager;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Mixer;
 using NAudio.Wave;

@@ -8,6 +8,7 @@ using CommonControls.UserControls;
 using CommonLibrary;
 
 using NAudio;
+using DataManager = NAudio.DataManager;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Wave;
 

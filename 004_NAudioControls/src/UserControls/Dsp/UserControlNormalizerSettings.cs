@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Text;
 using CommonLibrary;
 using NAudio;
+using DataManager = NAudio.DataManager;
 using NAudio.Telvotec.Dsp;
 
 namespace NAudioControls.UserControls.Dsp

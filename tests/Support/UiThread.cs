@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Tests.Support
+{
+	/// <summary>
+	/// One WinForms thread for the whole test run: Run executes on it and returns what the body
+	/// throws; PumpUntil processes window messages until a condition holds.
+	/// </summary>
+	public static class UiThread
+	{
+		private static Control marshal;
+
+		static UiThread()
+		{
+			ManualResetEvent ready = new ManualResetEvent(false);
+			Thread thread = new Thread(() =>
+			{
+				marshal = new Control();
+				marshal.CreateControl();
+				IntPtr handle = marshal.Handle;
+				ready.Set();
+				Application.Run();
+			});
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			ready.WaitOne();
+		}
+
+		public static void Run(Action body)
+		{
+			Exception failure = null;
+			marshal.Invoke((MethodInvoker)(() =>
+			{
+				try { body(); }
+				catch (Exception e) { failure = e; }
+			}));
+			if (failure != null) throw new Exception("UI thread: " + failure.Message, failure);
+		}
+
+		/// <summary>
+		/// Call on the UI thread. Returns whether the condition held before the timeout.
+		/// </summary>
+		public static bool PumpUntil(Func<bool> condition, int timeoutMilliseconds)
+		{
+			Stopwatch stopwatch = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (stopwatch.ElapsedMilliseconds > timeoutMilliseconds) return false;
+				Application.DoEvents();
+				Thread.Sleep(5);
+			}
+			return true;
+		}
+	}
+}
