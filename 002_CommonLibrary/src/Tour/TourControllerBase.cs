@@ -7,7 +7,6 @@ using System.Data;
 using System.ComponentModel;
 using System.Timers;
 using CommonLibrary;
-using CommonLibrary.PanTilt;
 using CommonLibrary.Devices;
 
 namespace CommonLibrary.Tour

@@ -6,7 +6,6 @@ using System.Data;
 using System.Collections;
 using System.Reflection;
 using CommonLibrary;
-using CommonLibrary.Collections;
 
 namespace CommonLibrary.Tour
 {
