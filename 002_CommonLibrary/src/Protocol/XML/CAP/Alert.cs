@@ -899,7 +899,7 @@ namespace CommonLibrary.Protocol.XML.CAP
             {
                 MemoryStream memStream = new MemoryStream();
 
-                XmlSerializer serializer = new XmlSerializer(typeof(Alert));
+                XmlSerializer serializer = string.IsNullOrEmpty(NameSpace) ? new XmlSerializer(typeof(Alert)) : new XmlSerializer(typeof(Alert), new XmlRootAttribute(XML_alert) { Namespace = NameSpace });
                 XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
                 xmlWriterSettings.Encoding = Encoding.UTF8;
                 xmlWriterSettings.ConformanceLevel = ConformanceLevel.Document;

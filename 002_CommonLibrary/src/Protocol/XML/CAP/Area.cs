@@ -566,6 +566,8 @@ namespace CommonLibrary.Protocol.XML.CAP
 			const string MethodName = "::ToHashtable";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.MyEventEntry.Component, className + MethodName);
 
+			hashtable.Add(XML_areaDesc, this.AreaDesc);
+
 			// polygon
 			if (this.Polygon != null)
 			{
@@ -657,10 +659,9 @@ namespace CommonLibrary.Protocol.XML.CAP
 						}
 						Geocode geocode = new Geocode();
 						geocode.FromHashtable((Hashtable)code);
-						// Hashtable geocodes land in geocodeList but are not copied to the Geocode
-						// array here.
 						this.geocodeList.Add(geocode);
 					}
+					this.Geocode = this.geocodeList.ToArray();
 					break;
 				}
 				case XML_altitude:

@@ -23,11 +23,10 @@ namespace CommonLibrary.Protocol.XML.Security
         
         private const string XML_KeyName = "KeyName";
         /// <summary>
-        /// The element name for the key value is lower-camel here and matches KeyValue.XML_KeyValue
-        /// exactly. Both ParseXml and the hashtable keys switch on this exact string, so the two
-        /// constants must be changed together.
+        /// Matches KeyValue.XML_KeyValue exactly. Both ParseXml and the hashtable keys switch on
+        /// this exact string, so the two constants must be changed together.
         /// </summary>
-        private const string XML_KeyValue = "keyValue";
+        private const string XML_KeyValue = "KeyValue";
         private const string XML_RetrievalMethod = "RetrievalMethod";
         private const string XML_X509Data = "X509Data";
         private const string XML_PGPData = "PGPData";
@@ -641,9 +640,6 @@ namespace CommonLibrary.Protocol.XML.Security
             {
                 Type type = typeof(KeyInfo);
 
-				// The sample uses "KeyValue" with a capital K, while KeyInfo matches only the
-				// lower-camel name. The outcome of this round trip therefore depends on how the
-				// base reader handles an unmatched child.
 				string xml =  "<KeyInfo><KeyValue><RSAKeyValue><Modulus>xpVvSZiG8aJgbJZZJB0sOkGeGetDrQs0m/McENvtjuG3Fh8L6oMbxZ4m1aVY58kwUyeOB5UFZNC51rWEeI7q+E0LVGRniZ9RkkPOscYRRz842NiPvKwRe9GDcvMgQTHGTXRLDaJu5skpgU6qZWLVwpnz6ZPC3b265O/PlqQAkBZDzRn/xXRY8ZbuXH6JC03Xc5GasfsQsG5wnKljmGN37q1GdglxezsVKjpTUnv0xT0HOXToXAG454cXkq7Z9aZ7SvdxTou/ZftkIkBG3Mw7cB2KMB8GqwTWVA/HOsn22qGMBOJbzO/2evPSqoDkx0i15RajzCNs0u5uT0o2VR+Oow==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue></KeyValue></KeyInfo>";
 				Encoding encoding = Encoding.GetEncoding("UTF-8");
 				MemoryStream stream = new MemoryStream(encoding.GetBytes(xml));

@@ -17,11 +17,10 @@ namespace CommonLibrary.Protocol.XML.Security
     public class KeyValue : JsonSerializableBase
     {
         /// <summary>
-        /// Lower-camel name shared with KeyInfo's constant of the same purpose. The writer, the
-        /// reader stop element and the hashtable key all use it, so it must change everywhere at
-        /// once.
+        /// Name shared with KeyInfo's constant of the same purpose. The writer, the reader stop
+        /// element and the hashtable key all use it, so it must change everywhere at once.
         /// </summary>
-        public const string XML_KeyValue = "keyValue";
+        public const string XML_KeyValue = "KeyValue";
         
         private const string className = "KeyValue";
 
@@ -259,9 +258,6 @@ namespace CommonLibrary.Protocol.XML.Security
             {
                 Type type = typeof(KeyValue);
 
-				// The root is "KeyValue" with a capital K, while the stop element and writer use
-				// the lower-camel name. The written output therefore does not necessarily
-				// reproduce this input.
 				string xml =  "<KeyValue><RSAKeyValue><Modulus>xpVvSZiG8aJgbJZZJB0sOkGeGetDrQs0m/McENvtjuG3Fh8L6oMbxZ4m1aVY58kwUyeOB5UFZNC51rWEeI7q+E0LVGRniZ9RkkPOscYRRz842NiPvKwRe9GDcvMgQTHGTXRLDaJu5skpgU6qZWLVwpnz6ZPC3b265O/PlqQAkBZDzRn/xXRY8ZbuXH6JC03Xc5GasfsQsG5wnKljmGN37q1GdglxezsVKjpTUnv0xT0HOXToXAG454cXkq7Z9aZ7SvdxTou/ZftkIkBG3Mw7cB2KMB8GqwTWVA/HOsn22qGMBOJbzO/2evPSqoDkx0i15RajzCNs0u5uT0o2VR+Oow==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue></KeyValue>";
 				Encoding encoding = Encoding.GetEncoding("UTF-8");
 				MemoryStream stream = new MemoryStream(encoding.GetBytes(xml));

@@ -111,7 +111,7 @@ namespace CommonLibrary.Protocol.XML.Security
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_POINT, className + location);
 
-            writer.WriteStartElement(XML_Signature);
+            writer.WriteStartElement(XML_Signature, XML_NAMESPACE);
 
             if (SignedInfo != null)
             {
