@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+using CommonLibrary.BaseTypes;
+using CommonLibrary.Protocol.XML;
+using CommonLibrary.Protocol.XML.CAP;
+using CommonLibrary.Protocol.XML.Security;
+using Xunit;
+
+namespace Tests.CommonLibrary
+{
+    public class CapTests
+    {
+        // The sample without its declaration, written the way XmlWriter writes empty elements. Its
+        // circle has a decimal radius ("0.0"), which Circle (an integer radius) does not read, so
+        // the circle comes back empty.
+        static string expectedWrittenSample()
+        {
+            var text = CapSamples.UsgsEarthquakeAlert;
+            text = text.Substring(text.IndexOf("?>") + 2).Replace("\"/>", "\" />");
+            return text.Replace("<circle>18.083,-66.907 0.0</circle>", "<circle></circle>");
+        }
+
+        [Fact]
+        public void SignedCap12SampleParsesAndIsWrittenBack()
+        {
+            var alert = new Alert(CapSamples.UsgsEarthquakeAlert);
+
+            Assert.Equal("USGS-earthquakes-pr14130002.357347.0.20140510T072744.086Z.0", alert.Identifier);
+            Assert.Equal(Alert.XML_NAMESPACE_CAP_1_2, alert.NameSpace);
+            Assert.Equal("Earthquake", alert.Info[0].Event);
+            Assert.Equal(SameEventCodes.EQW, alert.Info[0].EventCode[0].SameEventCode);
+            Assert.Equal(12, alert.Info[0].Parameter.Length);
+            Assert.StartsWith("3 miles (5 km) NNW of Lluveras, PR;", alert.Info[0].Area[0].AreaDesc);
+            Assert.Equal("xawTFEMnZGUK6sPMTWA1uWcXSeI=", alert.Signature.SignedInfo.Reference[0].DigestValue);
+            Assert.Equal("AQAB", alert.Signature.KeyInfo.KeyValue.RSAKeyValue.Exponent);
+
+            var written = alert.ToString();
+
+            Assert.Equal(expectedWrittenSample(), written.Substring(written.IndexOf("?>") + 2));
+        }
+
+        [Fact]
+        public void AlertWithShapesAndGeocodesReadsBackItsOwnXml()
+        {
+            var xml = "<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.1\"><identifier>id-1</identifier><sender>s@example.org</sender><sent>2014-05-10T07:27:44+00:00</sent><status>Test</status><msgType>Alert</msgType><scope>Public</scope>" +
+                "<info><category>Met</category><event>Flood</event><urgency>Immediate</urgency><severity>Severe</severity><certainty>Observed</certainty>" +
+                "<area><areaDesc>River</areaDesc><polygon>38.47,-120.14 38.34,-119.95 38.52,-119.74 38.47,-120.14</polygon><circle>38.5,-120.1 10</circle>" +
+                "<geocode><valueName>SAME</valueName><value>006109</value></geocode></area></info></alert>";
+            var alert = new Alert(xml);
+
+            var again = new Alert(alert.ToString());
+
+            Assert.Equal(alert, again);
+            var area = again.Info[0].Area[0];
+            Assert.Equal(4, area.Polygon.CoordinatePairs.Count);
+            Assert.Equal(new PointD(38.5, -120.1), area.Circle.Center);
+            Assert.Equal(10, area.Circle.Radius);
+            Assert.Equal(FipsStateCodes.CA, area.Geocode[0].StateCode);
+            Assert.Equal(109, area.Geocode[0].CountyCode);
+        }
+
+        [Fact]
+        public void SignedCap12SampleRoundTripsThroughJson()
+        {
+            var alert = new Alert(CapSamples.UsgsEarthquakeAlert);
+            var fromJson = new Alert();
+
+            fromJson.ParseJson(alert.Stringify());
+            fromJson.NameSpace = alert.NameSpace;
+
+            Assert.Equal(alert, fromJson);
+            Assert.Equal(alert.Info[0].Area[0].AreaDesc, fromJson.Info[0].Area[0].AreaDesc);
+        }
+
+        [Fact]
+        public void AreaGeocodesComeBackFromJson()
+        {
+            var alert = new Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>id-2</identifier><info><event>Fire</event><area><areaDesc>Hills</areaDesc>" +
+                "<geocode><valueName>SAME</valueName><value>006109</value></geocode><geocode><valueName>SAME</valueName><value>006043</value></geocode></area></info></alert>");
+            var fromJson = new Alert();
+
+            fromJson.ParseJson(alert.Stringify());
+
+            Assert.Equal(2, fromJson.Info[0].Area[0].Geocode.Length);
+            Assert.Equal("006043", fromJson.Info[0].Area[0].Geocode[1].Value);
+        }
+
+        [Fact]
+        public void CircleAndPolygonParseRules()
+        {
+            PointD center;
+            int radius;
+            List<PointD> pairs;
+
+            Assert.True(Circle.TryParse("38.5,-120.1 10", out center, out radius));
+            Assert.Equal(new PointD(38.5, -120.1), center);
+            Assert.Equal(10, radius);
+            Assert.False(Circle.TryParse("", out center, out radius));
+            Assert.False(Circle.TryParse("38.5 10", out center, out radius));
+            Assert.False(Circle.TryParse("38.5,-120.1 0.5", out center, out radius));
+
+            Assert.True(Polygon.TryParse("1,2 3,4 5,6 1,2", out pairs));
+            Assert.Equal(new PointD(3, 4), pairs[1]);
+            Assert.True(Polygon.TryParse("1,2 x,4", out pairs));
+            Assert.Single(pairs);
+            Assert.False(Polygon.TryParse("", out pairs));
+        }
+
+        [Fact]
+        public void SignatureReadsAndWritesItsXmlAndJson()
+        {
+            var xml = CapSamples.UsgsEarthquakeAlert;
+            xml = xml.Substring(xml.IndexOf("<Signature"), xml.IndexOf("</alert>") - xml.IndexOf("<Signature"));
+            Signature signature;
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                signature = (Signature)XmlSerializableBase.DeserializeObject(reader, typeof(Signature));
+            }
+            var builder = new StringBuilder();
+            using (var writer = XmlWriter.Create(builder, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                signature.WriteXml(writer);
+            }
+            var fromJson = new Signature();
+
+            fromJson.ParseJson(signature.Stringify());
+
+            Assert.Equal(xml.Replace("\"/>", "\" />"), builder.ToString());
+            Assert.Equal("http://www.w3.org/2000/09/xmldsig#rsa-sha1", signature.SignedInfo.SignatureMethod.Attribute);
+            Assert.Equal("http://www.w3.org/2000/09/xmldsig#enveloped-signature", signature.SignedInfo.Reference[0].Transforms[0].Transform[0].Attribute);
+            Assert.Equal(signature, fromJson);
+            Assert.True(fromJson.IsSimilar(signature));
+        }
+
+        [Fact]
+        public void RsaKeyValueReadsBackAndComparesByContent()
+        {
+            var xml = "<RSAKeyValue><Modulus>xpVvSZiG8a==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+            RSAKeyValue key;
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                key = (RSAKeyValue)XmlSerializableBase.DeserializeObject(reader, typeof(RSAKeyValue));
+            }
+            var other = new RSAKeyValue { Modulus = "xpVvSZiG8a==", Exponent = "AAAB" };
+
+            Assert.Equal("xpVvSZiG8a==", key.Modulus);
+            Assert.Equal("AQAB", key.Exponent);
+            Assert.NotEqual(key, other);
+            other.Exponent = "AQAB";
+            Assert.Equal(key, other);
+        }
+    }
+}
