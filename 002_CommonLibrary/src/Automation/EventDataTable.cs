@@ -258,7 +258,7 @@ namespace CommonLibrary.Automation
 
             foreach (DataRow row in Rows)
             {
-                writer.WriteStartElement(ReadXmlEndElementName);
+                writer.WriteStartElement(EventDataRow.className);
 
                 (row as EventDataRow).WriteXml(writer);
 

@@ -217,9 +217,11 @@ namespace CommonLibrary.Automation
 			}
 
 			// Checked in this order; "daily" and "day" are tested first, and a string holding no
-			// known unit becomes one_time. hour is not matched here.
+			// known unit becomes one_time.
 			if (trigger.Contains("daily") || trigger.Contains("day"))
 				this.ScheduleType = ScheduleType.day;
+			else if (trigger.Contains("hour"))
+				this.ScheduleType = ScheduleType.hour;
 			else if (trigger.Contains("month"))
 				this.ScheduleType = ScheduleType.month;
 			else if (trigger.Contains("week"))
