@@ -272,9 +272,9 @@ namespace CommonLibrary.Tour
             const string methodName = className + "::GetRowType";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, ApplicationData.EventIdPanTilt, methodName);
                        
-            // The row type is reported as the interface, so derived tables must supply concrete
-            // rows that implement ITourPoint.
-            return typeof(ITourPoint);
+            // DataTable builds its row arrays of this type, so it must be a DataRow type; derived
+            // tables supply the concrete rows through NewRowFromBuilder.
+            return typeof(TourPointBase);
         }
 
         protected virtual void Initialize()
