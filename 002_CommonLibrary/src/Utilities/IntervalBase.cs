@@ -164,6 +164,7 @@ namespace CommonLibrary.Utilities
             const string methodName = className + "::" + "IntervalBase";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
             
+            ReadXmlEndElementName = className;
             Reset();
 
             hash = new Random().Next();
@@ -320,8 +321,7 @@ namespace CommonLibrary.Utilities
             const string methodName = className + "::" + "Stringify";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
             Hashtable hashtable = new Hashtable();
-            // The wrapping key is ReadXmlEndElementName, which this class never assigns, so
-            // derived types are expected to set it before Stringify and ParseJson.
+            // The wrapping key is ReadXmlEndElementName; ParseJson looks for the same key.
             hashtable.Add(ReadXmlEndElementName, ToHashtable());
 
             return Json.JsonEncode(hashtable);

@@ -186,8 +186,7 @@ namespace CommonLibrary.Utilities
             string doFunction = "::" + className;
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.MsgId.LIB_SOCKET_ADDRESS_NOTIFICATION_ADDED, className + doFunction);
 
-            // Copies rebuilt through the full constructor pass positive Bytes and LostBytes back
-            // through the overhead setters.
+            // Copies of the given data, rebuilt through the full constructor.
             RxProtocolData = new ProtocolTransferStatistics(
                 rxData.Bytes, rxData.TotalBytes, rxData.TotalPackets,
                 rxData.LostBytes, rxData.TotalLostBytes, rxData.TotalLostPackets,
@@ -257,8 +256,8 @@ namespace CommonLibrary.Utilities
             // The default constructor subscribes to fresh children; the property setters then swap
             // in the clones and move the subscriptions. Protocol is not copied here.
             ProtocolTranscieverStatistics item = new ProtocolTranscieverStatistics();
-            item.RxData = RxData.Clone() as ProtocolTransferStatistics;
-            item.TxData = TxData.Clone() as ProtocolTransferStatistics;
+            item.RxData = RxData.Clone() as DataTransferStatistics;
+            item.TxData = TxData.Clone() as DataTransferStatistics;
             item.RxProtocolData = RxProtocolData.Clone() as ProtocolTransferStatistics;
             item.TxProtocolData = TxProtocolData.Clone() as ProtocolTransferStatistics;
 

@@ -220,10 +220,9 @@ namespace CommonLibrary.Utilities
                 // matches the source at the moment of construction.
                 StartTicks = DateTime.Now.Ticks - ticks;
             }
-            // Protocol is assigned first because this setter adds overhead for the current
-            // protocol. A positive value gains overhead here, so feeding it an already adjusted
-            // Bytes adds the overhead again.
-            Bytes = bytes;
+            // Assigned through the base, like LostBytes below, so that no overhead is added to a
+            // value that already includes it.
+            base.Bytes = bytes;
             TotalPackets = totalPackets;
             // Assigned through the base so that no overhead is added to a value that already
             // includes it.

@@ -222,8 +222,8 @@ namespace CommonLibrary.Utilities
             // The default constructor subscribes to fresh children; the setters then swap in the
             // clones. Protocol is not copied here.
             VpnTranscieverStatistics item = new VpnTranscieverStatistics();
-            item.RxData = RxData.Clone() as ProtocolTransferStatistics;
-            item.TxData = TxData.Clone() as ProtocolTransferStatistics;
+            item.RxData = RxData.Clone() as DataTransferStatistics;
+            item.TxData = TxData.Clone() as DataTransferStatistics;
             item.RxProtocolData = RxProtocolData.Clone() as ProtocolTransferStatistics;
             item.TxProtocolData = TxProtocolData.Clone() as ProtocolTransferStatistics;
             item.RxVpnData = RxVpnData.Clone() as ProtocolTransferStatistics;
