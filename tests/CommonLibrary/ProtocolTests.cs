@@ -59,6 +59,8 @@ namespace Tests.CommonLibrary
 
             command.CreateFixedResponse(new byte[] { 0xFF, 0x01, 0x03, 0x02, 0x00, 0x2A, 0x39, 0x9B }, 1, 7);
             Assert.True(command.ResponseCrcIsValid());
+            command.CreateFixedResponse(new byte[] { 0x01, 0x03, 0x02, 0x00, 0x2B, 0x39, 0x9B }, 0, 7);
+            Assert.False(command.ResponseCrcIsValid());
         }
 
         [Fact]
