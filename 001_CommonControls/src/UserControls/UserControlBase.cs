@@ -64,6 +64,15 @@ namespace CommonControls.UserControls
 		}
 
 		/// <summary>
+		/// Sets a NumericUpDown's value, held within its range.
+		/// </summary>
+		protected void SetControlValue(NumericUpDown control, decimal value)
+		{
+			value = Math.Max(control.Minimum, Math.Min(control.Maximum, value));
+			if (control.Value != value) control.Value = value;
+		}
+
+		/// <summary>
 		/// Shows a MessageDialog centred over the form that holds this control.
 		/// </summary>
 		protected DialogResult ShowMessageDialog(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
