@@ -5,7 +5,7 @@ using System.Threading;
 using CommonLibrary.Automation;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class AutomationTests
     {

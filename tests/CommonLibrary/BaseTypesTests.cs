@@ -4,7 +4,7 @@ using System.IO.Ports;
 using CommonLibrary.BaseTypes;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class BaseTypesTests
     {

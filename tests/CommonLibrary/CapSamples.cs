@@ -1,4 +1,4 @@
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     /// <summary>
     /// The signed USGS CAP 1.2 earthquake alert that AlertTest2 carries, as test input.

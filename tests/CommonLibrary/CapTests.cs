@@ -8,7 +8,7 @@ using CommonLibrary.Protocol.XML.CAP;
 using CommonLibrary.Protocol.XML.Security;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class CapTests
     {

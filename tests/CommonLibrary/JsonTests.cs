@@ -2,7 +2,7 @@ using System.Collections;
 using CommonLibrary.Protocol.JSON;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class JsonTests
     {

@@ -3,7 +3,7 @@ using CommonLibrary.Devices;
 using CommonLibrary.Protocol;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class ProtocolTests
     {

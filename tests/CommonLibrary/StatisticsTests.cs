@@ -6,7 +6,7 @@ using System.Net.NetworkInformation;
 using CommonLibrary.Utilities;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class StatisticsTests
     {

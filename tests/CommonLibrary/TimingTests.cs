@@ -7,7 +7,7 @@ using CommonLibrary;
 using CommonLibrary.Utilities;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class TimingTests
     {
@@ -64,7 +64,7 @@ namespace Tests.CommonLibrary
                 {
                     debouncer.Debounce(200, p => { results.Add(p); actionThread = Thread.CurrentThread.ManagedThreadId; }, i, DispatcherPriority.Normal, dispatcher);
                 }
-                var stop = new DispatcherTimer(TimeSpan.FromMilliseconds(600), DispatcherPriority.Normal, (s, e) => dispatcher.InvokeShutdown(), dispatcher);
+                var stop = new DispatcherTimer(TimeSpan.FromMilliseconds(600), DispatcherPriority.Normal, (s, e) => { ((DispatcherTimer)s).Stop(); dispatcher.InvokeShutdown(); }, dispatcher);
                 stop.Start();
                 Dispatcher.Run();
             });

@@ -12,7 +12,7 @@ using CommonLibrary.Devices;
 using CommonLibrary.Tour;
 using Xunit;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     public class TourTests
     {

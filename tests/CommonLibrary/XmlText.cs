@@ -3,7 +3,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Tests.CommonLibrary
+namespace Tests.Library
 {
     /// <summary>
     /// Writes and reads an IXmlSerializable object through XmlSerializer, as a caller would.
