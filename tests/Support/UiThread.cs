@@ -16,11 +16,14 @@ namespace Tests.Support
 		static UiThread()
 		{
 			ManualResetEvent ready = new ManualResetEvent(false);
+			// The thread must not touch this class's static fields: they wait for this static
+			// constructor, which waits for the thread.
+			Control created = null;
 			Thread thread = new Thread(() =>
 			{
-				marshal = new Control();
-				marshal.CreateControl();
-				IntPtr handle = marshal.Handle;
+				created = new Control();
+				created.CreateControl();
+				IntPtr handle = created.Handle;
 				ready.Set();
 				Application.Run();
 			});
@@ -28,6 +31,7 @@ namespace Tests.Support
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			ready.WaitOne();
+			marshal = created;
 		}
 
 		public static void Run(Action body)

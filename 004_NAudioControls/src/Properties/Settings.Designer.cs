@@ -246,7 +246,7 @@ namespace NAudioControls.Properties
             }
         }
 
-        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("2")]
+        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("-20")]
         public double SettingCompressorThreshold
         {
             get
