@@ -145,20 +145,22 @@ namespace NAudio.Telvotec.Dsp
 		{
 			string inputFilePath = InputFilePath;
 			string outputFilePath = OutputFilePath;
+			bool writing = false;
 			bool complete = false;
 			lastPercent = -1;
 			try
 			{
-				long frameCount, firstFrame, lastFrame;
+				long firstFrame, lastFrame;
 				float peak;
-				if (scan(inputFilePath, out frameCount, out firstFrame, out lastFrame, out peak))
+				if (scan(inputFilePath, out firstFrame, out lastFrame, out peak))
 				{
+					writing = true;
 					complete = write(inputFilePath, outputFilePath, firstFrame, lastFrame - firstFrame + 1, peak);
 				}
 			}
 			finally
 			{
-				if (!complete && File.Exists(outputFilePath))
+				if (writing && !complete && File.Exists(outputFilePath))
 				{
 					File.Delete(outputFilePath);
 				}
@@ -167,12 +169,13 @@ namespace NAudio.Telvotec.Dsp
 		}
 
 		/// <summary>
-		/// First pass: the re-sampled input's length, the first and last frame that trim keeps
-		/// (none: last before first) and the peak. Returns false when cancelled.
+		/// First pass over the re-sampled input: the first and last frame to keep (all of them
+		/// unless trimming; none: last before first) and the peak. Returns false when cancelled.
 		/// </summary>
-		private bool scan(string inputFilePath, out long frameCount, out long firstFrame, out long lastFrame, out float peak)
+		private bool scan(string inputFilePath, out long firstFrame, out long lastFrame, out float peak)
 		{
-			frameCount = 0;
+			long sampleCount = 0;
+			int channels;
 			firstFrame = -1;
 			lastFrame = -2;
 			peak = 0;
@@ -180,9 +183,8 @@ namespace NAudio.Telvotec.Dsp
 			using (AudioFileReader reader = new AudioFileReader(inputFilePath))
 			{
 				ISampleProvider source = resample(reader);
-				int channels = source.WaveFormat.Channels;
+				channels = source.WaveFormat.Channels;
 				float[] buffer = new float[source.WaveFormat.SampleRate * channels];
-				long sampleCount = 0;
 				int read;
 				while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
 				{
@@ -200,12 +202,11 @@ namespace NAudio.Telvotec.Dsp
 					sampleCount += read;
 					reportProgress(reader.Position, reader.Length, 0);
 				}
-				frameCount = sampleCount / channels;
 			}
 			if (!TrimEnabled)
 			{
 				firstFrame = 0;
-				lastFrame = frameCount - 1;
+				lastFrame = sampleCount / channels - 1;
 			}
 			return true;
 		}
@@ -214,7 +215,7 @@ namespace NAudio.Telvotec.Dsp
 		/// Second pass: reads the input again through every enabled effect into the output file.
 		/// Returns false when cancelled.
 		/// </summary>
-		private bool write(string inputFilePath, string outputFilePath, long firstFrame, long frameCount, float peak)
+		private bool write(string inputFilePath, string outputFilePath, long firstFrame, long keptFrameCount, float peak)
 		{
 			using (AudioFileReader reader = new AudioFileReader(inputFilePath))
 			{
@@ -233,6 +234,7 @@ namespace NAudio.Telvotec.Dsp
 				{
 					source = compress(source);
 				}
+				// At or above half the sample rate a low-pass filter has nothing to remove.
 				if (LowPassFilterEnabled && LowPassFilterCutoffFrequency < sampleRate / 2)
 				{
 					source = filter(source, LowPassFilterCount, () => BiQuadFilter.LowPassFilter(sampleRate, LowPassFilterCutoffFrequency, LowPassFilterQ));
@@ -249,7 +251,7 @@ namespace NAudio.Telvotec.Dsp
 					source = fade;
 				}
 
-				OutputSampleProvider output = new OutputSampleProvider(this, source, reader, frameCount, fade);
+				OutputSampleProvider output = new OutputSampleProvider(this, source, reader, keptFrameCount, fade);
 				IWaveProvider pcm = new SampleToWaveProvider16(output);
 				if (outputFilePath.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase))
 				{
@@ -424,7 +426,7 @@ namespace NAudio.Telvotec.Dsp
 		}
 
 		/// <summary>
-		/// The end of the chain: ends after frameCount frames (what trim keeps) or on Stop, starts
+		/// The end of the chain: ends after frameCount frames (those trim keeps) or on Stop, starts
 		/// the fade out that long before the end, and reports progress.
 		/// </summary>
 		private class OutputSampleProvider : ISampleProvider
