@@ -3004,7 +3004,7 @@ namespace WelveVel
 		private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
 		private System.Windows.Forms.TextBox textBoxRecordedAudioPath;
 		private System.Windows.Forms.TextBox textBoxNormalizedAudioPath;
-		private NAudioControls.UserControls.AudioIo.UserControlMicrophoneSettings userControlMicrophoneSettings1;
+		private NAudioControls.UserControls.AudioIo.UserControlAudioInputSettings userControlMicrophoneSettings1;
 		private System.Windows.Forms.MenuStrip menuStrip1;
 		private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem openToolStripMenuItem;
@@ -3030,7 +3030,7 @@ namespace WelveVel
             this.toolStripStatusLabelState = new System.Windows.Forms.ToolStripStatusLabel();
             this.toolStripProgressBar1 = new System.Windows.Forms.ToolStripProgressBar();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
-            this.userControlMicrophoneSettings1 = new NAudioControls.UserControls.AudioIo.UserControlMicrophoneSettings();
+            this.userControlMicrophoneSettings1 = new NAudioControls.UserControls.AudioIo.UserControlAudioInputSettings();
             this.panel1 = new System.Windows.Forms.Panel();
             this.textBoxNormalizedAudioPath = new System.Windows.Forms.TextBox();
             this.textBoxRecordedAudioPath = new System.Windows.Forms.TextBox();

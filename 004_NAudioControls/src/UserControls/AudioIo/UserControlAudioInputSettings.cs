@@ -785,7 +785,7 @@ namespace NAudioControls.UserControls.AudioIo
         private System.Windows.Forms.Label labelXpAudioInput;
         private System.Windows.Forms.ComboBox comboBoxXpAudioInput;
         private System.Windows.Forms.Label labelAdvanced;
-        private UserControlAudioDeviceAdvanced userControlAudioDeviceAdvanced;
+        private UserControlMicrophoneAdvanced userControlAudioDeviceAdvanced;
         private System.Windows.Forms.Label labelTitle;
         private UserControlAudioDeviceDebug userControlAudioDeviceDebug;
         private UserControlAudioDeviceLevel userControlAudioDeviceLevel;
@@ -803,7 +803,7 @@ namespace NAudioControls.UserControls.AudioIo
             this.labelAdvanced = new System.Windows.Forms.Label();
             this.labelTitle = new System.Windows.Forms.Label();
             this.userControlAudioDeviceDebug = new UserControlAudioDeviceDebug();
-            this.userControlAudioDeviceAdvanced = new UserControlAudioDeviceAdvanced();
+            this.userControlAudioDeviceAdvanced = new UserControlMicrophoneAdvanced();
             this.userControlAudioDeviceLevel = new UserControlAudioDeviceLevel();
             this.PanelMain.SuspendLayout();
             this.SuspendLayout();

@@ -31,7 +31,7 @@ namespace NAudioControls.UserControls.AudioIo
 			comboBoxXpAudioInput = new System.Windows.Forms.ComboBox();
 			labelAdvanced = new System.Windows.Forms.Label();
 			labelTitle = new System.Windows.Forms.Label();
-			userControlAudioDeviceAdvanced = new UserControlAudioDeviceAdvanced();
+			userControlAudioDeviceAdvanced = new UserControlMicrophoneAdvanced();
 			userControlAudioDeviceDebug = new UserControlAudioDeviceDebug();
 			PanelMain.SuspendLayout();
 			SuspendLayout();

@@ -27,7 +27,7 @@ namespace NAudioControls.UserControls.AudioIo
 		private ComboBox comboBoxXpAudioInput;
 		private bool microphoneIsOn = false;
 		private Label labelAdvanced;
-		private UserControlAudioDeviceAdvanced userControlAudioDeviceAdvanced;
+		private UserControlMicrophoneAdvanced userControlAudioDeviceAdvanced;
 		private Label labelTitle;
 		private UserControlAudioDeviceDebug userControlAudioDeviceDebug;
 		private PropertyChangedEventHandler eventHandlerAudioOutputDeviceManagerPropertyChanged;

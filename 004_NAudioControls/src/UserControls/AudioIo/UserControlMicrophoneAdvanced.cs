@@ -75,6 +75,15 @@ namespace NAudioControls.UserControls.AudioIo
             }
         }
 
+        /// <summary>
+        /// Gets or sets the device manager of the panel holding this control. The compression
+        /// type and sample rate shown are always those of the microphone that
+        /// MicrophoneDeviceManager has acquired, which is the device AudioInputDeviceManager acquires.
+        /// </summary>
+        [Browsable( false )]
+        [DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )]
+        public IAudioDeviceManager AudioDeviceManager { get; set; }
+
         #region Public Methods
 
         /// <summary>
@@ -307,8 +316,15 @@ namespace NAudioControls.UserControls.AudioIo
                 // get the compression type selectedIndex
                 int index = getCompressionTypeIndex();
 
+                // The lists hold only placeholders when no microphone was acquired before, so they
+                // are filled for the microphone acquired now.
+                if ( index < 0 )
+                {
+                    initializeCompressionTypeComboBox();
+                    initializeMicrophoneSampleRateComboBox();
+                }
                 // if the index is not equal to the index of the most recent compression type
-                if ( index != (int) microphoneManager.MicrophoneAcquired.CompressionType )
+                else if ( index != (int) microphoneManager.MicrophoneAcquired.CompressionType )
                 {
                     // update the comboBoxCompressionType selected item
                     comboBoxCompressionType.SelectedItem = microphoneManager.MicrophoneAcquired.CompressionType.ToString();
