@@ -15,12 +15,15 @@ namespace Tests.Support
 
 		static UiThread()
 		{
+			// The thread hands its control over through a local: a static field written from it
+			// would wait for this static constructor, which waits for the thread.
 			ManualResetEvent ready = new ManualResetEvent(false);
+			Control created = null;
 			Thread thread = new Thread(() =>
 			{
-				marshal = new Control();
-				marshal.CreateControl();
-				IntPtr handle = marshal.Handle;
+				created = new Control();
+				created.CreateControl();
+				IntPtr handle = created.Handle;
 				ready.Set();
 				Application.Run();
 			});
@@ -28,6 +31,7 @@ namespace Tests.Support
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			ready.WaitOne();
+			marshal = created;
 		}
 
 		public static void Run(Action body)
