@@ -274,6 +274,8 @@ namespace WelveVel
 				// If the form's location is the same as PointZero, then assume no user defined location has been saved.
 				if (settingFormMainPosition != PointZero)
 				{
+					// Mono centres a CenterScreen form after OnLoad, over this location.
+					StartPosition = FormStartPosition.Manual;
 					Location = settingFormMainPosition;
 				}
 
