@@ -4,20 +4,21 @@ namespace CommonLibrary
 	/// Telnet command bytes: IAC (255) introduces each command, followed by a verb and an option
 	/// code.
 	/// </summary>
-	internal enum Verbs : int
+	internal static class Verbs
 	{
-		WILL = 251,
-		WONT = 252,
-		DO = 253,
-		DONT = 254,
-		IAC = 255
+		public const byte NULL = 0;
+		public const byte WILL = 251;
+		public const byte WONT = 252;
+		public const byte DO = 253;
+		public const byte DONT = 254;
+		public const byte IAC = 255;
 	}
 
-	internal enum Options : int
+	internal static class Options
 	{
 		/// <summary>
 		/// Suppress Go Ahead.
 		/// </summary>
-		SGA = 3
+		public const byte SUPPRESS_GO_AHEAD = 3;
 	}
 }

@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 
 using CommonLibrary.BaseTypes;
 using CommonLibrary.IO;
-using CommonLibrary.MathUtilities;
 using CommonLibrary.Utilities;
 
 namespace CommonLibrary.Devices

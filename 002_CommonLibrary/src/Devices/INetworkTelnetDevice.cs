@@ -3,7 +3,6 @@ using System;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.IO;
 using CommonLibrary.Utilities;
-using CommonLibrary.Protocol.Telnet;
 
 namespace CommonLibrary.Devices
 {

@@ -1,8 +1,6 @@
 using CommonLibrary.IO;
 using CommonLibrary.Utilities;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Protocol.RTSP;
-using CommonLibrary.Protocol.RTP;
 
 namespace CommonLibrary.Devices
 {

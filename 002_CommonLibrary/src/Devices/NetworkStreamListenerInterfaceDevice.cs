@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using CommonLibrary.IO;
 
-using Debugging = CommonLibrary.Diagnostics.Debug;
 
 namespace CommonLibrary.Devices
 {

@@ -9,7 +9,6 @@ using System.IO.Ports;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
 
-using Debugging = CommonLibrary.Diagnostics.Debug;
 
 namespace CommonLibrary.Devices
 {

@@ -23,8 +23,8 @@ namespace CommonLibrary.IO
 	/// <summary>
 	/// The Interface for InterfaceSocketControl.
 	/// </summary>
-	/// inherits InterfaceSocket.
-	public interface IInterfaceSocketControl : IInterfaceSocket // IInterfaceSocket
+	/// inherits IInterfaceSocket and IControlPort.
+	public interface IInterfaceSocketControl : IInterfaceSocket, IControlPort
 	{
 		// Control
 		double ResponseTimeoutTimerInterval

@@ -1,5 +1,4 @@
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Test;
 using System;
 using System.Collections;
 using System.Collections.Generic;
