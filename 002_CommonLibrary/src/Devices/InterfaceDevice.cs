@@ -44,17 +44,14 @@ namespace CommonLibrary.Devices
 		#region Variables
 
 		private IInterfacePort interfacePort;
-		private ConnectionStateType connectionState;
+		private ConnectionStateType connectionState = ConnectionStateType.Not_Connected;
 		private string deviceName;
 		private string deviceDescription;
 		private ICommunicationsDevice parent;
 
-		private object reconnectLock;
+		private readonly object reconnectLock = new object();
 		private CancellationTokenSource reconnectCancellation;
 		private bool reconnecting;
-
-		private PropertyChangedEventHandler eventHandlerInterfacePortPropertyChanged;
-		private EventHandler<InterfaceTimeoutEventArgs> eventHandlerInterfacePortTimeout;
 
 		#endregion
 
@@ -368,14 +365,6 @@ namespace CommonLibrary.Devices
 			string methodName = "::InitializeProperties";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, FunctionTraceId, className + methodName);
 
-			if (reconnectLock == null)
-			{
-				reconnectLock = new object();
-			}
-			connectionState = ConnectionStateType.Not_Connected;
-			eventHandlerInterfacePortPropertyChanged = interfacePort_PropertyChanged;
-			eventHandlerInterfacePortTimeout = interfacePort_UnknownTimeout;
-
 			ReadXmlEndElementName = className;
 		}
 
@@ -483,8 +472,10 @@ namespace CommonLibrary.Devices
 			{
 				return;
 			}
-			value.PropertyChanged += eventHandlerInterfacePortPropertyChanged;
-			value.UnknownTimeout += eventHandlerInterfacePortTimeout;
+			// Method groups rather than cached delegates: a derived InitializeProperties may assign
+			// the port before this class's initialization runs.
+			value.PropertyChanged += interfacePort_PropertyChanged;
+			value.UnknownTimeout += interfacePort_UnknownTimeout;
 		}
 
 		protected virtual void UnsubscribeInterfacePortEvents(IInterfacePort value)
@@ -496,8 +487,8 @@ namespace CommonLibrary.Devices
 			{
 				return;
 			}
-			value.PropertyChanged -= eventHandlerInterfacePortPropertyChanged;
-			value.UnknownTimeout -= eventHandlerInterfacePortTimeout;
+			value.PropertyChanged -= interfacePort_PropertyChanged;
+			value.UnknownTimeout -= interfacePort_UnknownTimeout;
 		}
 
 		/// <summary>

@@ -1118,8 +1118,10 @@ namespace CommonLibrary.IO
 					else
 					{
 						// A zero-byte read means the client closed its side of the connection, and
-						// it is reported as a timeout.
+						// it is reported as a timeout. No receive is pending any more, so the next
+						// accepted client can start one.
 						Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + s + ": read <= 0");
+						receiving = false;
 						OnResponseTimeout(new InterfaceTimeoutEventArgs(new TimeoutException("remote shutdown")));
 						return;
 					}
@@ -1135,8 +1137,8 @@ namespace CommonLibrary.IO
 					Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + s + ": " + RemoteEndPoint.ToString() + ": Exception caught - " + exception.Message);
 				} // end of catch
 
-				// The flag is cleared only on paths that did not return early; each early return
-				// above clears it through endReceive or not at all.
+				// The flag is cleared here for the paths that did not return early; the early
+				// returns above clear it themselves, except after a socket error.
 				receiving = false;
 			} // end of lock
 
