@@ -11,7 +11,7 @@ namespace Tests.Ports
 	/// <summary>
 	/// Two pseudo-terminals joined by socat, standing in for two serial ports on a null-modem
 	/// cable: the code under test opens PortName with System.IO.Ports.SerialPort, the test reads and
-	/// writes the other end through Peer. socat is started here and ended by its process id.
+	/// writes the other end through ReadPeer and WritePeer. socat is started here and ended by its process id.
 	///
 	/// Two gaps of Mono's SerialPort on Linux are filled for the test process only:
 	/// - Mono 6.8 turns the failing modem-line ioctl of a pty (a pty has no DTR/RTS lines) into an
@@ -30,7 +30,8 @@ namespace Tests.Ports
 		private readonly string directory;
 
 		public string PortName { get; private set; }
-		public FileStream Peer { get; private set; }
+		private readonly FileStream peerReader;
+		private readonly FileStream peerWriter;
 
 		[DllImport("__Internal")]
 		private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string func, string tdll, string tfunc);
@@ -45,7 +46,6 @@ namespace Tests.Ports
 			ProcessStartInfo info = new ProcessStartInfo("socat",
 				"pty,raw,echo=0,link=" + PortName + " pty,raw,echo=0,link=" + peerName);
 			info.UseShellExecute = false;
-			info.RedirectStandardError = true;
 			socat = Process.Start(info);
 			Stopwatch watch = Stopwatch.StartNew();
 			while (!(File.Exists(PortName) && File.Exists(peerName)))
@@ -56,13 +56,16 @@ namespace Tests.Ports
 				}
 				Thread.Sleep(20);
 			}
-			Peer = new FileStream(peerName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+			// Separate streams for the two directions: a read-write FileStream on Mono writes its
+			// read buffer back out on the next Write.
+			peerReader = new FileStream(peerName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+			peerWriter = new FileStream(peerName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
 		}
 
 		public void WritePeer(byte[] data)
 		{
-			Peer.Write(data, 0, data.Length);
-			Peer.Flush();
+			peerWriter.Write(data, 0, data.Length);
+			peerWriter.Flush();
 		}
 
 		/// <summary>
@@ -74,7 +77,7 @@ namespace Tests.Ports
 			int read = 0;
 			while (read < count)
 			{
-				var task = Peer.ReadAsync(buffer, read, count - read);
+				var task = peerReader.ReadAsync(buffer, read, count - read);
 				if (!task.Wait(timeoutMs))
 				{
 					throw new TimeoutException("peer read " + read + " of " + count + " bytes");
@@ -88,7 +91,8 @@ namespace Tests.Ports
 		{
 			try
 			{
-				Peer.Dispose();
+				peerReader.Dispose();
+				peerWriter.Dispose();
 			}
 			catch (Exception)
 			{

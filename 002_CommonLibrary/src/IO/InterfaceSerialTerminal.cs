@@ -292,9 +292,10 @@ namespace CommonLibrary.IO
             receiveBuffer = new BaseTypes.CircularBuffer();
 
             // The timer must exist before the interval is assigned below, because the setter
-            // pushes new values into it.
+            // pushes new values into it. The setter method is called directly: the property skips
+            // an unchanged 0 and would leave the timeout enabled with no interval.
             responseTimeoutTimerInitialize();
-            ResponseTimeoutTimerInterval = 0.0;
+            setResponseTimeoutTimerInterval(0.0);
 
             ReadXmlEndElementName = className;
 

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Concurrent;
+using System.Text;
+using CommonLibrary.IO;
+using CommonLibrary.Protocol;
+using Xunit;
+
+namespace Tests.Ports
+{
+	/// <summary>
+	/// The serial ports against the far end of a pty pair made by socat.
+	/// </summary>
+	public class SerialPortTests
+	{
+		static byte[] Ascii(string text)
+		{
+			return Encoding.ASCII.GetBytes(text);
+		}
+
+		[Fact]
+		public void SerialPortDeliversItsBytesToThePeer()
+		{
+			byte[] data = { 0x02, 0x10, 0x7F, 0x80, 0xFE, 0x03 };
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerial port = new InterfaceSerial())
+			{
+				port.Connect(pty.PortName, 19200);
+				Assert.True(port.Connected);
+				Assert.Equal(data.Length, port.Write(data, 0, data.Length));
+				Assert.Equal(data, pty.ReadPeer(data.Length));
+
+				port.Close("test done");
+				Assert.False(port.Connected);
+			}
+		}
+
+		[Fact]
+		public void SerialControlPortMatchesTheReplyToItsCommand()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerialControl port = new InterfaceSerialControl())
+			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
+			{
+				var replies = new BlockingCollection<IDeviceMessage>();
+				port.DeviceMessageReceived += (s, e) => replies.Add(e.Message);
+				port.Connect(pty.PortName, 9600);
+				DeviceCommand command = new DeviceCommand("VER?\r", true);
+
+				port.AddCommandToTransmitQueue(command);
+				Assert.Equal("VER?\r", Encoding.ASCII.GetString(pty.ReadPeer(5)));
+				pty.WritePeer(Ascii("V1.2\0"));
+
+				IDeviceMessage reply;
+				Assert.True(replies.TryTake(out reply, 3000), "no reply matched");
+				Assert.Same(command, reply);
+				Assert.Equal("V1.2", command.Response.Message);
+			}
+		}
+
+		[Fact]
+		public void SerialListenerPassesDataOnAndSendsItsMessages()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerialListener port = new InterfaceSerialListener())
+			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
+			{
+				string latest = null;
+				port.UnsolicitedDataReceived += (s, e) =>
+					latest = Encoding.ASCII.GetString(e.DataBuffer, e.StartIndex, e.StopIndex - e.StartIndex);
+				port.Connect(pty.PortName, 9600);
+
+				pty.WritePeer(Ascii("$GPGGA,1*00\r\n"));
+				Loopback.WaitUntil(() => latest == "$GPGGA,1*00\r\n", "the listener to pass the sentence on");
+
+				port.AddMessageToTransmitQueue(new DeviceMessage("ACK\r\n"));
+				Assert.Equal("ACK\r\n", Encoding.ASCII.GetString(pty.ReadPeer(5)));
+			}
+		}
+
+		[Fact]
+		public void SerialTerminalWritesLinesAndPassesTextOn()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerialTerminal port = new InterfaceSerialTerminal())
+			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
+			{
+				var text = new StringBuilder();
+				port.TerminalDataReceived += (s, e) => { lock (text) text.Append(e.TerminalData); };
+				port.Connect(pty.PortName, 115200);
+
+				port.WriteLine("show version");
+				Assert.Equal("show version\n", Encoding.ASCII.GetString(pty.ReadPeer(13)));
+
+				pty.WritePeer(Ascii("firmware 4.2\r\n> "));
+				Loopback.WaitUntil(() => { lock (text) return text.ToString() == "firmware 4.2\r\n> "; }, "the terminal text");
+			}
+		}
+	}
+}
