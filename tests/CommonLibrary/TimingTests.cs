@@ -64,7 +64,8 @@ namespace Tests.CommonLibrary
                 {
                     debouncer.Debounce(200, p => { results.Add(p); actionThread = Thread.CurrentThread.ManagedThreadId; }, i, DispatcherPriority.Normal, dispatcher);
                 }
-                var stop = new DispatcherTimer(TimeSpan.FromMilliseconds(600), DispatcherPriority.Normal, (s, e) => dispatcher.InvokeShutdown(), dispatcher);
+                // The timer stops itself: a tick after the shutdown would throw on a pool thread.
+                var stop = new DispatcherTimer(TimeSpan.FromMilliseconds(600), DispatcherPriority.Normal, (s, e) => { ((DispatcherTimer)s).Stop(); dispatcher.InvokeShutdown(); }, dispatcher);
                 stop.Start();
                 Dispatcher.Run();
             });

@@ -157,7 +157,7 @@ namespace Tests.Ports
 			}
 
 			/// <summary>
-			/// The protected SerialPort of an InterfaceSerial subclass.
+			/// The protected SerialPort of an InterfaceSerial (or its subclass).
 			/// </summary>
 			public static Func<SerialPort> Of(object interfaceSerial)
 			{

@@ -10,6 +10,7 @@ namespace Tests.Ports
 	/// <summary>
 	/// The serial ports against the far end of a pty pair made by socat.
 	/// </summary>
+	[Collection(PortsCollection.Name)]
 	public class SerialPortTests
 	{
 		static byte[] Ascii(string text)

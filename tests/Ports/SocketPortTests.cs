@@ -13,6 +13,7 @@ namespace Tests.Ports
 	/// <summary>
 	/// The socket ports against peers on 127.0.0.1.
 	/// </summary>
+	[Collection(PortsCollection.Name)]
 	public class SocketPortTests
 	{
 		static byte[] Ascii(string text)
@@ -34,6 +35,9 @@ namespace Tests.Ports
 			using (InterfaceSocket port = new InterfaceSocket())
 			{
 				port.NetworkProtocol = protocol;
+				// Mono never completes an asynchronous connect of a datagram socket, so the port
+				// waits out SocketTimeOut before it sees the socket connected.
+				port.SocketTimeOut = 200;
 				if (protocol == NetworkProtocolType.TCP)
 				{
 					TcpListener listener = Loopback.Listen();
@@ -76,6 +80,7 @@ namespace Tests.Ports
 				var replies = new BlockingCollection<IDeviceCommand>();
 				port.DeviceMessageReceived += (s, e) => replies.Add((IDeviceCommand)e.Message);
 				port.NetworkProtocol = protocol;
+				port.SocketTimeOut = 200;
 				DeviceCommand command = new DeviceCommand("PING\r", true);
 
 				if (protocol == NetworkProtocolType.TCP)
