@@ -137,6 +137,27 @@ namespace Tests.Devices
 		}
 
 		/// <summary>
+		/// The server side of a control protocol: acknowledges every request.
+		/// </summary>
+		class Acknowledger : NetworkControlListenerInterfaceDevice
+		{
+			public Acknowledger()
+			{
+				Loopback = true;
+			}
+
+			public override void LoadOptionSettings()
+			{
+			}
+
+			protected override void ProcessUnsolicitedResponse(byte[] dataBuffer, int startIndex, int stopIndex)
+			{
+				string request = Encoding.ASCII.GetString(dataBuffer, startIndex, stopIndex - startIndex);
+				AddMessageToTransmitQueue(new DeviceMessage("ACK " + request));
+			}
+		}
+
+		/// <summary>
 		/// Fans a stream out to a list of end points kept in memory.
 		/// </summary>
 		class Fanout : MulticastStreamDevice
@@ -373,6 +394,29 @@ namespace Tests.Devices
 					master.GetStream().ReadTimeout = 3000;
 					Loopback.Write(master.GetStream(), "?pump1");
 					Assert.Equal("!pump1", Loopback.ReadText(master.GetStream(), 6));
+				}
+			}
+		}
+
+		[Fact]
+		public void NetworkControlListenerDeviceAnswersItsClient()
+		{
+			using (Acknowledger device = new Acknowledger())
+			{
+				var sent = new BlockingCollection<IDeviceMessage>();
+				device.MessageSent += (s, e) => sent.Add(e.Message);
+				device.Connect(Loopback.Address, 0);
+				Assert.Equal(ConnectionStateType.Connected, device.ConnectionState);
+				int port = ((IPEndPoint)device.LocalEndPoint).Port;
+
+				using (TcpClient client = new TcpClient(Loopback.Address, port))
+				{
+					client.GetStream().ReadTimeout = 3000;
+					Loopback.Write(client.GetStream(), "GET 1");
+					Assert.Equal("ACK GET 1", Loopback.ReadText(client.GetStream(), 9));
+					IDeviceMessage message;
+					Assert.True(sent.TryTake(out message, 1000));
+					Assert.Equal("ACK GET 1", message.Message);
 				}
 			}
 		}
