@@ -473,16 +473,7 @@ namespace CommonLibrary.Devices
 					selectedDeviceIndex = deviceList.Count - 1;
 				}
 			}
-			device.PropertyChanged -= eventHandlerDevicePropertyChanged;
-			IControlDevice controlDevice = device as IControlDevice;
-			if (controlDevice != null)
-			{
-				controlDevice.DeviceCommunicationTimeout -= eventHandlerDeviceCommunicationTimeout;
-			}
-			if (DeviceEventLogger != null)
-			{
-				DeviceEventLogger.UnsubscribeDeviceEvents(device);
-			}
+			unsubscribeDeviceEvents(device);
 			OnPropertyChanged("DeviceCount");
 			UpdateState();
 		}
@@ -542,12 +533,7 @@ namespace CommonLibrary.Devices
 
 			foreach (ICommunicationsDevice device in DeviceList)
 			{
-				device.PropertyChanged -= eventHandlerDevicePropertyChanged;
-				IControlDevice controlDevice = device as IControlDevice;
-				if (controlDevice != null)
-				{
-					controlDevice.DeviceCommunicationTimeout -= eventHandlerDeviceCommunicationTimeout;
-				}
+				unsubscribeDeviceEvents(device);
 				device.Dispose();
 			}
 			lock (deviceListLock)
@@ -713,6 +699,24 @@ namespace CommonLibrary.Devices
 			if (handler != null)
 			{
 				handler(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+
+		#endregion
+
+		#region Private Methods
+
+		private void unsubscribeDeviceEvents(ICommunicationsDevice device)
+		{
+			device.PropertyChanged -= eventHandlerDevicePropertyChanged;
+			IControlDevice controlDevice = device as IControlDevice;
+			if (controlDevice != null)
+			{
+				controlDevice.DeviceCommunicationTimeout -= eventHandlerDeviceCommunicationTimeout;
+			}
+			if (DeviceEventLogger != null)
+			{
+				DeviceEventLogger.UnsubscribeDeviceEvents(device);
 			}
 		}
 
