@@ -64,6 +64,7 @@ namespace Tests.Library
                 {
                     debouncer.Debounce(200, p => { results.Add(p); actionThread = Thread.CurrentThread.ManagedThreadId; }, i, DispatcherPriority.Normal, dispatcher);
                 }
+                // The timer stops itself: a tick after the shutdown would throw on a pool thread.
                 var stop = new DispatcherTimer(TimeSpan.FromMilliseconds(600), DispatcherPriority.Normal, (s, e) => { ((DispatcherTimer)s).Stop(); dispatcher.InvokeShutdown(); }, dispatcher);
                 stop.Start();
                 Dispatcher.Run();
