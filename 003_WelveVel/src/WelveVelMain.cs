@@ -814,8 +814,8 @@ namespace WelveVel
 			if (showNormalizeDialog)
 			{
 				FormNormalizeComplete dlg = new FormNormalizeComplete();
-				// Shows the folder of the output: everything before its last backslash.
-				dlg.NormalizedFilePath = this.audioNormalizer.OutputFilePath.Substring(0, this.audioNormalizer.OutputFilePath.LastIndexOf('\\'));
+				// Shows the folder of the output.
+				dlg.NormalizedFilePath = Path.GetDirectoryName(this.audioNormalizer.OutputFilePath);
                 dlg.ShowThisDialog = showNormalizeDialog;
                 dlg.Owner = this.FindForm();
                 dlg.StartPosition = FormStartPosition.CenterParent;
@@ -1761,10 +1761,10 @@ namespace WelveVel
 			}
 
 			int bytesRecorded = e.BytesRecorded;
-			// The running total grows with every buffer, including those dropped during the delay,
-			// so the threshold test below compares against everything received since recording
-			// started.
-			this.recordingSampleCount += bytesRecorded;
+			// The running total counts samples, as recordingSampleDelay does, and grows with every
+			// buffer, including those dropped during the delay, so the threshold test below
+			// compares against everything received since recording started.
+			this.recordingSampleCount += bytesRecorded / (this.microphoneManager.MicrophoneAcquired.WaveFormat.BitsPerSample / 8);
 			// Buffers are discarded until the running total passes recordingSampleDelay. When the
 			// delay is disabled the threshold is 0, so the first non-empty buffer is already
 			// written.

@@ -57,7 +57,7 @@ namespace Tests.AudioIo
 		/// level. The microphone manager is disposed, so its next Instance opens the microphone
 		/// anew from the file's start.
 		/// </summary>
-		private static short[] Use(string path, int sampleRate, int sampleCount)
+		internal static short[] Use(string path, int sampleRate, int sampleCount)
 		{
 			Random random = new Random(sampleCount);
 			short[] samples = new short[sampleCount];
