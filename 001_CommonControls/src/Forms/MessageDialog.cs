@@ -100,6 +100,7 @@ namespace CommonControls.Forms
 			panelButtons.AutoSize = true;
 			panelButtons.Anchor = AnchorStyles.Right;
 			panelButtons.FlowDirection = FlowDirection.RightToLeft;
+			panelButtons.WrapContents = false;
 			DialogResult[] results = getResults(buttons);
 			for (int i = results.Length - 1; i >= 0; i--)
 			{
