@@ -1,4 +1,5 @@
 using System.Resources;
+using CommonLibrary.Devices;
 
 namespace CommonControls
 {
@@ -28,8 +29,19 @@ namespace CommonControls
 			return resourceManager.GetString(key);
 		}
 
+		/// <summary>
+		/// The display text of a connection state, stored under "String" and the state's name
+		/// without underscores (Not_Connected: StringNotConnected). With the spaces turned back
+		/// into underscores the text parses as the state again.
+		/// </summary>
+		public string GetConnectionStateString(ConnectionStateType connectionState)
+		{
+			return GetString("String" + connectionState.ToString().Replace("_", string.Empty));
+		}
+
 		public string AddDeviceLocation { get { return GetString("StringAddDeviceLocation"); } }
 		public string AddNew { get { return GetString("StringAddNew"); } }
+		public string AddNewNetworkDevice { get { return GetString("StringAddNewNetworkDevice"); } }
 		public string Advanced { get { return GetString("StringAdvanced"); } }
 		public string AudioDevice { get { return GetString("StringAudioDevice"); } }
 		public string AudioInput { get { return GetString("StringAudioInput"); } }
@@ -42,6 +54,8 @@ namespace CommonControls
 		public string DataModified { get { return GetString("StringDataModified"); } }
 		public string Device { get { return GetString("StringDevice"); } }
 		public string DeviceList { get { return GetString("StringDeviceList"); } }
+		public string DeviceLocation { get { return GetString("StringDeviceLocation"); } }
+		public string DeviceName { get { return GetString("StringDeviceName"); } }
 		public string Disconnect { get { return GetString("StringDisconnect"); } }
 		public string DiscoveredDevices { get { return GetString("StringDiscoveredDevices"); } }
 		public string Error { get { return GetString("StringError"); } }
@@ -50,7 +64,11 @@ namespace CommonControls
 		public string Factor { get { return GetString("StringFactor"); } }
 		public string General { get { return GetString("StringGeneral"); } }
 		public string Grab { get { return GetString("StringGrab"); } }
+		public string Heading { get { return GetString("StringHeading"); } }
 		public string IpAddress { get { return GetString("StringIpAddress"); } }
+		public string Latitude { get { return GetString("StringLatitude"); } }
+		public string Longitude { get { return GetString("StringLongitude"); } }
+		public string MacAddress { get { return GetString("StringMacAddress"); } }
 		public string Mic { get { return GetString("StringMic"); } }
 		public string Microphone { get { return GetString("StringMicrophone"); } }
 		public string MicrophoneSettingsDirections { get { return GetString("StringMicrophoneSettingsDirections"); } }
@@ -69,7 +87,9 @@ namespace CommonControls
 		public string Search { get { return GetString("StringSearch"); } }
 		public string Select { get { return GetString("StringSelect"); } }
 		public string SelectMap { get { return GetString("StringSelectMap"); } }
+		public string StreamPort { get { return GetString("StringStreamPort"); } }
 		public string Units { get { return GetString("StringUnits"); } }
 		public string Warning { get { return GetString("StringWarning"); } }
+		public string WebBrowser { get { return GetString("StringWebBrowser"); } }
 	}
 }

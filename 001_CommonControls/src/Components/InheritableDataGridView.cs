@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using MsgBox = CommonLibrary.DialogMessages.MessageBox;
 using System.Diagnostics;
 using System.Linq;
 

@@ -8,7 +8,6 @@ using System.Windows.Forms.Design;
 
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.StateModels;
 
 using CommonControls.UserControls;
 

@@ -2,13 +2,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using CommonLibrary;
-using CommonLibrary.ApplicationCore;
 using CommonLibrary.Devices;
-using CommonLibrary.StringResources;
 
 using CommonControls.Components.ToolStripControlHosts;
-using CommonControls.Configuration.CommunicationsDeviceClient;
-using CommonControls.Diagnostics;
 
 namespace CommonControls.ToolStrips {
 	public partial class DeviceToolStrip {

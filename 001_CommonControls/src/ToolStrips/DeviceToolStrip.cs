@@ -6,13 +6,9 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using CommonLibrary;
-using CommonLibrary.ApplicationCore;
 using CommonLibrary.Devices;
-using CommonLibrary.StringResources;
 
 using CommonControls.Components.ToolStripControlHosts;
-using CommonControls.Configuration.CommunicationsDeviceClient;
-using CommonControls.Diagnostics;
 using CommonControls.UserControls;
 
 namespace CommonControls.ToolStrips

@@ -574,10 +574,10 @@ namespace CommonControls.ToolStrips
                     progressBar.Size = new Size(3 * (int)ToolStripSize, (int)ToolStripSize - progressBar.Margin.Vertical);
 
                 }
-                else if (item is JalnotixProgressBarFastResponse)
+                else if (item is TschProgressBarFastResponse)
                 {
                     // Set the Auto Size to false.
-                    JalnotixProgressBarFastResponse progressBar = item as JalnotixProgressBarFastResponse;
+                    TschProgressBarFastResponse progressBar = item as TschProgressBarFastResponse;
                     progressBar.AutoSize = false;
 
                     // Set the margins and padding.

@@ -15,7 +15,8 @@ namespace CommonLibrary.Devices
 	/// and communication timeouts on, and connects or closes all devices together. Connect marks
 	/// the connection as made from outside (ExternalConnect) and ends the startup phase; the
 	/// manager State follows the devices (UpdateState) and the discovery, when a derived manager
-	/// sets one.
+	/// sets one. Changes of the list raise PropertyChanged "DeviceList", a new selection
+	/// "SelectedDevice", as the device list controls expect.
 	/// </summary>
 	public abstract class DeviceManager : IDeviceManager
 	{
@@ -149,6 +150,7 @@ namespace CommonLibrary.Devices
 				{
 					selectedDeviceIndex = value;
 					OnPropertyChanged("SelectedDeviceIndex");
+					OnPropertyChanged("SelectedDevice");
 				}
 			}
 		}
@@ -362,6 +364,7 @@ namespace CommonLibrary.Devices
 			{
 				throw new InvalidOperationException(className + methodName + ": Discovery == null");
 			}
+			State = DeviceManagerStateType.StartingDiscovery;
 			Discovery.StartDiscovery();
 			UpdateState();
 		}
@@ -424,9 +427,26 @@ namespace CommonLibrary.Devices
 			throw new NotImplementedException(className + "::StopWebInfomationServer");
 		}
 
-		public void AddDevice(IDiscoveryResponse discoveryResponse)
+		/// <summary>
+		/// Adds a network stream device at the responder's address and control port, named as the
+		/// response names it.
+		/// </summary>
+		public virtual void AddDevice(IDiscoveryResponse discoveryResponse)
 		{
-			throw new NotImplementedException(className + "::AddDevice(IDiscoveryResponse)");
+			string methodName = "::AddDevice(IDiscoveryResponse)";
+			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + methodName);
+
+			if (discoveryResponse == null)
+			{
+				throw new ArgumentNullException(className + methodName + ": discoveryResponse == null");
+			}
+			NetworkStreamInterfaceDevice device = new NetworkStreamInterfaceDevice();
+			device.RemoteIpAddress = discoveryResponse.IpAddress;
+			device.RemotePort = discoveryResponse.ControlPort;
+			device.MacAddress = discoveryResponse.MacAddress;
+			device.DeviceName = discoveryResponse.DeviceName;
+			device.DeviceDescription = discoveryResponse.DeviceDescription;
+			AddDevice(device);
 		}
 
 		/// <summary>
@@ -456,6 +476,7 @@ namespace CommonLibrary.Devices
 				DeviceEventLogger.SubscribeDeviceEvents(device);
 			}
 			OnPropertyChanged("DeviceCount");
+			OnPropertyChanged("DeviceList");
 		}
 
 		public void RemoveDevice(int index)
@@ -475,6 +496,7 @@ namespace CommonLibrary.Devices
 			}
 			unsubscribeDeviceEvents(device);
 			OnPropertyChanged("DeviceCount");
+			OnPropertyChanged("DeviceList");
 			UpdateState();
 		}
 
@@ -491,18 +513,25 @@ namespace CommonLibrary.Devices
 			}
 		}
 
+		/// <summary>
+		/// Moves the device one place toward the top of the list (index - 1).
+		/// </summary>
 		public void MoveDeviceDown(int deviceIndex)
-		{
-			MoveDevice(deviceIndex, deviceIndex + 1);
-		}
-
-		public void MoveDeviceUp(int deviceIndex)
 		{
 			MoveDevice(deviceIndex, deviceIndex - 1);
 		}
 
 		/// <summary>
-		/// Moves the device at deviceIndex to targetIndex; the selection follows the moved device.
+		/// Moves the device one place toward the end of the list (index + 1).
+		/// </summary>
+		public void MoveDeviceUp(int deviceIndex)
+		{
+			MoveDevice(deviceIndex, deviceIndex + 1);
+		}
+
+		/// <summary>
+		/// Moves the device at deviceIndex to targetIndex. The selected index stays where it is;
+		/// the list controls select the moved device themselves.
 		/// </summary>
 		public void MoveDevice(int deviceIndex, int targetIndex)
 		{
@@ -515,10 +544,6 @@ namespace CommonLibrary.Devices
 				ICommunicationsDevice device = deviceList[deviceIndex];
 				deviceList.RemoveAt(deviceIndex);
 				deviceList.Insert(targetIndex, device);
-				if (selectedDeviceIndex == deviceIndex)
-				{
-					selectedDeviceIndex = targetIndex;
-				}
 			}
 			OnPropertyChanged("DeviceList");
 		}
@@ -608,7 +633,7 @@ namespace CommonLibrary.Devices
 
 			if ((Discovery != null) && Discovery.IsBusy)
 			{
-				State = DeviceManagerStateType.Searching;
+				State = DeviceManagerStateType.Discovering;
 			}
 			else if (Connected)
 			{

@@ -14,7 +14,7 @@ namespace CommonLibrary.Devices
 	/// <summary>
 	/// current state of communication device
 	/// </summary>
-	public enum ConnectionStateType { Cannot_Connect, Not_Connected, Connected, Connecting }
+	public enum ConnectionStateType { Cannot_Connect, Not_Connected, Connected, Connecting, Waiting, Online, Unavailable, Undefined }
 
 	public enum DeviceManagerStateType
 	{
@@ -46,7 +46,17 @@ namespace CommonLibrary.Devices
 		/// <summary>
 		/// 	Device turned off.
 		/// </summary>
-		Power_Off
+		Power_Off,
+
+		/// <summary>
+		/// 	Discovery asked to start, the discovery has not begun its search yet.
+		/// </summary>
+		StartingDiscovery,
+
+		/// <summary>
+		/// 	Discovery is searching for devices.
+		/// </summary>
+		Discovering
 	}
 
 	public interface ICommunicationsDevice : IXmlSerializable, IDisposable, IJsonSerializable, INotifyPropertyChanged

@@ -28,6 +28,11 @@ namespace CommonLibrary.Devices
         /// <summary>
         /// Anycast - a sender sends messages or data packets to an anycast address that identifies a set (or group) of interested receivers – but only a single receiver from the group gets each message.
         /// </summary>
-        Anycast = 4
+        Anycast = 4,
+
+        /// <summary>
+        /// Direct stream - each device streams straight to this host, without a multicaster
+        /// </summary>
+        DirectStream = 5
     }
 }

@@ -67,7 +67,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.labelDeviceList.Name = "labelDeviceList";
             this.labelDeviceList.Size = new System.Drawing.Size(60, 13);
             this.labelDeviceList.TabIndex = 20;
-            this.labelDeviceList.Text = CommonControls.UserControls.StringResourceManager.Instance.DeviceList;
+            this.labelDeviceList.Text = CommonControls.StringResourceManager.Instance.DeviceList;
             // 
             // labelDiscoveredDevices
             // 
@@ -78,7 +78,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.labelDiscoveredDevices.Name = "labelDiscoveredDevices";
             this.labelDiscoveredDevices.Size = new System.Drawing.Size(103, 13);
             this.labelDiscoveredDevices.TabIndex = 19;
-            this.labelDiscoveredDevices.Text = CommonControls.UserControls.StringResourceManager.Instance.DiscoveredDevices;
+            this.labelDiscoveredDevices.Text = CommonControls.StringResourceManager.Instance.DiscoveredDevices;
             // 
             // listBoxDeviceList
             // 
@@ -128,7 +128,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.buttonRemove.Name = "buttonRemove";
             this.buttonRemove.Size = new System.Drawing.Size(70, 23);
             this.buttonRemove.TabIndex = 15;
-            this.buttonRemove.Text = CommonControls.UserControls.StringResourceManager.Instance.Remove;
+            this.buttonRemove.Text = CommonControls.StringResourceManager.Instance.Remove;
             this.buttonRemove.UseVisualStyleBackColor = true;
             this.buttonRemove.Click += new System.EventHandler(this.buttonRemove_Click);
             // 
@@ -162,7 +162,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.buttonSearchForDevices.Name = "buttonSearchForDevices";
             this.buttonSearchForDevices.Size = new System.Drawing.Size(111, 23);
             this.buttonSearchForDevices.TabIndex = 21;
-            this.buttonSearchForDevices.Text = CommonControls.UserControls.StringResourceManager.Instance.Search;
+            this.buttonSearchForDevices.Text = CommonControls.StringResourceManager.Instance.Search;
             this.buttonSearchForDevices.UseVisualStyleBackColor = true;
             this.buttonSearchForDevices.Click += new System.EventHandler(this.buttonSearchForDevices_Click);
             // 
@@ -175,7 +175,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.buttonAddNewDevice.Name = "buttonAddNewDevice";
             this.buttonAddNewDevice.Size = new System.Drawing.Size(70, 23);
             this.buttonAddNewDevice.TabIndex = 22;
-            this.buttonAddNewDevice.Text = CommonControls.UserControls.StringResourceManager.Instance.AddNew;
+            this.buttonAddNewDevice.Text = CommonControls.StringResourceManager.Instance.AddNew;
             this.buttonAddNewDevice.UseVisualStyleBackColor = true;
             this.buttonAddNewDevice.Click += new System.EventHandler(this.buttonAddNewDevice_Click);
             // 
@@ -188,7 +188,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.labelProperties.Name = "labelProperties";
             this.labelProperties.Size = new System.Drawing.Size(54, 13);
             this.labelProperties.TabIndex = 15;
-            this.labelProperties.Text = CommonControls.UserControls.StringResourceManager.Instance.Properties;
+            this.labelProperties.Text = CommonControls.StringResourceManager.Instance.Properties;
             // 
             // label1
             // 
@@ -199,7 +199,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.label1.Name = "label1";
             this.label1.Size = new System.Drawing.Size(54, 13);
             this.label1.TabIndex = 23;
-            this.label1.Text = CommonControls.UserControls.StringResourceManager.Instance.Properties;
+            this.label1.Text = CommonControls.StringResourceManager.Instance.Properties;
             // 
             // networkDevicePropertiesDiscoveryResponse
             // 
@@ -232,7 +232,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.buttonOk.Name = "buttonOk";
             this.buttonOk.Size = new System.Drawing.Size(70, 23);
             this.buttonOk.TabIndex = 27;
-            this.buttonOk.Text = CommonControls.UserControls.StringResourceManager.Instance.OK;
+            this.buttonOk.Text = CommonControls.StringResourceManager.Instance.OK;
             this.buttonOk.UseVisualStyleBackColor = true;
             this.buttonOk.Click += new System.EventHandler(this.buttonOk_Click);
             // 
@@ -245,7 +245,7 @@ namespace CommonControls.UserControls.DeviceManagers
             this.buttonCancel.Name = "buttonCancel";
             this.buttonCancel.Size = new System.Drawing.Size(70, 23);
             this.buttonCancel.TabIndex = 26;
-            this.buttonCancel.Text = CommonControls.UserControls.StringResourceManager.Instance.Cancel;
+            this.buttonCancel.Text = CommonControls.StringResourceManager.Instance.Cancel;
             this.buttonCancel.UseVisualStyleBackColor = true;
             // 
             // DeviceListManagerUserControl

@@ -76,7 +76,7 @@ namespace CommonControls.UserControls.DeviceManagers
             if ((this.DeviceManager.State == CommonLibrary.Devices.DeviceManagerStateType.StartingDiscovery) ||
                 (this.DeviceManager.State == CommonLibrary.Devices.DeviceManagerStateType.Discovering))
             {
-                this.SetControlText(this.buttonSearchForDevices, CommonControls.UserControls.StringResourceManager.Instance.Cancel);
+                this.SetControlText(this.buttonSearchForDevices, CommonControls.StringResourceManager.Instance.Cancel);
                 return;
             }
         }
@@ -100,7 +100,7 @@ namespace CommonControls.UserControls.DeviceManagers
             if ((this.DeviceManager.State != CommonLibrary.Devices.DeviceManagerStateType.StartingDiscovery) &&
                 (this.DeviceManager.State != CommonLibrary.Devices.DeviceManagerStateType.Discovering))
             {
-                this.SetControlText(this.buttonSearchForDevices, CommonControls.UserControls.StringResourceManager.Instance.Search);
+                this.SetControlText(this.buttonSearchForDevices, CommonControls.StringResourceManager.Instance.Search);
                 return;
             }
         }
@@ -291,7 +291,7 @@ namespace CommonControls.UserControls.DeviceManagers
             string message = "::HandleDiscoveryCompleted";
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.peTRACE_MESSAGE_TYPES.MSG_METHODS_START_STOP, className + message);
 
-            this.buttonSearchForDevices.Text = CommonControls.UserControls.StringResourceManager.Instance.Search;
+            this.buttonSearchForDevices.Text = CommonControls.StringResourceManager.Instance.Search;
             // The previous selection is read before the list is cleared, so it can be restored
             // after the list is rebuilt. Both 0 and -1 select the first row. The reselect raises
             // SelectedIndexChanged, which fills the discovery properties panel.
@@ -355,13 +355,13 @@ namespace CommonControls.UserControls.DeviceManagers
             switch (this.DeviceManager.State)
             {
                 case CommonLibrary.Devices.DeviceManagerStateType.StartingDiscovery:
-                    this.SetControlText(this.buttonSearchForDevices, CommonControls.UserControls.StringResourceManager.Instance.Cancel);
+                    this.SetControlText(this.buttonSearchForDevices, CommonControls.StringResourceManager.Instance.Cancel);
                     break;
                 case CommonLibrary.Devices.DeviceManagerStateType.Discovering:
-                    this.SetControlText(this.buttonSearchForDevices, CommonControls.UserControls.StringResourceManager.Instance.Cancel);
+                    this.SetControlText(this.buttonSearchForDevices, CommonControls.StringResourceManager.Instance.Cancel);
                     break;
                 default:
-                    this.SetControlText(this.buttonSearchForDevices, CommonControls.UserControls.StringResourceManager.Instance.Search);
+                    this.SetControlText(this.buttonSearchForDevices, CommonControls.StringResourceManager.Instance.Search);
                     break;
             }
         }

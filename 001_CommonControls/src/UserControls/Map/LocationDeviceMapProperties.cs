@@ -6,7 +6,6 @@ using System.Drawing;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
-using CommonLibrary.Runtime;
 using CommonLibrary.Properties;
 
 namespace CommonControls.UserControls.Map

@@ -13,7 +13,6 @@ using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 
 using CommonControls.Components;
-using CommonControls.Components.ContextMenuStrips;
 using CommonControls.Components.ToolStripControlHosts;
 using CommonControls.Forms;
 using CommonControls.ToolStrips;
