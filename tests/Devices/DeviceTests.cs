@@ -179,7 +179,7 @@ namespace Tests.Devices
 		/// <summary>
 		/// Finds devices by sending "WHO?" to a responder; a reply reads "name,mac,port".
 		/// </summary>
-		class WhoDiscovery : NetworkDeviceDiscovery
+		internal class WhoDiscovery : NetworkDeviceDiscovery
 		{
 			static readonly byte[] query = Ascii("WHO?");
 			public int ResponderPort;

@@ -18,13 +18,10 @@ namespace CommonControls.Forms
 
 		private IDeviceManager deviceManager;
 
-		private TableLayoutPanel tableLayoutPanel;
 		private ComboBox comboBoxDevice;
 		private NumericUpDown numericUpDownLatitude;
 		private NumericUpDown numericUpDownLongitude;
 		private NumericUpDown numericUpDownHeading;
-		private Button buttonOk;
-		private Button buttonCancel;
 
 		public DialogLocationDevicePicker()
 		{
@@ -118,15 +115,6 @@ namespace CommonControls.Forms
 			}
 		}
 
-		private Label newLabel(string text)
-		{
-			Label label = new Label();
-			label.AutoSize = true;
-			label.Anchor = AnchorStyles.Left;
-			label.Text = text;
-			return label;
-		}
-
 		private NumericUpDown newCoordinate(string name, int limit)
 		{
 			NumericUpDown numericUpDown = new NumericUpDown();
@@ -135,13 +123,11 @@ namespace CommonControls.Forms
 			numericUpDown.Increment = 0.0001M;
 			numericUpDown.Minimum = -limit;
 			numericUpDown.Maximum = limit;
-			numericUpDown.Dock = DockStyle.Fill;
 			return numericUpDown;
 		}
 
 		private void InitializeComponent()
 		{
-			this.tableLayoutPanel = new TableLayoutPanel();
 			this.comboBoxDevice = new ComboBox();
 			this.numericUpDownLatitude = newCoordinate("numericUpDownLatitude", 90);
 			this.numericUpDownLongitude = newCoordinate("numericUpDownLongitude", 180);
@@ -149,48 +135,17 @@ namespace CommonControls.Forms
 			this.numericUpDownHeading.Minimum = 0;
 			this.numericUpDownHeading.DecimalPlaces = 1;
 			this.numericUpDownHeading.Increment = 1;
-			this.buttonOk = new Button();
-			this.buttonCancel = new Button();
 			this.PanelMain.SuspendLayout();
 			this.SuspendLayout();
 
 			this.comboBoxDevice.Name = "comboBoxDevice";
 			this.comboBoxDevice.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBoxDevice.Dock = DockStyle.Fill;
 			this.comboBoxDevice.SelectedIndexChanged += new EventHandler(this.comboBoxDevice_SelectedIndexChanged);
-			this.buttonOk.Name = "buttonOk";
-			this.buttonOk.Text = StringResourceManager.Instance.OK;
-			this.buttonOk.DialogResult = DialogResult.OK;
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.Text = StringResourceManager.Instance.Cancel;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
+			Button buttonOk = DialogFields.Fill(this, this.PanelMain,
+				new string[] { StringResourceManager.Instance.Device, StringResourceManager.Instance.Latitude, StringResourceManager.Instance.Longitude, StringResourceManager.Instance.Heading },
+				new Control[] { this.comboBoxDevice, this.numericUpDownLatitude, this.numericUpDownLongitude, this.numericUpDownHeading });
+			buttonOk.DialogResult = DialogResult.OK;
 
-			this.tableLayoutPanel.ColumnCount = 2;
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-			this.tableLayoutPanel.Dock = DockStyle.Fill;
-			this.tableLayoutPanel.Padding = new Padding(6);
-			this.tableLayoutPanel.Controls.Add(newLabel(StringResourceManager.Instance.Device), 0, 0);
-			this.tableLayoutPanel.Controls.Add(this.comboBoxDevice, 1, 0);
-			this.tableLayoutPanel.Controls.Add(newLabel(StringResourceManager.Instance.Latitude), 0, 1);
-			this.tableLayoutPanel.Controls.Add(this.numericUpDownLatitude, 1, 1);
-			this.tableLayoutPanel.Controls.Add(newLabel(StringResourceManager.Instance.Longitude), 0, 2);
-			this.tableLayoutPanel.Controls.Add(this.numericUpDownLongitude, 1, 2);
-			this.tableLayoutPanel.Controls.Add(newLabel(StringResourceManager.Instance.Heading), 0, 3);
-			this.tableLayoutPanel.Controls.Add(this.numericUpDownHeading, 1, 3);
-			FlowLayoutPanel buttons = new FlowLayoutPanel();
-			buttons.FlowDirection = FlowDirection.RightToLeft;
-			buttons.Dock = DockStyle.Fill;
-			buttons.AutoSize = true;
-			buttons.Controls.Add(this.buttonCancel);
-			buttons.Controls.Add(this.buttonOk);
-			this.tableLayoutPanel.Controls.Add(buttons, 0, 4);
-			this.tableLayoutPanel.SetColumnSpan(buttons, 2);
-
-			this.PanelMain.Dock = DockStyle.Fill;
-			this.PanelMain.Controls.Add(this.tableLayoutPanel);
-			this.AcceptButton = this.buttonOk;
-			this.CancelButton = this.buttonCancel;
 			this.ClientSize = new System.Drawing.Size(320, 190);
 			this.Name = className;
 			this.Text = StringResourceManager.Instance.DeviceLocation;

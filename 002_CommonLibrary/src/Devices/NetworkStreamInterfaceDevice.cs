@@ -19,7 +19,7 @@ namespace CommonLibrary.Devices
     /// </summary>
     [Serializable]
     [XmlRoot(className)]
-    public class NetworkStreamInterfaceDevice : InterfaceDevice, INetworkStreamInterfaceDevice
+    public class NetworkStreamInterfaceDevice : InterfaceDevice, INetworkStreamInterfaceDevice, INetworkDevice
     {
         #region Public constants.
         /// <summary>

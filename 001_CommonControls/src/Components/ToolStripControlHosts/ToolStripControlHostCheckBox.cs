@@ -1,15 +1,20 @@
+using System;
 using System.Windows.Forms;
 
 namespace CommonControls.Components.ToolStripControlHosts
 {
 	/// <summary>
-	/// Tool strip item holding a CheckBox; with Appearance Button it is a toggle button.
+	/// Tool strip item holding a CheckBox; with Appearance Button it is a toggle button. Click
+	/// follows every click of the check box.
 	/// </summary>
 	public class ToolStripControlHostCheckBox : ToolStripControlHostBase
 	{
+		public new event EventHandler Click;
+
 		public ToolStripControlHostCheckBox()
 			: base(new CheckBox())
 		{
+			CheckBoxControl.Click += (sender, e) => Click?.Invoke(this, e);
 		}
 
 		public CheckBox CheckBoxControl
