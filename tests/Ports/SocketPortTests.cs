@@ -120,7 +120,8 @@ namespace Tests.Ports
 				}
 				Assert.Equal("PONG", command.Response.Message);
 				Assert.False(command.WaitingForResponse);
-				Assert.Equal(0, port.TransmitQueueCount);
+				// The port raises DeviceMessageReceived before it takes the command off its queue.
+				Assert.True(SpinWait.SpinUntil(() => port.TransmitQueueCount == 0, 1000));
 			}
 		}
 
