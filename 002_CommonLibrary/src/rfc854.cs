@@ -20,5 +20,13 @@ namespace CommonLibrary
 		/// Suppress Go Ahead.
 		/// </summary>
 		public const byte SUPPRESS_GO_AHEAD = 3;
+
+		/// <summary>
+		/// The one option a telnet client agrees to so a login session can run: the server stops
+		/// sending Go Ahead, and the login and shell prompts arrive without waiting for one (the
+		/// client refuses echo, terminal type and the rest). Telnet has no option of its own for
+		/// logging in.
+		/// </summary>
+		public const byte LOGIN = SUPPRESS_GO_AHEAD;
 	}
 }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Text; // For Encoding
 using System.Xml.Serialization;
 
+using CommonLibrary.IO;
 using SnmpSharpNet;
 
 namespace CommonLibrary.Devices
