@@ -403,6 +403,8 @@ namespace CommonLibrary.Servers
                     requestStream.Write(requestState.Buffer, 0, requestState.Buffer.Length);
 
                     requestStream.Close();
+                    // The answer gets a buffer of its own in onResponse.
+                    requestState.Buffer = null;
 
                     // The response is requested only after the body has been written in full.
                     IAsyncResult asyncRequest = request.BeginGetResponse(new AsyncCallback(onResponse), requestState);

@@ -331,10 +331,10 @@ namespace CommonLibrary.Servers
                     String secWebSocketKeyResponse = Convert.ToBase64String(SHA1.Create().ComputeHash(secWebSocketKeyBytes));
 
                     // Create the response object that will be sent back to the client.
-                    byte[] response = Encoding.UTF8.GetBytes("HTTP/1.1 101 Switching Protocols" + System.Environment.NewLine
-                        + "Connection: Upgrade" + System.Environment.NewLine
-                        + "Upgrade: websocket" + System.Environment.NewLine
-                        + "Sec-WebSocket-Accept: " + secWebSocketKeyResponse + System.Environment.NewLine + System.Environment.NewLine);
+                    byte[] response = Encoding.UTF8.GetBytes("HTTP/1.1 101 Switching Protocols" + "\r\n"
+                        + "Connection: Upgrade" + "\r\n"
+                        + "Upgrade: websocket" + "\r\n"
+                        + "Sec-WebSocket-Accept: " + secWebSocketKeyResponse + "\r\n" + "\r\n");
 
                     // Sends back the response towards the client.
                     networkStream.Write(response, 0, response.Length);

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using CommonLibrary.IO;
+using CommonLibrary.Servers;
+using Xunit;
+
+namespace Tests.Servers
+{
+	/// <summary>
+	/// NetworkDeviceServer serving TCP and UDP clients on 127.0.0.1.
+	/// </summary>
+	public class NetworkDeviceServerTests
+	{
+		static NetworkDeviceServer Server(NetworkProtocolType protocol, int port)
+		{
+			NetworkDeviceServer server = new NetworkDeviceServer();
+			server.IpAddress = Peers.Address;
+			server.Port = port;
+			server.NetworkProtocol = protocol;
+			server.Encoding = Encoding.ASCII;
+			return server;
+		}
+
+		static string ReadText(NetworkStream stream, int count)
+		{
+			byte[] buffer = new byte[count];
+			int read = 0;
+			while (read < count)
+			{
+				int n = stream.Read(buffer, read, count - read);
+				Assert.True(n > 0, "the server closed the connection");
+				read += n;
+			}
+			return Encoding.ASCII.GetString(buffer);
+		}
+
+		[Fact]
+		public void TcpServerReceivesFromAClientAndSendsToIt()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				BlockingCollection<string> received = new BlockingCollection<string>();
+				server.ClientDataReceived += (sender, e) => received.Add(Encoding.ASCII.GetString(e.Data));
+				server.Start();
+				Assert.True(server.IsRunning);
+				using (TcpClient client = Peers.Connect(port))
+				{
+					NetworkStream stream = client.GetStream();
+					stream.ReadTimeout = 5000;
+					Peers.WaitUntil(() => server.TcpListenerClients.Count == 1, "the client in the list");
+					byte[] hello = Encoding.ASCII.GetBytes("hello server");
+					stream.Write(hello, 0, hello.Length);
+					string text;
+					Assert.True(received.TryTake(out text, 5000), "no data received");
+					Assert.Equal("hello server", text);
+
+					server.SendStreamData("hello client");
+					Assert.Equal("hello client", ReadText(stream, 12));
+				}
+				server.Stop();
+				Assert.False(server.IsRunning);
+				Assert.False(server.IsListening);
+			}
+			Assert.False(Peers.Accepts(port));
+		}
+
+		[Fact]
+		public void ClientThatHungUpLeavesTheListWhenTheNextOneConnects()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				int added = 0;
+				server.ClientAdded += (sender, e) => added++;
+				server.Start();
+				using (TcpClient first = Peers.Connect(port))
+				using (TcpClient second = Peers.Connect(port))
+				{
+					Peers.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients in the list");
+					first.Close();
+					using (TcpClient third = Peers.Connect(port))
+					{
+						Peers.WaitUntil(() => added == 3, "the third client");
+						Assert.Equal(2, server.TcpListenerClients.Count);
+						server.SendStreamData("news");
+						second.GetStream().ReadTimeout = 5000;
+						third.GetStream().ReadTimeout = 5000;
+						Assert.Equal("news", ReadText(second.GetStream(), 4));
+						Assert.Equal("news", ReadText(third.GetStream(), 4));
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void StartRefusesAProtocolOtherThanTcpOrUdp()
+		{
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.unknown, Peers.FreeTcpPort()))
+			{
+				Assert.Throws<NotSupportedException>(() => server.Start());
+				Assert.False(server.IsRunning);
+			}
+		}
+
+		[Fact]
+		public void UdpServerAnswersTheSenderOfADatagram()
+		{
+			int port = Peers.FreeUdpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.UDP, port))
+			using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+			{
+				client.Client.ReceiveTimeout = 5000;
+				server.ClientDataReceived += (sender, e) =>
+				{
+					string request = Encoding.ASCII.GetString(e.Data);
+					server.SendStreamData("echo " + request, (IPEndPoint)e.Sender);
+				};
+				server.Start();
+				Assert.True(server.IsListening);
+				byte[] ping = Encoding.ASCII.GetBytes("ping");
+				client.Send(ping, ping.Length, new IPEndPoint(IPAddress.Loopback, port));
+				IPEndPoint from = null;
+				byte[] answer = client.Receive(ref from);
+				Assert.Equal("echo ping", Encoding.ASCII.GetString(answer));
+				Assert.Equal(port, from.Port);
+				// The server ends its send in a callback that fails on a closed socket, and that
+				// failure would end the process: give the callback time to run before disposing.
+				Thread.Sleep(500);
+			}
+		}
+	}
+}
