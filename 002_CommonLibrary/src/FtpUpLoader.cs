@@ -381,6 +381,8 @@ namespace CommonLibrary
 
             Request.Method = "STOR";
 
+            // Each transfer gets a state of its own: the event of a finished one stays set.
+            State = new FtpState();
             State.Request = Request;
             State.LocalFilePath = LocalFilePath;
 
@@ -460,6 +462,8 @@ namespace CommonLibrary
 
             Request.Method = "RETR";
 
+            // Each transfer gets a state of its own: the event of a finished one stays set.
+            State = new FtpState();
             State.Request = Request;
             State.LocalFilePath = LocalFilePath;
 

@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using CommonLibrary;
+using Xunit;
+
+namespace Tests.Servers
+{
+	/// <summary>
+	/// FtpUpLoader uploading, downloading, renaming and deleting on pyftpdlib on 127.0.0.1.
+	/// </summary>
+	public class FtpUpLoaderTests
+	{
+		static string Local(string name, string text = null)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "servers-" + Guid.NewGuid().ToString("N") + "-" + name);
+			if (text != null)
+			{
+				File.WriteAllText(path, text);
+			}
+			return path;
+		}
+
+		[Fact]
+		public void UploaderUploadsDownloadsRenamesAndDeletesOnAnFtpServer()
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				Directory.CreateDirectory(Path.Combine(peer.Folder, "outbox"));
+				string upload = Local("upload.txt", "measured values\n");
+				string download = Local("download.txt");
+				try
+				{
+					FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/outbox/", FtpPeer.User, FtpPeer.Password);
+					int lastProgress = -1;
+					uploader.ProgressChanged += (sender, e) => lastProgress = e.ProgressPercentage;
+					uploader.RemoteFileName = "values.txt";
+					uploader.UpLoad(upload);
+					Assert.Equal("measured values\n", File.ReadAllText(Path.Combine(peer.Folder, "outbox", "values.txt")));
+					Assert.Equal(100, lastProgress);
+
+					uploader.LocalFilePath = download;
+					uploader.Download();
+					Assert.Equal("measured values\n", File.ReadAllText(download));
+
+					uploader.RenameTargetFile("values.txt", "archived.txt");
+					Assert.Equal(new[] { "archived.txt" }, Directory.GetFiles(Path.Combine(peer.Folder, "outbox")).Select(Path.GetFileName));
+
+					uploader.DeletTargetFile("archived.txt");
+					Assert.Empty(Directory.GetFiles(Path.Combine(peer.Folder, "outbox")));
+
+					uploader.DeletTargetDirectory();
+					Assert.False(Directory.Exists(Path.Combine(peer.Folder, "outbox")));
+				}
+				finally
+				{
+					File.Delete(upload);
+					File.Delete(download);
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData(FileTransferOption.Abort, "old", null)]
+		[InlineData(FileTransferOption.Overwrite, "new", null)]
+		[InlineData(FileTransferOption.Rename, "new", "old")]
+		public void UploadOntoAnExistingFileFollowsItsOption(FileTransferOption option, string stored, string kept)
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				File.WriteAllText(Path.Combine(peer.Folder, "log.txt"), "old");
+				string upload = Local("log.txt", "new");
+				try
+				{
+					FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/", FtpPeer.User, FtpPeer.Password);
+					uploader.LocalFilePath = upload;
+					uploader.RemoteFileName = "log.txt";
+					uploader.UpLoad(option);
+					Assert.Equal(stored, File.ReadAllText(Path.Combine(peer.Folder, "log.txt")));
+					string[] others = Directory.GetFiles(peer.Folder).Where(file => Path.GetFileName(file) != "log.txt").ToArray();
+					if (kept == null)
+					{
+						Assert.Empty(others);
+					}
+					else
+					{
+						// Renamed to log-yyyyMMdd-HHmmss.txt.
+						Assert.Matches("^log-[0-9]{8}-[0-9]{6}\\.txt$", Path.GetFileName(Assert.Single(others)));
+						Assert.Equal(kept, File.ReadAllText(others[0]));
+					}
+				}
+				finally
+				{
+					File.Delete(upload);
+				}
+			}
+		}
+
+		[Fact]
+		public void RenameOrDeleteOfAMissingFileThrowsFileNotFound()
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				File.WriteAllText(Path.Combine(peer.Folder, "kept.txt"), "kept");
+				FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/", FtpPeer.User, FtpPeer.Password);
+				Assert.Throws<FileNotFoundException>(() => uploader.RenameTargetFile("missing.txt", "other.txt"));
+				Assert.Throws<FileNotFoundException>(() => uploader.DeletTargetFile("missing.txt"));
+				Assert.Equal("kept", File.ReadAllText(Path.Combine(peer.Folder, "kept.txt")));
+				Assert.Single(Directory.GetFiles(peer.Folder));
+			}
+		}
+
+		[Fact]
+		public void UploadWithWrongCredentialsFails()
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				string upload = Local("data.txt", "data");
+				try
+				{
+					FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/", FtpPeer.User, "wrong");
+					uploader.RemoteFileName = "data.txt";
+					ApplicationException thrown = Assert.Throws<ApplicationException>(() => uploader.UpLoad(upload));
+					Assert.Contains("530", thrown.InnerException.InnerException.Message);
+					Assert.Empty(Directory.GetFiles(peer.Folder));
+				}
+				finally
+				{
+					File.Delete(upload);
+				}
+			}
+		}
+	}
+}
