@@ -100,10 +100,14 @@ namespace Tests.Servers
 	{
 		private readonly Process process;
 
-		public PeerProcess(string program, string arguments)
+		public PeerProcess(string program, string arguments, string variable = null, string value = null)
 		{
 			ProcessStartInfo info = new ProcessStartInfo(program, arguments);
 			info.UseShellExecute = false;
+			if (variable != null)
+			{
+				info.EnvironmentVariables[variable] = value;
+			}
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
 			process = Process.Start(info);
