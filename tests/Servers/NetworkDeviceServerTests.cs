@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -18,7 +19,7 @@ namespace Tests.Servers
 		static NetworkDeviceServer Server(NetworkProtocolType protocol, int port)
 		{
 			NetworkDeviceServer server = new NetworkDeviceServer();
-			server.IpAddress = Peers.Address;
+			server.IpAddress = Loopback.Address;
 			server.Port = port;
 			server.NetworkProtocol = protocol;
 			server.Encoding = Encoding.ASCII;
@@ -52,7 +53,7 @@ namespace Tests.Servers
 				{
 					NetworkStream stream = client.GetStream();
 					stream.ReadTimeout = 5000;
-					Peers.WaitUntil(() => server.TcpListenerClients.Count == 1, "the client in the list");
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 1, "the client in the list");
 					byte[] hello = Encoding.ASCII.GetBytes("hello server");
 					stream.Write(hello, 0, hello.Length);
 					string text;
@@ -81,11 +82,11 @@ namespace Tests.Servers
 				using (TcpClient first = Peers.Connect(port))
 				using (TcpClient second = Peers.Connect(port))
 				{
-					Peers.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients in the list");
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients in the list");
 					first.Close();
 					using (TcpClient third = Peers.Connect(port))
 					{
-						Peers.WaitUntil(() => added == 3, "the third client");
+						Loopback.WaitUntil(() => added == 3, "the third client");
 						Assert.Equal(2, server.TcpListenerClients.Count);
 						server.SendStreamData("news");
 						second.GetStream().ReadTimeout = 5000;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -14,8 +15,6 @@ namespace Tests.Servers
 	/// </summary>
 	public static class Peers
 	{
-		public const string Address = "127.0.0.1";
-
 		public static int FreeTcpPort()
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -40,19 +39,6 @@ namespace Tests.Servers
 			return folder;
 		}
 
-		public static void WaitUntil(Func<bool> condition, string what, int timeoutMs = 5000)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!condition())
-			{
-				if (watch.ElapsedMilliseconds > timeoutMs)
-				{
-					Assert.Fail("timed out waiting for " + what);
-				}
-				Thread.Sleep(10);
-			}
-		}
-
 		/// <summary>
 		/// Connects to a server that may still be binding its port.
 		/// </summary>
@@ -63,7 +49,7 @@ namespace Tests.Servers
 			{
 				try
 				{
-					return new TcpClient(Address, port);
+					return new TcpClient(Loopback.Address, port);
 				}
 				catch (SocketException)
 				{
@@ -82,7 +68,7 @@ namespace Tests.Servers
 			{
 				using (TcpClient client = new TcpClient())
 				{
-					client.Connect(Address, port);
+					client.Connect(Loopback.Address, port);
 					return true;
 				}
 			}
@@ -168,9 +154,9 @@ namespace Tests.Servers
 		{
 			Folder = Peers.NewFolder();
 			Port = Peers.FreeTcpPort();
-			process = new PeerProcess("/usr/bin/python3", "-c \"" + script + "\" " + Peers.Address + " " + Port + " " +
+			process = new PeerProcess("/usr/bin/python3", "-c \"" + script + "\" " + Loopback.Address + " " + Port + " " +
 				Folder + " " + User + " " + Password);
-			Peers.WaitUntil(() => process.HasExited || Peers.Accepts(Port), "the FTP server", 10000);
+			Loopback.WaitUntil(() => process.HasExited || Peers.Accepts(Port), "the FTP server", 10000);
 			Assert.False(process.HasExited, "pyftpdlib did not start (Debian package python3-pyftpdlib)");
 		}
 
@@ -183,7 +169,7 @@ namespace Tests.Servers
 		/// </summary>
 		public string Host
 		{
-			get { return Peers.Address + ":" + Port; }
+			get { return Loopback.Address + ":" + Port; }
 		}
 
 		public void Dispose()

@@ -4,6 +4,7 @@ using System.Text;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using SnmpSharpNet;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -21,7 +22,7 @@ namespace Tests.Servers
 		class TrapSender : SnmpTrapDevice
 		{
 			public TrapSender(int port)
-				: base(Peers.Address, port, NetworkProtocolType.UDP)
+				: base(Tests.Ports.Loopback.Address, port, NetworkProtocolType.UDP)
 			{
 				// Mono never completes the asynchronous connect of a datagram socket, so the
 				// socket is taken as connected after this wait.
@@ -90,8 +91,8 @@ namespace Tests.Servers
 					"createUser -e 0x" + EngineId + " hider SHA hider-secret AES hider-privacy\n");
 				// No MIBs: object identifiers are logged as numbers.
 				process = new PeerProcess("snmptrapd", "-f -C -c " + Path.Combine(folder, "snmptrapd.conf") +
-					" -m \"\" -On -Lf " + LogFile + " udp:" + Peers.Address + ":" + Port, "SNMP_PERSISTENT_DIR", folder);
-				Peers.WaitUntil(() => process.HasExited || Log.Contains("NET-SNMP version"), "snmptrapd", 10000);
+					" -m \"\" -On -Lf " + LogFile + " udp:" + Loopback.Address + ":" + Port, "SNMP_PERSISTENT_DIR", folder);
+				Loopback.WaitUntil(() => process.HasExited || Log.Contains("NET-SNMP version"), "snmptrapd", 10000);
 				Assert.False(process.HasExited, "snmptrapd did not start (Debian package snmptrapd)");
 			}
 
@@ -158,7 +159,7 @@ namespace Tests.Servers
 							PrivacyProtocols.AES128, "hider-privacy");
 						break;
 				}
-				Peers.WaitUntil(() => receiver.Log.Contains(".1.3.6.1.4.1.8072.2.3.2.1 = STRING: \"level " + kind + "\""),
+				Loopback.WaitUntil(() => receiver.Log.Contains(".1.3.6.1.4.1.8072.2.3.2.1 = STRING: \"level " + kind + "\""),
 					"the trap in the log of snmptrapd");
 				if (kind == "v1")
 				{
@@ -186,7 +187,7 @@ namespace Tests.Servers
 				VbCollection values = new VbCollection();
 				values.Add(new Oid("1.3.6.1.4.1.8072.2.3.2.1"), new OctetString("accepted"));
 				sender.V2("public", new Oid("1.3.6.1.4.1.8072.2.3.0.1"), values);
-				Peers.WaitUntil(() => receiver.Log.Contains("accepted"), "the trap in the log of snmptrapd");
+				Loopback.WaitUntil(() => receiver.Log.Contains("accepted"), "the trap in the log of snmptrapd");
 				Assert.DoesNotContain("refused", receiver.Log);
 			}
 		}

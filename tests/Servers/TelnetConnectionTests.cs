@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using CommonLibrary;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -18,7 +19,7 @@ namespace Tests.Servers
 		static string ReadToPrompt(TelnetConnection connection)
 		{
 			string text = string.Empty;
-			Peers.WaitUntil(() => (text += connection.Read()).EndsWith("$ "), "the shell prompt");
+			Loopback.WaitUntil(() => (text += connection.Read()).EndsWith("$ "), "the shell prompt");
 			return text;
 		}
 
@@ -27,7 +28,7 @@ namespace Tests.Servers
 		{
 			using (TelnetPeer peer = new TelnetPeer("admin", "s3cret"))
 			{
-				TelnetConnection connection = new TelnetConnection(Peers.Address, peer.Port);
+				TelnetConnection connection = new TelnetConnection(Loopback.Address, peer.Port);
 				try
 				{
 					Assert.True(connection.IsConnected);
@@ -50,7 +51,7 @@ namespace Tests.Servers
 		{
 			using (TelnetPeer peer = new TelnetPeer("admin", "s3cret"))
 			{
-				TelnetConnection connection = new TelnetConnection(Peers.Address, peer.Port);
+				TelnetConnection connection = new TelnetConnection(Loopback.Address, peer.Port);
 				try
 				{
 					connection.Login("admin", "s3cret", 300);
@@ -68,7 +69,7 @@ namespace Tests.Servers
 		{
 			using (TelnetPeer peer = new TelnetPeer("admin", "s3cret"))
 			{
-				TelnetConnection connection = new TelnetConnection(Peers.Address, peer.Port);
+				TelnetConnection connection = new TelnetConnection(Loopback.Address, peer.Port);
 				try
 				{
 					Exception failed = Assert.Throws<Exception>(() => connection.Login("admin", "guess", 300));
@@ -79,7 +80,7 @@ namespace Tests.Servers
 					connection.Close();
 				}
 			}
-			Assert.Throws<SocketException>(() => new TelnetConnection(Peers.Address, Peers.FreeTcpPort()));
+			Assert.Throws<SocketException>(() => new TelnetConnection(Loopback.Address, Peers.FreeTcpPort()));
 		}
 	}
 }

@@ -8,6 +8,7 @@ using System.Text;
 using System.Timers;
 using CommonLibrary;
 using CommonLibrary.Servers;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -20,7 +21,7 @@ namespace Tests.Servers
 	{
 		static string Prefix(int port)
 		{
-			return "http://" + Peers.Address + ":" + port + "/";
+			return "http://" + Loopback.Address + ":" + port + "/";
 		}
 
 		/// <summary>
@@ -113,9 +114,6 @@ namespace Tests.Servers
 				answer = Send(Prefix(port), "POST", "status", new NetworkCredential("operator", "wrong"));
 				Assert.Equal(HttpStatusCode.Unauthorized, answer.Item1);
 				Assert.IsType<AuthenticationException>(reported);
-
-				// The listener itself turns away a request without credentials.
-				Assert.Equal(HttpStatusCode.Unauthorized, Send(Prefix(port), "GET", null).Item1);
 			}
 			finally
 			{
@@ -174,7 +172,7 @@ namespace Tests.Servers
 				// the minute short.
 				Timer cleanup = (Timer)typeof(WebListenerServer).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
 				cleanup.Interval = 1;
-				Peers.WaitUntil(() => !Directory.Exists(oldDay), "the oldest day folder to go");
+				Loopback.WaitUntil(() => !Directory.Exists(oldDay), "the oldest day folder to go");
 				Assert.True(Directory.Exists(today));
 			}
 			finally

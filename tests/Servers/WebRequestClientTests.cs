@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonLibrary.Servers;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -63,7 +64,7 @@ namespace Tests.Servers
 
 			public string Url
 			{
-				get { return "http://" + Peers.Address + ":" + Port + "/"; }
+				get { return "http://" + Loopback.Address + ":" + Port + "/"; }
 			}
 
 			public void Dispose()
@@ -125,7 +126,21 @@ namespace Tests.Servers
 				RunWorkerCompletedEventArgs completed = Complete(client, client.StartAsynchronousDownloadRequest);
 				Assert.Null(completed.Error);
 				Assert.Equal("line one\nline two\n", completed.Result);
-				Assert.Equal("line one\nline two\n", File.ReadAllText(target));
+				// The client closes the file after its completion handlers have run.
+				string written = null;
+				Loopback.WaitUntil(() =>
+				{
+					try
+					{
+						written = File.ReadAllText(target);
+						return true;
+					}
+					catch (IOException)
+					{
+						return false;
+					}
+				}, "the downloaded file to be closed");
+				Assert.Equal("line one\nline two\n", written);
 			}
 		}
 
@@ -146,7 +161,7 @@ namespace Tests.Servers
 		{
 			using (WebRequestClient client = new WebRequestClient())
 			{
-				client.Uri = new Uri("http://" + Peers.Address + ":" + Peers.FreeTcpPort() + "/");
+				client.Uri = new Uri("http://" + Loopback.Address + ":" + Peers.FreeTcpPort() + "/");
 				WebException thrown = Assert.Throws<WebException>(() => client.PostDataSynchronously("lost"));
 				Assert.Equal(WebExceptionStatus.ConnectFailure, thrown.Status);
 

@@ -3,6 +3,7 @@ using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
 using CommonLibrary.Servers;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Servers
@@ -45,10 +46,10 @@ namespace Tests.Servers
 				bool bound = false;
 				listener.PropertyChanged += (sender, e) => bound |= e.PropertyName == "IsListening";
 				listener.Start();
-				Peers.WaitUntil(() => bound, "the listener to bind its port");
-				Assert.True(client.ConnectAsync(new Uri("ws://" + Peers.Address + ":" + port + "/"), CancellationToken.None).Wait(5000),
+				Loopback.WaitUntil(() => bound, "the listener to bind its port");
+				Assert.True(client.ConnectAsync(new Uri("ws://" + Loopback.Address + ":" + port + "/"), CancellationToken.None).Wait(5000),
 					"no handshake");
-				Peers.WaitUntil(() => listener.TcpListenerClients.Count == 1, "the client in the list");
+				Loopback.WaitUntil(() => listener.TcpListenerClients.Count == 1, "the client in the list");
 
 				string text = new string('é', length / 2) + new string('x', length - length / 2);
 				listener.SendStreamData(text);
