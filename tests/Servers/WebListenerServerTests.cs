@@ -160,6 +160,10 @@ namespace Tests.Servers
 				server.StartListening(new[] { Prefix(port) });
 				Send(Prefix(port), "POST", "logged body");
 
+				// The request is logged after its answer has gone, and the logging starts the
+				// one-minute cleanup timer; the test then cuts the minute short.
+				FieldInfo timerField = typeof(WebListenerServer).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance);
+				Loopback.WaitUntil(() => timerField.GetValue(server) != null, "the request to be logged");
 				string root = Directory.GetDirectories(folder, "HttpListener", SearchOption.AllDirectories).Single();
 				string today = Directory.GetDirectories(root).Single();
 				Assert.Contains("logged body", File.ReadAllText(Directory.GetFiles(today).Single()));
@@ -168,10 +172,7 @@ namespace Tests.Servers
 				File.WriteAllBytes(Path.Combine(oldDay, "000000.txt"), new byte[2000000]);
 				Directory.SetLastWriteTime(oldDay, new DateTime(2000, 1, 1));
 
-				// The first logged request started the one-minute cleanup timer; the test cuts
-				// the minute short.
-				Timer cleanup = (Timer)typeof(WebListenerServer).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
-				cleanup.Interval = 1;
+				((Timer)timerField.GetValue(server)).Interval = 1;
 				Loopback.WaitUntil(() => !Directory.Exists(oldDay), "the oldest day folder to go");
 				Assert.True(Directory.Exists(today));
 			}
