@@ -545,10 +545,9 @@ namespace CommonLibrary.Servers
                     {
                         try
                         {
-                            // The TCP listener always binds to all interfaces on Port. IpAddress
-                            // is only validated in StartListening; it does not restrict the TCP
-                            // bind.
-                            tcpListener = new TcpListener( IPAddress.Any, Port );
+                            // Binds to IpAddress on Port, as the UDP client does; the default
+                            // IpAddress is the any address, which takes all interfaces.
+                            tcpListener = new TcpListener( IPAddress.Parse( IpAddress ), Port );
                             tcpListener.Start();
                             Debugging.TRACE_EVENT( TraceEventType.Critical, ( int ) Debugging.PermissionLevel.Critical,
                                 $"{className}{method}: {Description} TCP server has started on {tcpListener.LocalEndpoint}. Waiting for a connection..." );
