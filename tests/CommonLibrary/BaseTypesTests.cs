@@ -137,6 +137,17 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void CircularBufferRefusesAnIndexPastItsSize()
+        {
+            var buffer = new CircularBuffer();
+
+            Assert.Throws<IndexOutOfRangeException>(() => buffer.StopIndex = CircularBuffer.DEFAULT_BUFFER_SIZE + 1);
+            Assert.Throws<IndexOutOfRangeException>(() => buffer.StartIndex = CircularBuffer.DEFAULT_BUFFER_SIZE + 1);
+            buffer.StopIndex = 100;
+            Assert.Equal(100, buffer.StopIndex);
+        }
+
+        [Fact]
         public void EndPointParsesPrintsAndRoundTrips()
         {
             var endPoint = NetworkDeviceEndPoint.Parse("127.0.0.1:8080");

@@ -136,6 +136,24 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void SignatureWithTwoObjectsGoesToJsonAndBack()
+        {
+            var xml = "<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\"><SignatureValue>c2ln</SignatureValue><Object>first</Object><Object>second</Object></Signature>";
+            Signature signature;
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                signature = (Signature)XmlSerializableBase.DeserializeObject(reader, typeof(Signature));
+            }
+            var fromJson = new Signature();
+
+            fromJson.ParseJson(signature.Stringify());
+
+            Assert.Equal(new[] { "first", "second" }, signature.Object);
+            Assert.Equal(new[] { "first", "second" }, fromJson.Object);
+        }
+
+        [Fact]
         public void RsaKeyValueReadsBackAndComparesByContent()
         {
             var xml = "<RSAKeyValue><Modulus>xpVvSZiG8a==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";

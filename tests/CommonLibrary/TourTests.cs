@@ -74,13 +74,6 @@ namespace Tests.Library
                 lock (Visited) Visited.Add(TourTable[index].Name);
                 ((ConnectedDevice)Device).Arrived();
             }
-
-            protected override void DoTourPoint()
-            {
-                base.DoTourPoint();
-                if (IsRunning)
-                    DoTourPoint(TableIndex);
-            }
         }
 
         static PresetTour tourOf(params string[] names)

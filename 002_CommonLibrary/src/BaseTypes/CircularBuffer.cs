@@ -104,8 +104,7 @@ namespace CommonLibrary.BaseTypes
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.ID_METHOD, TRACE_TAG);
 
-            // The check reads the current index before value is assigned.
-            if (startIndex > BufferSize)
+            if (value > BufferSize)
             {
                 throw new System.IndexOutOfRangeException();
             }
@@ -129,7 +128,7 @@ namespace CommonLibrary.BaseTypes
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.ID_METHOD, TRACE_TAG);
 
-            if (stopIndex > BufferSize)
+            if (value > BufferSize)
             {
                 throw new System.IndexOutOfRangeException();
             }

@@ -269,8 +269,8 @@ namespace CommonLibrary.Tour
             // skipped only when advancing.
             TableIndex = 0;
 
-            // Calls the parameterless overload, which only marks the tour as running; the dwell
-            // timer starts later, from a device property change.
+            // Calls the parameterless overload, which marks the tour as running and moves to the
+            // first row; the dwell timer starts later, from a device property change.
             this.DoTourPoint();
         }
 
@@ -497,9 +497,11 @@ namespace CommonLibrary.Tour
                 return;
             }
 
-            // Marks the tour as running without starting the dwell timer; the timer starts in
-            // HandleDevicePropertyChanged.
+            // Marks the tour as running and moves the device to the current row; the dwell timer
+            // starts in HandleDevicePropertyChanged when the device reports the move.
             IsRunning = true;
+
+            this.DoTourPoint(this.TableIndex);
         }
 
         protected virtual void DoNextTourPoint()

@@ -370,12 +370,8 @@ namespace CommonLibrary.Protocol.XML.Security
             if (this.Object != null
                 && this.Object.Length > 0)
             {
-                foreach (string value in Object)
-                {
-                    // Several Object strings all use one key, so a second Add throws
-                    // ArgumentException. The table can hold at most one Object.
-                    hashtable.Add(XML_Object, value);
-                }
+                // All Object strings go under one key, as a list.
+                hashtable.Add(XML_Object, new ArrayList(Object));
             }
         }
 
@@ -415,9 +411,10 @@ namespace CommonLibrary.Protocol.XML.Security
 
                 case XML_Object:
                     {
-                        string value = (string)entry.Value;
-
-                        objectList.Add(value);
+                        foreach (object value in (ArrayList)entry.Value)
+                        {
+                            objectList.Add((string)value);
+                        }
 
                         Debugging.TRACE_EVENT(TraceEventType.Information, Debugging.TRACE_POINT, className + location + ":Object " + this.Object);
                     }
