@@ -1703,6 +1703,13 @@ namespace WelveVel
 				{
 					base.SetControlEnableState(ctrl, true);
 				}
+				// Recording disabled all of panel1: its labels and folder lines come back, the
+				// buttons follow their rules here and in setButtonEnableStates.
+				foreach (Control ctrl in this.panel1.Controls)
+				{
+					base.SetControlEnableState(ctrl, true);
+				}
+				this.setButtonFileEnableState(true);
 			}
 			else if (this.audioNormalizerState == AudioNormalizerStateType.Recording)
 			{
@@ -1732,12 +1739,16 @@ namespace WelveVel
 			}
 			else
 			{
-				// Every other active state disables the whole container. setButtonEnableStates
-				// then re-enables the buttons that state allows.
+				// Every other active state disables the container but its content panel, as
+				// Recording does, and the File button; setButtonEnableStates then disables the
+				// buttons that state does not allow, so the ones it leaves can be clicked.
 				foreach (Control ctrl in this.toolStripContainer1.Controls)
 				{
+					if (ctrl is ToolStripContentPanel)
+						continue;
 					base.SetControlEnableState(ctrl, false);
 				}
+				this.setButtonFileEnableState(false);
 			}
 		}
 

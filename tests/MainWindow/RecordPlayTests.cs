@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Wave;
 using Tests.AudioIo;
+using Tests.Support;
 using WelveVel;
 using Xunit;
 
@@ -62,6 +63,53 @@ namespace Tests.MainWindow
 			});
 
 			Assert.Equal(ReadSamples(Path.Combine(Folder, "take.wav")), ReadSamples(speaker));
+		}
+
+		/// <summary>
+		/// A second press on Play while the recording plays stops it before its end.
+		/// </summary>
+		[Fact]
+		public void SecondPressOnPlayStopsThePlayback()
+		{
+			UseMicrophone();
+			string speaker = Path.Combine(Folder, "speaker.wav");
+			Environment.SetEnvironmentVariable("STANDIN_SPEAKER_FILE", speaker);
+
+			Run(window =>
+			{
+				Record(window, "take", 10);
+				Click(window, "buttonPlayRecorded");
+				UiThread.PumpUntil(() => false, 200);
+				Click(window, "buttonPlayRecorded");
+				Assert.Equal(AudioNormalizerStateType.Stopped, window.AudioNormalizerState);
+			});
+
+			Assert.InRange(ReadSamples(speaker).Length, 1, ReadSamples(Path.Combine(Folder, "take.wav")).Length / 2);
+		}
+
+		/// <summary>
+		/// After a recording the File button (shown by its setting) is enabled again and
+		/// normalizes the file the user chooses.
+		/// </summary>
+		[Fact]
+		public void FileButtonNormalizesAfterARecording()
+		{
+			WelveVel.Properties.Settings.Default.SettingShowFileButton = true;
+			WelveVel.Properties.Settings.Default.Save();
+			UseMicrophone();
+			string input = WriteWave("tone.wav", new WaveFormat(44100, 16, 1), Tone(44100, 1, 0.2f));
+			ChooseFile(input);
+
+			Run(window =>
+			{
+				Record(window, "take", 3);
+				Assert.True(Field<Button>(window, "buttonFile").Enabled);
+				Click(window, "buttonFile");
+				Assert.Equal(AudioNormalizerStateType.Normalizing, window.AudioNormalizerState);
+				PumpUntilStopped(window);
+			});
+
+			Assert.Equal(Factor, Peak(Path.Combine(Folder, "tone_NORMALIZED.wav")), 3);
 		}
 
 		/// <summary>
