@@ -341,9 +341,7 @@ namespace CommonLibrary
             //Has a remote file name been supplied? If not, use the local file name.
             if(string.IsNullOrEmpty(this.RemoteFileName))
             {
-                // Only the part after the last backslash is kept. "C:\data\a.txt" gives "a.txt".
-                // With no backslash, LastIndexOf returns -1, so the whole path is used.
-                this.RemoteFileName = this.LocalFilePath.Substring(this.LocalFilePath.LastIndexOf('\\') + 1);
+                this.RemoteFileName = Path.GetFileName(this.LocalFilePath);
             }
 
             //Check if file exists.
@@ -427,7 +425,7 @@ namespace CommonLibrary
             {
                 // Same derivation as in UpLoad. The remote name is taken from the local path when
                 // none was set.
-                this.RemoteFileName = this.LocalFilePath.Substring(this.LocalFilePath.LastIndexOf('\\') + 1);
+                this.RemoteFileName = Path.GetFileName(this.LocalFilePath);
             }
 
             //Check if file exists.

@@ -60,6 +60,24 @@ namespace Tests.Servers
 			}
 		}
 
+		[Fact]
+		public void UploadByAPathWithSlashesLandsUnderItsFileName()
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				string upload = Local("b.txt", "by path");
+				try
+				{
+					new FtpUpLoader(peer.Host, "/", FtpPeer.User, FtpPeer.Password).UpLoad(upload);
+					Assert.Equal("by path", File.ReadAllText(Path.Combine(peer.Folder, Path.GetFileName(upload))));
+				}
+				finally
+				{
+					File.Delete(upload);
+				}
+			}
+		}
+
 		[Theory]
 		[InlineData(FileTransferOption.Abort, "old", null)]
 		[InlineData(FileTransferOption.Overwrite, "new", null)]

@@ -99,6 +99,33 @@ namespace Tests.Servers
 		}
 
 		[Fact]
+		public void TcpServerSendsToTheClientOfAnEndPointOnly()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				BlockingCollection<IPEndPoint> added = new BlockingCollection<IPEndPoint>();
+				server.ClientAdded += (sender, e) => added.Add(e.RemoteIpEndPoint);
+				server.Start();
+				using (TcpClient first = Peers.Connect(port))
+				{
+					IPEndPoint endPoint;
+					Assert.True(added.TryTake(out endPoint, 5000), "no client added");
+					using (TcpClient second = Peers.Connect(port))
+					{
+						Loopback.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients in the list");
+						server.SendStreamData("to first", endPoint);
+						server.SendStreamData("all");
+						first.GetStream().ReadTimeout = 5000;
+						second.GetStream().ReadTimeout = 5000;
+						Assert.Equal("all", ReadText(second.GetStream(), 3));
+						Assert.Equal("to firstall", ReadText(first.GetStream(), 11));
+					}
+				}
+			}
+		}
+
+		[Fact]
 		public void StartRefusesAProtocolOtherThanTcpOrUdp()
 		{
 			using (NetworkDeviceServer server = Server(NetworkProtocolType.unknown, Peers.FreeTcpPort()))

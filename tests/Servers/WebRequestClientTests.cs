@@ -126,22 +126,46 @@ namespace Tests.Servers
 				RunWorkerCompletedEventArgs completed = Complete(client, client.StartAsynchronousDownloadRequest);
 				Assert.Null(completed.Error);
 				Assert.Equal("line one\nline two\n", completed.Result);
-				// The client closes the file after its completion handlers have run.
-				string written = null;
-				Loopback.WaitUntil(() =>
-				{
-					try
-					{
-						written = File.ReadAllText(target);
-						return true;
-					}
-					catch (IOException)
-					{
-						return false;
-					}
-				}, "the downloaded file to be closed");
-				Assert.Equal("line one\nline two\n", written);
+				Assert.Equal("line one\nline two\n", ReadWhenClosed(target));
 			}
+		}
+
+		[Fact]
+		public void DownloadOverHttpLongerThanOneBufferArrivesWhole()
+		{
+			string answer = new string('a', 3000) + new string('b', 3000);
+			string target = Path.Combine(Path.GetTempPath(), "servers-" + Guid.NewGuid().ToString("N") + ".txt");
+			using (HttpPeer peer = new HttpPeer(answer))
+			using (WebRequestClient client = new WebRequestClient())
+			{
+				client.Uri = new Uri(peer.Url);
+				client.OutputFilePath = target;
+				Assert.Null(Complete(client, client.StartAsynchronousDownloadRequest).Error);
+				Assert.Equal(answer, ReadWhenClosed(target));
+			}
+			File.Delete(target);
+		}
+
+		/// <summary>
+		/// The text of a downloaded file, read once the client has closed it after its completion
+		/// handlers have run.
+		/// </summary>
+		static string ReadWhenClosed(string path)
+		{
+			string written = null;
+			Loopback.WaitUntil(() =>
+			{
+				try
+				{
+					written = File.ReadAllText(path);
+					return true;
+				}
+				catch (IOException)
+				{
+					return false;
+				}
+			}, "the downloaded file to be closed");
+			return written;
 		}
 
 		[Fact]

@@ -353,7 +353,7 @@ namespace CommonLibrary.Servers
                         try
                         {
                             var remoteEndPoint = tcpListenerClientList[ index ].Client.RemoteEndPoint as IPEndPoint;
-                            if ( remoteEndPoint == endPoint )
+                            if ( Equals( remoteEndPoint, endPoint ) )
                             {
                                 isClientFound = true;
                                 sendStreamData( data, tcpListenerClientList[ index ] );
@@ -1541,7 +1541,7 @@ namespace CommonLibrary.Servers
                         {
                             try
                             {
-                                if ( tcpListenerClientList[ index ].Client.RemoteEndPoint == endPoint )
+                                if ( Equals( tcpListenerClientList[ index ].Client.RemoteEndPoint, endPoint ) )
                                 {
                                     sendStreamData( data, tcpListenerClientList[ index ] );
                                     Thread.Sleep( 1 );
@@ -1608,7 +1608,7 @@ namespace CommonLibrary.Servers
                         {
                             try
                             {
-                                if ( tcpListenerClientList[ index ].Client.RemoteEndPoint == list )
+                                if ( Equals( tcpListenerClientList[ index ].Client.RemoteEndPoint, list ) )
                                 {
                                     sendStreamData( data, tcpListenerClientList[ index ] );
                                     Thread.Sleep( 1 );

@@ -665,12 +665,10 @@ namespace CommonLibrary.Servers
                         requestState.OutputStream.Write(requestState.Buffer, requestState.BytesRead - bytesRead, bytesRead);
                     }
 
-                    // Only an HTTP GET doubles the buffer, capped at TotalBytes; e.g. 1448 full
-                    // with 6000 expected gives 2896.
+                    // A full buffer doubles, capped at TotalBytes; e.g. 1448 full with 6000
+                    // expected gives 2896.
                     if ((requestState.BytesRead == requestState.Buffer.Length) &&
-                        (requestState.BytesRead < requestState.TotalBytes) &&
-                        (requestState.Request != null) &&
-                        (requestState.Request.Method == WebRequestMethods.Http.Get))
+                        (requestState.BytesRead < requestState.TotalBytes))
                     {
                         byte[] grownBuffer = new byte[Math.Min(requestState.TotalBytes, 2L * requestState.Buffer.Length)];
                         Array.Copy(requestState.Buffer, grownBuffer, requestState.BytesRead);
