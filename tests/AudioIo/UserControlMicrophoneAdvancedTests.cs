@@ -35,5 +35,21 @@ namespace Tests.AudioIo
 				Assert.Equal(StandInMicrophone.Expected(file, 0, samples.Length, 100), samples);
 			});
 		}
+
+		/// <summary>
+		/// The output panel's Advanced row is the output device's: a rate chosen there leaves the
+		/// microphone's as it was.
+		/// </summary>
+		[Fact]
+		public void SampleRateInTheOutputPanelLeavesTheMicrophone()
+		{
+			StandInMicrophone.Run("UserControlAudioOutputSettingsTests", 24000, 2400, (form, path, file) =>
+			{
+				UserControlAudioOutputSettings panel = new UserControlAudioOutputSettings();
+				form.Controls.Add(panel);
+				((ComboBox)panel.Controls.Find("comboBoxMicrophoneSampleRate", true)[0]).SelectedItem = 16000;
+				Assert.Equal(SampleRatesSupportedType.SampleRate24000, MicrophoneDeviceManager.Instance.MicrophoneAcquired.SampleRate);
+			});
+		}
 	}
 }

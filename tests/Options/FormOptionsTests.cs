@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using CommonControls.Forms;
 using NAudio.Telvotec.Dsp;
+using NAudioControls.UserControls.Dsp;
 using Tests.Support;
 using WelveVel;
 using Xunit;
@@ -170,6 +171,21 @@ namespace Tests.Options
 
 			Assert.Equal("WelveVel", title);
 			Assert.Equal("Version 1.0.0.0", version);
+		}
+
+		[Fact]
+		public void NormalizerSettingsCompressorPanelShowsItsName()
+		{
+			string name = null;
+			UiThread.Run(() =>
+			{
+				using (UserControlNormalizerSettings panel = new UserControlNormalizerSettings())
+				{
+					name = find<CheckBox>(find<Control>(panel, "compressorUserControl"), "checkBoxEffectEnabled").Text;
+				}
+			});
+
+			Assert.Equal("Compressor", name);
 		}
 
 		#region Helpers

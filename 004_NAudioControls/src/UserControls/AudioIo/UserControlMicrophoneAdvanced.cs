@@ -76,13 +76,44 @@ namespace NAudioControls.UserControls.AudioIo
         }
 
         /// <summary>
+        /// The device manager of the panel holding this control.
+        /// </summary>
+        private IAudioDeviceManager audioDeviceManager;
+        /// <summary>
         /// Gets or sets the device manager of the panel holding this control. The compression
-        /// type and sample rate shown are always those of the microphone that
-        /// MicrophoneDeviceManager has acquired, which is the device AudioInputDeviceManager acquires.
+        /// type and sample rate shown are those of its acquired device, which only a microphone
+        /// holds; without a manager, those of the microphone MicrophoneDeviceManager has acquired.
         /// </summary>
         [Browsable( false )]
         [DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )]
-        public IAudioDeviceManager AudioDeviceManager { get; set; }
+        public IAudioDeviceManager AudioDeviceManager
+        {
+            get
+            {
+                return audioDeviceManager;
+            }
+            set
+            {
+                audioDeviceManager = value;
+
+                // show what the acquired device of this manager holds
+                initializeCompressionTypeComboBox();
+                initializeMicrophoneSampleRateComboBox();
+                updateControlEnableStates();
+            }
+        }
+
+        /// <summary>
+        /// Gets the acquired device of AudioDeviceManager if it is a microphone, else null; without
+        /// a manager, the microphone MicrophoneDeviceManager has acquired.
+        /// </summary>
+        private MicrophoneProperties microphoneAcquired
+        {
+            get
+            {
+                return AudioDeviceManager == null ? microphoneManager.MicrophoneAcquired : AudioDeviceManager.AudioDeviceAcquired as MicrophoneProperties;
+            }
+        }
 
         #region Public Methods
 
@@ -113,7 +144,7 @@ namespace NAudioControls.UserControls.AudioIo
 
             // Settings can only be applied to an acquired microphone. Without one, this returns
             // silently and the stored values stay as they are.
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 return;
             }
@@ -131,7 +162,7 @@ namespace NAudioControls.UserControls.AudioIo
                 SampleRatesSupportedType tempSampleRate = (SampleRatesSupportedType) DataManager.Instance.SettingMicrophoneSampleRate;
 
                 // restore the compression type and sample rate
-                microphoneManager.MicrophoneAcquired.UpdateProperties( tempCompressionType, tempSampleRate );
+                microphoneAcquired.UpdateProperties( tempCompressionType, tempSampleRate );
             }
             catch ( Exception thr )
             {
@@ -149,7 +180,7 @@ namespace NAudioControls.UserControls.AudioIo
 
             // Nothing is saved while no microphone is acquired, because the combo boxes then hold
             // only placeholder text rather than real values.
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 return;
             }
@@ -308,7 +339,7 @@ namespace NAudioControls.UserControls.AudioIo
                 // At most one combo box is updated per event. Changing the compression selection
                 // raises its SelectedIndexChanged, which rebuilds the sample rate list, so the
                 // sample rate is only compared when the compression type already matches.
-                if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+                if ( microphoneManager == null || microphoneAcquired == null )
                 {
                     return;
                 }
@@ -324,10 +355,10 @@ namespace NAudioControls.UserControls.AudioIo
                     initializeMicrophoneSampleRateComboBox();
                 }
                 // if the index is not equal to the index of the most recent compression type
-                else if ( index != (int) microphoneManager.MicrophoneAcquired.CompressionType )
+                else if ( index != (int) microphoneAcquired.CompressionType )
                 {
                     // update the comboBoxCompressionType selected item
-                    comboBoxCompressionType.SelectedItem = microphoneManager.MicrophoneAcquired.CompressionType.ToString();
+                    comboBoxCompressionType.SelectedItem = microphoneAcquired.CompressionType.ToString();
 
                     // if the selected item does not exist
                     if ( comboBoxCompressionType.SelectedItem == null )
@@ -337,10 +368,10 @@ namespace NAudioControls.UserControls.AudioIo
                     }
                 }
                 // if the index is not equal to the index of the most recent sample rate
-                else if ( (int) comboBoxMicrophoneSampleRate.SelectedItem != (int) microphoneManager.MicrophoneAcquired.SampleRate )
+                else if ( (int) comboBoxMicrophoneSampleRate.SelectedItem != (int) microphoneAcquired.SampleRate )
                 {
                     // update the comboBoxMicrophoneSampleRate selected item
-                    comboBoxMicrophoneSampleRate.SelectedItem = (int) microphoneManager.MicrophoneAcquired.SampleRate;
+                    comboBoxMicrophoneSampleRate.SelectedItem = (int) microphoneAcquired.SampleRate;
                 }
 
                 // update the control's enable states
@@ -362,7 +393,7 @@ namespace NAudioControls.UserControls.AudioIo
             // clear the combo box
             comboBoxCompressionType.Items.Clear();
 
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 // This placeholder string is not a valid enumeration name, so
                 // getCompressionTypeIndex returns -1 while it is shown.
@@ -386,7 +417,7 @@ namespace NAudioControls.UserControls.AudioIo
                 }
 
                 // get the current microphone's compression type and use it as the selected item
-                comboBoxCompressionType.SelectedItem = microphoneManager.MicrophoneAcquired.CompressionType.ToString();
+                comboBoxCompressionType.SelectedItem = microphoneAcquired.CompressionType.ToString();
 
                 // if the selected item does not exist
                 if ( comboBoxCompressionType.SelectedItem == null )
@@ -411,7 +442,7 @@ namespace NAudioControls.UserControls.AudioIo
             // clear the combo box
             comboBoxMicrophoneSampleRate.Items.Clear();
 
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 comboBoxMicrophoneSampleRate.Items.Add( "Sample Rate" );
                 Debugging.TRACE_EVENT( TraceEventType.Warning, (int) Debugging.TraceEventIds.WARNING, className + methodName + ": microphoneManager == null || microphoneManager.MicrophoneAcquired == null" );
@@ -432,7 +463,7 @@ namespace NAudioControls.UserControls.AudioIo
                 else
                 {
                     // add the desired collection of sample rates
-                    foreach ( SampleRatesSupportedType item in microphoneManager.MicrophoneAcquired. CompressionTypeSampleRates[ index ] )
+                    foreach ( SampleRatesSupportedType item in microphoneAcquired. CompressionTypeSampleRates[ index ] )
                     {
                         // Rates are stored as ints, not enumeration values. The handlers and
                         // SaveOptionSettings rely on this when they unbox with (int).
@@ -440,7 +471,7 @@ namespace NAudioControls.UserControls.AudioIo
                     }
 
                     // update the combo box selected item to use the current microphone's sample rate
-                    comboBoxMicrophoneSampleRate.SelectedItem = (int) microphoneManager.MicrophoneAcquired.SampleRate;
+                    comboBoxMicrophoneSampleRate.SelectedItem = (int) microphoneAcquired.SampleRate;
 
                     // if the selected item does not exist
                     if ( comboBoxMicrophoneSampleRate.SelectedItem == null )
@@ -462,7 +493,7 @@ namespace NAudioControls.UserControls.AudioIo
 
             // Controls become enabled only while a microphone is acquired.
             bool enable = true;
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 enable = false;
             }
@@ -527,14 +558,14 @@ namespace NAudioControls.UserControls.AudioIo
 
             // The placeholder entry can only be selected while no microphone is acquired, so this
             // check also keeps the Enum.Parse below from seeing it.
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 Debugging.TRACE_EVENT( TraceEventType.Warning, (int) Debugging.TraceEventIds.WARNING, className + methodName + ": microphone not acquired." );
                 return;
             }
 
             // if the selected combo box item is equal to the currently selected microphone's compression type
-            if ( microphoneManager.MicrophoneAcquired.CompressionType.ToString() == (string) comboBoxCompressionType.SelectedItem )
+            if ( microphoneAcquired.CompressionType.ToString() == (string) comboBoxCompressionType.SelectedItem )
             {
                 // do nothing
                 return;
@@ -560,7 +591,7 @@ namespace NAudioControls.UserControls.AudioIo
             SampleRatesSupportedType tempSampleRate = (SampleRatesSupportedType) Enum.Parse( typeof( SampleRatesSupportedType ), selectedSampleRateName );
 
             // update the microphoneAcquired properties
-            microphoneManager.MicrophoneAcquired.UpdateProperties( tempCompressionType, tempSampleRate );
+            microphoneAcquired.UpdateProperties( tempCompressionType, tempSampleRate );
         }
 
         /// <summary>
@@ -575,7 +606,7 @@ namespace NAudioControls.UserControls.AudioIo
             string methodName = "::comboBoxMicrophoneSampleRate_SelectedIndexChanged";
             Debugging.TRACE_EVENT( TraceEventType.Verbose, (int) Debugging.TraceEventIds.USER_INTERFACE, className + methodName );
 
-            if ( microphoneManager == null || microphoneManager.MicrophoneAcquired == null )
+            if ( microphoneManager == null || microphoneAcquired == null )
             {
                 Debugging.TRACE_EVENT( TraceEventType.Warning, (int) Debugging.TraceEventIds.WARNING, className + methodName + ": microphone not acquired." );
                 return;
@@ -588,14 +619,14 @@ namespace NAudioControls.UserControls.AudioIo
             SampleRatesSupportedType tempSampleRate = (SampleRatesSupportedType) Enum.Parse( typeof( SampleRatesSupportedType ), selectedSampleRateName );
 
             // if the selected combo box item is equal to the currently selected microphone's sample rate
-            if ( microphoneManager.MicrophoneAcquired.SampleRate == tempSampleRate )
+            if ( microphoneAcquired.SampleRate == tempSampleRate )
             {
                 // do nothing
                 return;
             }
 
             // update the audio properties
-            microphoneManager.MicrophoneAcquired.UpdateProperties( tempSampleRate );
+            microphoneAcquired.UpdateProperties( tempSampleRate );
         }
 
         #endregion Event Handlers

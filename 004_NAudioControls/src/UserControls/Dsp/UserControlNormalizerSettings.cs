@@ -1016,6 +1016,7 @@ namespace NAudioControls.UserControls.Dsp
           filterBaseUserControlHpf.EffectDescription            = CommonControls.StringResourceManager.GetString("StringHPFEffectDescription");
           filterBaseUserControlLpf.EffectName                   = CommonControls.StringResourceManager.GetString("StringLPFEffectName");
           filterBaseUserControlLpf.EffectDescription            = CommonControls.StringResourceManager.GetString("StringLPFEffectDescription");
+          compressorUserControl.EffectName                      = CommonControls.StringResourceManager.GetString("StringCompressorEffectName");
       }
 
       private void initializeProperties()
