@@ -264,6 +264,33 @@ namespace Tests.Devices
 		}
 
 		[Fact]
+		public void StreamNetworkDeviceHearsWhatThePeerSendsUnasked()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (StreamNetworkInterfaceDevice device = new StreamNetworkInterfaceDevice())
+				{
+					var received = new BlockingCollection<string>();
+					device.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+					device.NetworkProtocol = NetworkProtocolType.TCP;
+					device.Connect(Loopback.Address, Loopback.PortOf(listener));
+					using (TcpClient peer = Loopback.Accept(listener))
+					{
+						Loopback.Write(peer.GetStream(), "ALARM 3\r\n");
+						string text;
+						Assert.True(received.TryTake(out text, 3000), "the device heard nothing");
+						Assert.Equal("ALARM 3\r\n", text);
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
 		public void StreamListenerDeviceHearsItsClientAndAnswers()
 		{
 			using (NetworkStreamListenerInterfaceDevice device = new NetworkStreamListenerInterfaceDevice())

@@ -689,6 +689,9 @@ namespace CommonLibrary.IO
 			ClearTransmitQueue();
 
 			#endregion
+
+			// receiving starts with the connection, so data the device sends unasked is heard
+			BeginReceive();
 		}
 
 		/// <summary>
