@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -21,13 +23,27 @@ namespace Tests.Controls
 	public class DeviceListManagerTests
 	{
 		/// <summary>
-		/// The smallest device manager that searches: it only names its discovery.
+		/// The smallest device manager that searches: it names its discovery and keeps its list
+		/// as names in memory.
 		/// </summary>
 		class Fleet : DeviceManager
 		{
+			public readonly List<string> Stored = new List<string> { "pump-7" };
+
 			public Fleet(INetworkDeviceDiscovery discovery)
 			{
 				Discovery = discovery;
+			}
+
+			public override void LoadDeviceList()
+			{
+				Stored.ForEach(name => AddDevice(new NetworkStreamInterfaceDevice { DeviceName = name, RemoteIpAddress = "127.0.0.1" }));
+			}
+
+			public override void SaveDeviceList()
+			{
+				Stored.Clear();
+				Stored.AddRange(DeviceList.Select(device => device.DeviceName));
 			}
 		}
 
@@ -54,6 +70,24 @@ namespace Tests.Controls
 				responder.Receive(ref from);
 				byte[] reply = Encoding.ASCII.GetBytes(answer);
 				responder.Send(reply, reply.Length, from);
+			});
+		}
+
+		[Fact]
+		public void LoadsAndSavesTheListThroughTheDerivedManager()
+		{
+			UiThread.Run(() =>
+			{
+				using (Fleet fleet = new Fleet(null))
+				using (DeviceListManagerUserControl manager = new DeviceListManagerUserControl())
+				{
+					manager.DeviceManager = fleet;
+					manager.LoadDeviceList();
+					Assert.Equal("pump-7", Assert.Single(fleet.DeviceList).DeviceName);
+					fleet.AddDevice(new NetworkStreamInterfaceDevice { DeviceName = "valve-2", RemoteIpAddress = "127.0.0.1" });
+					manager.SaveDeviceList();
+					Assert.Equal(new[] { "pump-7", "valve-2" }, fleet.Stored);
+				}
 			});
 		}
 

@@ -45,6 +45,13 @@ namespace Tests.Controls
 
 		class Fleet : DeviceManager
 		{
+			public override void LoadDeviceList()
+			{
+			}
+
+			public override void SaveDeviceList()
+			{
+			}
 		}
 
 		/// <summary>

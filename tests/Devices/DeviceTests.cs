@@ -231,6 +231,14 @@ namespace Tests.Devices
 			public override void UpdateMulticastList()
 			{
 			}
+
+			public override void LoadDeviceList()
+			{
+			}
+
+			public override void SaveDeviceList()
+			{
+			}
 		}
 
 		#endregion

@@ -389,15 +389,15 @@ namespace CommonLibrary.Devices
 			}
 		}
 
-		public void LoadDeviceList()
-		{
-			throw new NotImplementedException(className + "::LoadDeviceList");
-		}
+		/// <summary>
+		/// Loads the device list from where the derived manager keeps it.
+		/// </summary>
+		public abstract void LoadDeviceList();
 
-		public void SaveDeviceList()
-		{
-			throw new NotImplementedException(className + "::SaveDeviceList");
-		}
+		/// <summary>
+		/// Saves the device list to where the derived manager keeps it.
+		/// </summary>
+		public abstract void SaveDeviceList();
 
 		/// <summary>
 		/// The base manager keeps no option settings of its own.
