@@ -94,31 +94,11 @@ namespace Tests.Devices
 		}
 
 		/// <summary>
-		/// A socket listener that can also stand as the control port of a SimulatorDevice, which
-		/// drives its port through IControlPort and answers through IListenerPort.
-		/// </summary>
-		class ListenerControlPort : InterfaceSocketListener, IControlPort
-		{
-			public event EventHandler<DeviceMessageEventArgs> DeviceMessageReceived;
-			public event EventHandler TransmitQueueEmpty;
-			public event EventHandler<DeviceMessageEventArgs> ResendCommand;
-			public int ResponseTimeoutRetries { get; set; }
-			public int ResponseTimeoutCount { get; private set; }
-			public bool DiscardDuplicateCommands { get; set; }
-			public int TransmitQueueCount { get { return 0; } }
-
-			public void AddCommandToTransmitQueue(IDeviceCommand deviceCommand)
-			{
-				AddMessageToTransmitQueue(deviceCommand);
-			}
-		}
-
-		/// <summary>
 		/// Simulates a device that answers "?name" with "!name".
 		/// </summary>
 		class EchoSimulator : SimulatorDevice
 		{
-			public EchoSimulator(ListenerControlPort port)
+			public EchoSimulator(InterfaceSocketListener port)
 			{
 				InterfacePort = port;
 			}
@@ -415,7 +395,7 @@ namespace Tests.Devices
 		[Fact]
 		public void SimulatorDeviceAnswersItsMaster()
 		{
-			ListenerControlPort port = new ListenerControlPort();
+			InterfaceSocketListener port = new InterfaceSocketListener();
 			port.Loopback = true;
 			port.NetworkProtocol = NetworkProtocolType.TCP;
 			port.RemoteIpAddress = Loopback.Address;

@@ -891,14 +891,14 @@ namespace CommonLibrary.Devices
             string item = "::AssertConnection";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + item);
 
-            if (ControlPort == null)
+            if (InterfacePort == null)
             {
-                throw new NullReferenceException(DeviceDescription + ": ControlPort == null");
+                throw new NullReferenceException(DeviceDescription + ": InterfacePort == null");
             }
 
-            if (!ControlPort.Connected)
+            if (!InterfacePort.Connected)
             {
-                throw new IOException(DeviceDescription + ": ControlPort.Connected == false");
+                throw new IOException(DeviceDescription + ": InterfacePort.Connected == false");
             }
         }
 
@@ -949,7 +949,7 @@ namespace CommonLibrary.Devices
             string item = "::ClearTransmitQueue";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + item);
 
-            if (InterfacePort == null)
+            if (ControlPort == null)
             {
                 return;
             }
@@ -1056,7 +1056,7 @@ namespace CommonLibrary.Devices
 
             Exception ex = e.Exception;
 
-            // A NullReferenceException lands here when AssertConnection finds no control port, and
+            // A NullReferenceException lands here when AssertConnection finds no port, and
             // the port may also report one. While the port's timeout count is below its retry
             // limit, the status handler runs again as a retry and the connection stays open. Once
             // the retries are used up, the error is wrapped as a TimeoutException and falls
@@ -1287,6 +1287,10 @@ namespace CommonLibrary.Devices
                 controlPort.TransmitQueueEmpty += eventHandlerTransmitQueueEmpty;
                 controlPort.UnsolicitedDataReceived += eventHandlerUnsolicitedDataReceived;
             }
+            else if (value is IListenerPort)
+            {
+                ((IListenerPort)value).UnsolicitedDataReceived += eventHandlerUnsolicitedDataReceived;
+            }
         }
 
         //========================================================
@@ -1305,6 +1309,10 @@ namespace CommonLibrary.Devices
                 controlPort.ResponseTimeout -= eventHandlerResponseTimeout;
                 controlPort.TransmitQueueEmpty -= eventHandlerTransmitQueueEmpty;
                 controlPort.UnsolicitedDataReceived -= eventHandlerUnsolicitedDataReceived;
+            }
+            else if (value is IListenerPort)
+            {
+                ((IListenerPort)value).UnsolicitedDataReceived -= eventHandlerUnsolicitedDataReceived;
             }
         }
 

@@ -103,7 +103,7 @@ namespace CommonLibrary.Simulators
             ListenerPort.AddMessageToTransmitQueue(deviceMessage);
         }
 
-        // Required to process messages received by a masterControlPort event subscription.
+        // Required to process messages received by the port's UnsolicitedDataReceived subscription.
         protected override int ProcessUnsolicitedResponse(byte[] dataBuffer, int startIndex, int stopIndex)
         {
             string routine = "::ProcessUnsolicitedResponse";
@@ -228,7 +228,7 @@ namespace CommonLibrary.Simulators
             return savedStartIndex - startIndex;
         }
 
-        // Required to process messages received by a masterControlPort event subscription.
+        // Required to process messages received by the port's UnsolicitedDataReceived subscription.
         // This method is used by the base class.
         protected virtual int ProcessReceivedData(byte[] dataBuffer,
             int startIndex,
