@@ -94,31 +94,11 @@ namespace Tests.Devices
 		}
 
 		/// <summary>
-		/// A socket listener that can also stand as the control port of a SimulatorDevice, which
-		/// drives its port through IControlPort and answers through IListenerPort.
-		/// </summary>
-		class ListenerControlPort : InterfaceSocketListener, IControlPort
-		{
-			public event EventHandler<DeviceMessageEventArgs> DeviceMessageReceived;
-			public event EventHandler TransmitQueueEmpty;
-			public event EventHandler<DeviceMessageEventArgs> ResendCommand;
-			public int ResponseTimeoutRetries { get; set; }
-			public int ResponseTimeoutCount { get; private set; }
-			public bool DiscardDuplicateCommands { get; set; }
-			public int TransmitQueueCount { get { return 0; } }
-
-			public void AddCommandToTransmitQueue(IDeviceCommand deviceCommand)
-			{
-				AddMessageToTransmitQueue(deviceCommand);
-			}
-		}
-
-		/// <summary>
 		/// Simulates a device that answers "?name" with "!name".
 		/// </summary>
 		class EchoSimulator : SimulatorDevice
 		{
-			public EchoSimulator(ListenerControlPort port)
+			public EchoSimulator(InterfaceSocketListener port)
 			{
 				InterfacePort = port;
 			}
@@ -231,6 +211,14 @@ namespace Tests.Devices
 			public override void UpdateMulticastList()
 			{
 			}
+
+			public override void LoadDeviceList()
+			{
+			}
+
+			public override void SaveDeviceList()
+			{
+			}
 		}
 
 		#endregion
@@ -255,6 +243,33 @@ namespace Tests.Devices
 					}
 					device.Close("done");
 					Assert.True(device.NotConnected);
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void StreamNetworkDeviceHearsWhatThePeerSendsUnasked()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (StreamNetworkInterfaceDevice device = new StreamNetworkInterfaceDevice())
+				{
+					var received = new BlockingCollection<string>();
+					device.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+					device.NetworkProtocol = NetworkProtocolType.TCP;
+					device.Connect(Loopback.Address, Loopback.PortOf(listener));
+					using (TcpClient peer = Loopback.Accept(listener))
+					{
+						Loopback.Write(peer.GetStream(), "ALARM 3\r\n");
+						string text;
+						Assert.True(received.TryTake(out text, 3000), "the device heard nothing");
+						Assert.Equal("ALARM 3\r\n", text);
+					}
 				}
 			}
 			finally
@@ -380,7 +395,7 @@ namespace Tests.Devices
 		[Fact]
 		public void SimulatorDeviceAnswersItsMaster()
 		{
-			ListenerControlPort port = new ListenerControlPort();
+			InterfaceSocketListener port = new InterfaceSocketListener();
 			port.Loopback = true;
 			port.NetworkProtocol = NetworkProtocolType.TCP;
 			port.RemoteIpAddress = Loopback.Address;
