@@ -156,7 +156,10 @@ namespace CommonControls.Components
          foreach (MapAnchorType anchorPoint in map.AnchorPoints)
          {
             AnchorPoints.Add(new MapAnchorType(anchorPoint.ImagePoint, anchorPoint.Coordinate));
+            latitudes[anchorPoint.ImagePoint.Y] = anchorPoint.Coordinate.X;
+            longitudes[anchorPoint.ImagePoint.X] = anchorPoint.Coordinate.Y;
          }
+         TopLeftCornerLocation = map.TopLeftCornerLocation;
       }
 
       /// <summary>
@@ -469,7 +472,13 @@ namespace CommonControls.Components
          string TAG = "::GetHashCode";
          Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.FEC, className + TAG);
 
-         return base.GetHashCode();
+         unchecked
+         {
+            int hash = NumberOfCircles;
+            hash = hash * 31 + (Name == null ? 0 : Name.GetHashCode());
+            hash = hash * 31 + (ImagePath == null ? 0 : ImagePath.GetHashCode());
+            return hash;
+         }
       }
       #endregion
 
