@@ -1028,11 +1028,11 @@ namespace CommonControls.Forms
                     if (i == paths.Length - 1 && indexOfDot > 0)
                     {
                         string ending = paths[i].Substring(indexOfDot + 1, paths[i].Length - (indexOfDot + 1));
-                        string fileName = paths[i].Substring(0, indexOfDot - 1);
+                        string fileName = paths[i].Substring(0, indexOfDot);
                       
                        
-                        var substringLength = Math.Min(6, paths[i].Length);
-                        newPath += (paths[i].Substring(0, substringLength) + "~1");
+                        var substringLength = Math.Min(6, fileName.Length);
+                        newPath += (fileName.Substring(0, substringLength) + "~1." + ending);
                     }
                     else
                     {
