@@ -314,10 +314,9 @@ namespace CommonControls.UserControls.DeviceManagers
 
             foreach (CommonLibrary.Protocol.IDiscoveryResponse discoveryResponse in this.DeviceManager.DiscoveryResponseList)
             {
-                // Only an exactly empty name falls back to the IP address here. A null name is
-                // added as is.
+                // A null or empty name falls back to the IP address here.
                 string name = discoveryResponse.DeviceName;
-                if (name == string.Empty)
+                if (string.IsNullOrEmpty(name))
                 {
                     name = discoveryResponse.IpAddress;
                 }
@@ -483,10 +482,31 @@ namespace CommonControls.UserControls.DeviceManagers
             {
                 foreach (CommonLibrary.Devices.ICommunicationsDevice d in this.InitialDeviceList)
                 {
-                    d.Dispose();
+                    if (!this.isHeldByDeviceManager(d))
+                    {
+                        d.Dispose();
+                    }
                 }
                 this.InitialDeviceList.Clear();
             }
+        }
+
+        private bool isHeldByDeviceManager(CommonLibrary.Devices.ICommunicationsDevice device)
+        {
+            if ((this.DeviceManager == null) || (this.DeviceManager.DeviceList == null))
+            {
+                return false;
+            }
+
+            foreach (CommonLibrary.Devices.ICommunicationsDevice d in this.DeviceManager.DeviceList)
+            {
+                if (object.ReferenceEquals(d, device))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>
@@ -971,8 +991,9 @@ namespace CommonControls.UserControls.DeviceManagers
                 components.Dispose();
             }
             base.Dispose(disposing);
-            // Runs after base.Dispose. It disposes every device held in InitialDeviceList and then
-            // empties the list, so nothing may use that snapshot after disposal.
+            // Runs after base.Dispose. It disposes each device in InitialDeviceList that the
+            // manager no longer holds and then empties the list, so nothing may use that snapshot
+            // after disposal.
             this.dispose();
         }
         #endregion
