@@ -215,6 +215,12 @@ namespace CommonControls.UserControls.DeviceManagers
                 return;
                 }
 
+            if (deviceList != null)
+                {
+                for (int i = deviceList.Count - 1; i >= 0; i--)
+                    UnsubscribeDeviceEvents(deviceList[i]);
+                }
+
             deviceList = DeviceManager.DeviceList;
 
             // Devices are subscribed here, one by one, as they are shown.
@@ -247,8 +253,10 @@ namespace CommonControls.UserControls.DeviceManagers
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Event.CONSTRUCTOR, className + thisMethod);  
 
-            // This assumes DeviceManager is not null. State events come only from a subscribed
-            // manager, so that normally holds.
+            // A queued State event may run after the manager was set to null; it is then ignored.
+            if (DeviceManager == null)
+                return;
+
             switch ((DeviceManagerStateType) DeviceManager.State) 
                 {
                 case DeviceManagerStateType.Searching:
