@@ -35,13 +35,13 @@ namespace CommonControls.UserControls.Map
             {
                 return connectionState;
             }
-            // Assigning here changes only the stored state; Image and the selection sizes stay as
-            // they were. SetConnectionState is the path that also refreshes them.
+            // Assigning here goes through SetConnectionState, which also refreshes Image and the
+            // selection sizes.
             set
             {
                 if (this.connectionState != value)
                 {
-                    this.connectionState = value;
+                    SetConnectionState(value);
                 }
             }
         }
@@ -185,7 +185,12 @@ namespace CommonControls.UserControls.Map
             // trace
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)WellKnownTraceEvents.MethodCalled, className + methodName);
 
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = (int)this.ConnectionState;
+                hash = hash * 31 + (this.ToolTip == null ? 0 : this.ToolTip.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>Initializes the properties.</summary>
