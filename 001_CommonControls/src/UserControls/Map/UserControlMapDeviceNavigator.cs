@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -327,6 +328,7 @@ namespace CommonControls.UserControls.Map
 
                 if ( toolStripControlHostCheckBoxSelect != null )
                 {
+                    toolStripControlHostCheckBoxSelect.Checked = false;
                     toolStripControlHostCheckBoxSelect.Visible = !value;
                 }
                 if ( toolStripControlHostCheckBoxGrab != null )
@@ -689,8 +691,8 @@ namespace CommonControls.UserControls.Map
                     }
                     // After a failed search, locationDevice holds whatever the last loop iteration
                     // cast, so it is null only when that final entry is not an ILocationDevice.
-                    // This check therefore catches only that case.
-                    if ( locationDevice == null )
+                    // A failed search also leaves deviceIndex at the list count, which is checked too.
+                    if ( locationDevice == null || deviceIndex >= this.DeviceList.Count )
                     {
                         Debugging.TRACE_EVENT( TraceEventType.Warning,
                             Debugging.TraceEventIdWarning,
@@ -703,11 +705,10 @@ namespace CommonControls.UserControls.Map
                 locationDevice.Latitude = formLocationDevicePicker.Latitude;
                 locationDevice.Longitude = formLocationDevicePicker.Longitude;
                 locationDevice.Heading = formLocationDevicePicker.Heading;
-                // deviceIndex is an index into DeviceList, but it is used here on
-                // LocationDeviceMapPropertiesList. HandleDeviceListChanged adds an entry only for
-                // ILocationDevice items, so the two lists line up index for index only when every
-                // device in DeviceList is an ILocationDevice.
-                this.LocationDeviceMapPropertiesList[deviceIndex].Location =
+                // deviceIndex is an index into DeviceList. HandleDeviceListChanged adds an entry
+                // only for ILocationDevice items, so the matching map entry is found by counting
+                // the ILocationDevice items before it.
+                this.LocationDeviceMapPropertiesList[this.DeviceList.Take( deviceIndex ).Count( d => d is ILocationDevice )].Location =
                     new SpatialCoordinatesDataType( locationDevice.Latitude,
                         locationDevice.Longitude, locationDevice.Heading );
 
@@ -821,7 +822,7 @@ namespace CommonControls.UserControls.Map
                     }
                     // currently selected device visual
                     else if ( this.RoutingScheme == RoutingSchemeType.DirectStream &&
-                        DeviceManager.SelectedDeviceIndex == index )
+                        DeviceManager.SelectedDeviceIndex == getDeviceListIndex( index ) )
                     {
                         DrawBrackets( graphics, location, size,
                             DEFAULT_COLOR_SELECTED_DEVICE );
@@ -1325,8 +1326,8 @@ namespace CommonControls.UserControls.Map
         /// Returns the index of the first device whose selection square contains the mouse, or -1
         /// if there is none. The square is SelectionDiameter wide at the current zoom and is
         /// shifted up and left by the radius. When devices overlap, the earlier one in the list
-        /// wins. The result indexes LocationDeviceMapPropertiesList, and callers use it on
-        /// DeviceList.
+        /// wins. The result indexes LocationDeviceMapPropertiesList, and callers map it to DeviceList
+        /// with getDeviceListIndex.
         /// </summary>
         private int getDeviceIndexUnderMouse()
         {
@@ -1354,6 +1355,28 @@ namespace CommonControls.UserControls.Map
                     pictureBoxMapImage.MouseLocation.Y <= location.Y + selectionDiameter )
                 {
                     return i;
+                }
+            }
+            return -1;
+        }
+
+        // Maps an index into LocationDeviceMapPropertiesList to the matching DeviceList index, or -1.
+        private int getDeviceListIndex( int mapEntryIndex )
+        {
+            if ( mapEntryIndex < 0 || DeviceList == null )
+            {
+                return -1;
+            }
+            int count = 0;
+            for ( int i = 0; i < DeviceList.Count; i++ )
+            {
+                if ( DeviceList[i] is ILocationDevice )
+                {
+                    if ( count == mapEntryIndex )
+                    {
+                        return i;
+                    }
+                    count++;
                 }
             }
             return -1;
@@ -1432,7 +1455,7 @@ namespace CommonControls.UserControls.Map
 
             this.toolTipTimer.Stop();
 
-            int deviceIndex = getDeviceIndexUnderMouse();
+            int deviceIndex = getDeviceListIndex( getDeviceIndexUnderMouse() );
 
             // Show tool tip if valid device selected
             if ( deviceIndex >= 0 && deviceIndex < DeviceList.Count )
@@ -1632,7 +1655,7 @@ namespace CommonControls.UserControls.Map
             else if ( this.toolStripControlHostCheckBoxSelect.Checked == true )
             {
                 // single select device
-                int deviceIndex = getDeviceIndexUnderMouse();
+                int deviceIndex = getDeviceListIndex( getDeviceIndexUnderMouse() );
                 // Only a device that is actually under the mouse changes the selection. Clicking
                 // empty map leaves the current selection as it is.
                 if ( deviceIndex >= 0 && deviceIndex < this.DeviceList.Count )
