@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace CommonLibrary.BaseTypes
 {
@@ -50,12 +51,12 @@ namespace CommonLibrary.BaseTypes
             string method = "::CoordinateAngleDataType";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.ResultSuccess, className + method);
 
-            // The last eight characters are taken as minutes and everything before them as
-            // degrees. Example: "4807.03800" gives 48° and 7.038'. The degree part must be
-            // non-empty.
-            int index = tllCoordinate.Length - 8;
+            // The two digits before the decimal point and everything after it are taken as
+            // minutes and everything before them as degrees. Example: "4807.03800" gives 48° and
+            // 7.038'. The degree part must be non-empty.
+            int index = tllCoordinate.IndexOf('.') - 2;
             int degrees = Int32.Parse(tllCoordinate.Substring(0, index));
-            double minutes = Double.Parse(tllCoordinate.Substring(index, 8));
+            double minutes = Double.Parse(tllCoordinate.Substring(index), CultureInfo.InvariantCulture);
             // The direction letter does not change the sign. A south or west value stays positive
             // and is only recorded in Direction.
             sexagesimalCoordinate = new SexagesimalDataType(degrees, minutes);
