@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace CommonLibrary.BaseTypes
 {
@@ -62,7 +63,7 @@ namespace CommonLibrary.BaseTypes
 
         /// <summary>
         /// Builds the value from degree-and-minute text and a compass letter; throws on text
-        /// shorter than eight characters, unparsable numbers or a letter other than E or W.
+        /// too short to hold degrees and minutes, unparsable numbers or a letter other than E or W.
         /// </summary>
         public LongitudeCoordinateAngleDataType(string tllCoordinate, string direction)
             : this()
@@ -89,19 +90,20 @@ namespace CommonLibrary.BaseTypes
         }
 
         /// <summary>
-        /// The last eight characters are minutes and the rest are whole degrees; for "01131.0000"
+        /// The two digits before the decimal point and everything after it are minutes and the
+        /// rest are whole degrees; for "01131.0000"
         /// that gives 11 degrees and 31.0000 minutes, so three-digit degrees fit as well. The text
         /// carries no sign, so the compass letter alone decides East or West. Numbers are parsed
-        /// with the current culture.
+        /// with the invariant culture.
         /// </summary>
         public void ParseNmeaTllSentence(string tllCoordinate, string direction)
         {
             string subName = "::LongitudeCoordinateAngleDataType";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + subName);
 
-            int degreesLength = tllCoordinate.Length - 8;
-            int degrees = Int32.Parse(tllCoordinate.Substring(0, degreesLength));
-            double minutes = double.Parse(tllCoordinate.Substring(degreesLength, 8));
+            int degreesLength = tllCoordinate.IndexOf('.') - 2;
+            int degrees = Int32.Parse(tllCoordinate.Substring(0, degreesLength), CultureInfo.InvariantCulture);
+            double minutes = double.Parse(tllCoordinate.Substring(degreesLength), CultureInfo.InvariantCulture);
 
             sexagesimalCoordinate = new SexagesimalDataType(degrees, minutes);
             // The direction must be set after the angle, because setting it flips the sign of the
