@@ -406,8 +406,8 @@ namespace CommonLibrary.BaseTypes
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,
                 16, className + methodName);
 
-            // The end tag comes from the runtime type, so a derived class stops at its own closing
-            // element.
+            // The end tag name comes from the runtime type; the read stops at the closing tag of
+            // the element it started on.
             ReadXml(reader, ReadXmlEndElementName);
         }
 
@@ -540,6 +540,12 @@ namespace CommonLibrary.BaseTypes
                 // Reads start after the content node, so each Element found after it is a child
                 // that ParseXml receives.
                 reader.MoveToContent();
+                int startDepth = reader.Depth;
+                if(reader.IsEmptyElement)
+                {
+                    reader.Read();
+                    return;
+                }
                 while(reader.Read())
                 {
                     if(reader.NodeType == XmlNodeType.Element)
@@ -547,7 +553,7 @@ namespace CommonLibrary.BaseTypes
                         ParseXml(reader);
                     }
                     else if(reader.NodeType == XmlNodeType.EndElement && 
-                            reader.Name == endElementName)
+                            reader.Depth == startDepth)
                     {
                         // reach the end of the detail element, exit loop
                         break;
