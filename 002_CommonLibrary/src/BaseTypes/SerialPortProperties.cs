@@ -214,9 +214,18 @@ namespace CommonLibrary.BaseTypes
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,
                 16, className + methodName);
 
-            // Adding 1 to the base hash does not match the value-based Equals. Equal settings in
-            // two instances can still land on different hash codes.
-            return base.GetHashCode() + 1;           
+            // The hash is built from the same fields that equals compares, so equal settings in
+            // two instances give the same hash code.
+            unchecked
+            {
+                int hash = (PortName == null) ? 0 : PortName.GetHashCode();
+                hash = hash * 31 + BaudRate;
+                hash = hash * 31 + DataBits;
+                hash = hash * 31 + (int)FlowControl;
+                hash = hash * 31 + (int)StopBits;
+                hash = hash * 31 + (int)Parity;
+                return hash;
+            }
         }
 
         #endregion Public Methods
