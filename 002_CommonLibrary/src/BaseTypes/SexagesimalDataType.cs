@@ -49,7 +49,15 @@ namespace CommonLibrary.BaseTypes
 
         public double FractionalMinutes {
             get { return _fractionalMinutes; }
-            set { if (_fractionalMinutes != value) { setFractionalMinutes(value); } }
+            set
+            {
+                if (_fractionalMinutes != value)
+                {
+                    setFractionalMinutes(value);
+                    double magnitude = Math.Abs(Degrees) + _fractionalMinutes / (double)MAXIMUM;
+                    _fractionalDegrees = (_fractionalDegrees < 0.0) ? -magnitude : magnitude;
+                }
+            }
         }
 
         public double Seconds {
@@ -239,7 +247,7 @@ namespace CommonLibrary.BaseTypes
             temp = (temp - (Degrees * DEGREE_MULTIPLIER)) * MAXIMUM;
             // This runs while Degrees is still positive. The sign is restored only afterwards, so
             // it never reaches the minutes.
-            FractionalMinutes = (double)temp / (double)DEGREE_MULTIPLIER;
+            setFractionalMinutes((double)temp / (double)DEGREE_MULTIPLIER);
             if (isNegative)
             {//we need to restore the sign
                 _fractionalDegrees *= -1.0;
