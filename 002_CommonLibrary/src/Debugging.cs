@@ -95,7 +95,7 @@ namespace CommonLibrary
                     TextWriterTraceListener item2 = item as TextWriterTraceListener;
                     // Console listeners are skipped, so EventType reflects a listener that writes
                     // to a file or stream.
-                    if (!(item2 is ConsoleTraceListener)) EventType = ((EventTypeFilter)item2.Filter).EventType;
+                    if (!(item2 is ConsoleTraceListener) && item2.Filter is EventTypeFilter) EventType = ((EventTypeFilter)item2.Filter).EventType;
 
                     //Using a TextWriterTraceListener we can write the trace information to any stream, file or stand out writer.
                     //Because the TextWriterTraceListener also has a Writer property that exposes the underlying TextWriter,
@@ -141,6 +141,7 @@ namespace CommonLibrary
         /// Layout passed to RtlGetVersion. The fields must stay in this order and keep these sizes,
         /// and CSDVersion must be a 128-character inline buffer.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         internal struct OSVERSIONINFOEX
         {
             internal int OSVersionInfoSize;
@@ -206,9 +207,9 @@ namespace CommonLibrary
                         Trace.TraceError(message);
                         break;
                     case TraceEventType.Warning:
-                        // The message is passed as the format string, with the level name as its
-                        // only argument.
-                        Trace.TraceWarning(message, TraceEventType.Warning.ToString());
+                        // The message is passed as plain text, so braces in it are written as they
+                        // are.
+                        Trace.TraceWarning(message);
                         break;
                     case TraceEventType.Information:
                         Trace.TraceInformation(TraceEventType.Information.ToString() + ": " + message);
