@@ -983,7 +983,8 @@ namespace CommonLibrary.Devices
         protected virtual void ProcessReceivedMessage(IDeviceCommand command)
         {
             string item = "::ProcessReceivedMessage";
-            Debugging.TRACE_EVENT(TraceEventType.Warning, (int)TraceEventType.Warning, className + item + ": Processing received message: " + command.Response.ToString() + ": " + command.Response.Message);
+            Debugging.TRACE_EVENT(TraceEventType.Warning, (int)TraceEventType.Warning, className + item + ": Processing received message: " +
+                ((command == null || command.Response == null) ? "null response" : command.Response.ToString() + ": " + command.Response.Message));
         }
 
         //========================================================
@@ -1758,9 +1759,9 @@ namespace CommonLibrary.Devices
             }
 
             // DeviceResetTimerInterval is 0 unless it is set or loaded, and the initializer's
-            // 10000 ms default does not reach it. A 0 or negative interval makes this assignment
-            // throw.
-            deviceResetTimer.Interval = DeviceResetTimerInterval;
+            // 10000 ms default does not reach it. A 0 or negative interval falls back to that
+            // default here.
+            deviceResetTimer.Interval = DeviceResetTimerInterval > 0 ? DeviceResetTimerInterval : DEFAULT_DEVICE_RESET_TIMER_INTERVAL;
             deviceResetTimer.Enabled = true;
 
             // Subscribe once to the elapsed event.
