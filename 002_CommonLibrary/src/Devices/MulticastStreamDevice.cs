@@ -710,10 +710,11 @@ namespace CommonLibrary.Devices {
                 NetworkStreamInterfaceDevice nssocket = new NetworkStreamInterfaceDevice();
                 nssocket.RemoteEndPoint = endPoint;
                 nssocket.DeviceDescription = endPoint.GroupName;
-                // Unlike AddEndPoint, this socket is not given the device's time to live or
-                // adapter index; it keeps its own defaults until the device properties are set
-                // again.
+                // As in AddEndPoint, this socket copies the device's time to live and adapter
+                // index.
                 nssocket.NetworkProtocol = NetworkProtocolType.RTP;
+                nssocket.MulticastTimeToLive = MulticastTimeToLive;
+                nssocket.MulticastAdapterIndex = this.MulticastAdapterIndex;
 
                 if (multicastSocketList == null) {
                     multicastSocketList = new List<INetworkStreamInterfaceDevice>();
@@ -1336,7 +1337,7 @@ namespace CommonLibrary.Devices {
             lock (EndPointLock) {
                 // The two lists must match in length because the loop indexes both with the same
                 // x.
-                if ((multicastSocketList == null) || (EndPointCount != multicastSocketList.Count)) {
+                if (EndPointCount != ((multicastSocketList == null) ? 0 : multicastSocketList.Count)) {
                     throw new Exception(className + mn + ": EndPointCount == null || MulticastSocketList == null || EndPointCount != MulticastSocketList.Count");
                 }
 
