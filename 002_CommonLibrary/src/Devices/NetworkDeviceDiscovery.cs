@@ -62,6 +62,7 @@ public abstract class NetworkDeviceDiscovery : INetworkDeviceDiscovery, IDisposa
 	#region member variables
 
 	private int threadProgressCounter;
+	private bool restartDiscoveryPending;
 	private BackgroundWorker backgroundWorkerDiscovery;
 	private Stopwatch stopwatch;
 	private List<IPAddress> ipAddressListHost;
@@ -94,15 +95,22 @@ public abstract class NetworkDeviceDiscovery : INetworkDeviceDiscovery, IDisposa
 		string methodName = "::StartDiscovery";
 		Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + methodName);
 
-		// CancelAsync only requests a stop. If the previous run is still busy, RunWorkerAsync
-		// throws InvalidOperationException.
+		// CancelAsync only requests a stop. If the previous run is still busy, the new run is
+		// started when the previous one completes.
 		CancelDiscovery(); // just to be safe
+		if (backgroundWorkerDiscovery.IsBusy)
+		{
+			restartDiscoveryPending = true;
+			return;
+		}
 		backgroundWorkerDiscovery.RunWorkerAsync();
 	}
 	public virtual void CancelDiscovery()
 	{
 		string methodName = "::CancelDiscovery";
 		Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + methodName);
+
+		restartDiscoveryPending = false;
 
 		if (backgroundWorkerDiscovery.IsBusy)
 		{
@@ -313,6 +321,11 @@ public abstract class NetworkDeviceDiscovery : INetworkDeviceDiscovery, IDisposa
 		if (DiscoveryCompleted != null)
 		{
 			DiscoveryCompleted(this, e);
+		}
+		if (restartDiscoveryPending && !backgroundWorkerDiscovery.IsBusy)
+		{
+			restartDiscoveryPending = false;
+			backgroundWorkerDiscovery.RunWorkerAsync();
 		}
 	}
 	private void backgroundWorkerDiscovery_DoWork(object sender, DoWorkEventArgs e)
