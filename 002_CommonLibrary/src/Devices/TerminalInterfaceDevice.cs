@@ -773,9 +773,9 @@ namespace CommonLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Enums.TraceEventID.DeviceDebug, className + MethodName);
 
             statusTimerInterval = value;
-            // The timer is updated before the disabled flag is set. A zero interval passed to
-            // Timer.Interval throws before the flag below is set.
-            if (statusTimer != null)
+            // The timer is updated before the disabled flag is set. Only a positive interval is
+            // passed to Timer.Interval, which rejects zero or less.
+            if (statusTimer != null && statusTimerInterval > 0)
             { statusTimer.Interval = statusTimerInterval; }
 
             // 0 disables polling; any other value re-enables it.
@@ -909,7 +909,7 @@ namespace CommonLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Enums.TraceEventID.DeviceDebug, className + MethodName);
 
             // Created with the 10000 ms default; deviceResetTimerStart later applies
-            // DeviceResetTimerInterval.
+            // DeviceResetTimerInterval when it is positive.
             deviceResetTimer = new Timer(DEFAULT_DEVICE_RESET_TIMER_INTERVAL);
             deviceResetTimer.AutoReset = false; //We'll keep enabling
             deviceResetTimer.Enabled = true; //Stage for turn-on.
@@ -948,7 +948,8 @@ namespace CommonLibrary.Devices
             { deviceResetTimerInitialize(); }
 
             //Restart the timer.
-            deviceResetTimer.Interval = DeviceResetTimerInterval; //Set to new interval
+            if (DeviceResetTimerInterval > 0)
+            { deviceResetTimer.Interval = DeviceResetTimerInterval; } //Set to new interval
             deviceResetTimer.Enabled = true;
 
             eventHandlerDeviceResetTimerElapsed =
