@@ -25,9 +25,9 @@ namespace CommonLibrary
         public const string DEFAULT_PASSWORD = "";
         public const RequestCacheLevel DEFAULT_CACHE_POLICY = RequestCacheLevel.BypassCache;
         /// <summary>
-        /// One shared static collection: every new instance starts with this same object, so Clone
-        /// adding certificates to the copy also adds them to the default and to every instance
-        /// still holding it.
+        /// One shared static collection: every new instance starts with this same object, so
+        /// adding certificates to an instance's collection also adds them to the default and to
+        /// every instance still holding it.
         /// </summary>
         public static X509CertificateCollection DEFAULT_CLIENT_CERTIFICATES = new X509CertificateCollection();
         public const bool DEFAULT_ENABLE_SSL = false;
@@ -132,10 +132,10 @@ namespace CommonLibrary
             // The cache policy object is shared between original and copy, not duplicated.
             ftpUpLoaderConfiguration.DefaultCachePolicy = this.DefaultCachePolicy;
 
-            // Certificates are added to the copy's current collection, which is the shared
-            // default, rather than to a new collection.
+            // Certificates are added to a new collection owned by the copy.
             if (this.ClientCertificates != null && this.ClientCertificates.Count > 0)
             {
+                ftpUpLoaderConfiguration.ClientCertificates = new X509CertificateCollection();
                 foreach (var cert in this.ClientCertificates)
                 {
                     ftpUpLoaderConfiguration.ClientCertificates.Add(cert);
@@ -182,9 +182,9 @@ namespace CommonLibrary
                 sProxy = "none";
             }
 
-            // The password appears in plain text in this string.
+            // The password is masked in this string.
             return "UserName: " + this.UserName
-                + ", Password: " + this.Password
+                + ", Password: ****"
                 + ", Passive: " + this.UsePassive.ToString()
                 + ", Binary: " + this.UseBinary.ToString()
                 + ", KeepAlive: " + this.KeepAlive.ToString()
