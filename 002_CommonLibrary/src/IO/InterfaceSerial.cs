@@ -911,11 +911,20 @@ namespace CommonLibrary.IO
                 // The control line states are captured before they are dropped, so OpenConnection
                 // can raise them again on the next connect. This is how RTS and DTR survive
                 // Reconnect and the property setters' reconnects.
-                rtsWasEnabled = SerialPort.RtsEnable;
+                bool rtsHandshake =
+                        SerialPort.Handshake == Handshake.RequestToSend ||
+                        SerialPort.Handshake == Handshake.RequestToSendXOnXOff;
+                if (!rtsHandshake)
+                {
+                    rtsWasEnabled = SerialPort.RtsEnable;
+                }
                 dtrWasEnabled = SerialPort.DtrEnable;
-                // RTS and DTR are lowered and both buffers discarded before closing, so the peer
+                // RTS (unless the handshake drives it) and DTR are lowered and both buffers discarded before closing, so the peer
                 // sees the lines drop and stale bytes are not carried into the next session.
-                SerialPort.RtsEnable = false;
+                if (!rtsHandshake)
+                {
+                    SerialPort.RtsEnable = false;
+                }
                 SerialPort.DtrEnable = false;
                 SerialPort.DiscardInBuffer();
                 SerialPort.DiscardOutBuffer();
@@ -1293,6 +1302,7 @@ namespace CommonLibrary.IO
                         ", old value: " +
                         originalBaudRate.ToString() +
                         ", because " + ex.ToString());
+                    throw;
                 }
             }
             else
@@ -1460,7 +1470,7 @@ namespace CommonLibrary.IO
                 if (Connected)
                 {
                     // The whole close, rename and reconnect sequence shares one catch, so any
-                    // failure is logged and swallowed, and the port can end up closed under either
+                    // failure is logged and rethrown, and the port can end up closed under either
                     // name.
                     Close("Closing to set serial port name.");
 
@@ -1485,6 +1495,7 @@ namespace CommonLibrary.IO
                     ", old value: " +
                     originalValue.ToString() +
                     ", because " + ex.ToString());
+                throw;
             }
         }
 
