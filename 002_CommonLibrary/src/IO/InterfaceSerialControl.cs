@@ -569,6 +569,10 @@ namespace CommonLibrary.IO
 
             Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + me);
 
+            // The timeout is raised after the lock is left, because its handlers may close the
+            // port, and closing waits for a data-received thread that may be waiting on the lock.
+            InterfaceTimeoutEventArgs timeoutEventArgs = null;
+            lock (this.transmitQueueLock)
             try
                 {
                 IDeviceCommand lastCommand = this.GetLastCommandTransmitted();
@@ -587,18 +591,17 @@ namespace CommonLibrary.IO
                     {
                     this.ClearTransmitQueue();
                     string timeoutMessage = this.PortName + " failed to respond to an unknown command " + timeoutCountString + ".";
-                    this.OnResponseTimeout(new InterfaceTimeoutEventArgs(new NullReferenceException(timeoutMessage)));
-                    return;
+                    timeoutEventArgs = new InterfaceTimeoutEventArgs(new NullReferenceException(timeoutMessage));
                     }
-
-                if (this.ResponseTimeoutCount > this.ResponseTimeoutRetries || lastCommand == null)
+                else if (this.ResponseTimeoutCount > this.ResponseTimeoutRetries || lastCommand == null)
                     {
                     //
                     // clear transmit queue and report the timeout
                     //
                     this.ClearTransmitQueue();
+                    this.ResponseTimeoutCount = 0;
                     string timeoutMessage = this.PortName + " failed to respond to " + lastCommand.ToString() + " command " + timeoutCountString + ".";
-                    this.OnResponseTimeout(new InterfaceTimeoutEventArgs(new TimeoutException(timeoutMessage)));
+                    timeoutEventArgs = new InterfaceTimeoutEventArgs(new TimeoutException(timeoutMessage));
                     }
                 else
                     {
@@ -613,8 +616,10 @@ namespace CommonLibrary.IO
                 {
                 Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + me + ": " + this.PortName + ": " + exc.ToString());
 
-                this.OnResponseTimeout(new InterfaceTimeoutEventArgs(exc));
+                timeoutEventArgs = new InterfaceTimeoutEventArgs(exc);
                 }
+
+            if (timeoutEventArgs != null) this.OnResponseTimeout(timeoutEventArgs);
             }
 
 
@@ -724,9 +729,8 @@ namespace CommonLibrary.IO
             switch ((string) entry.Key)
                 {
                 case XML_ResponseTimeoutRetries:
-                    // Hashtable values must be boxed doubles; unboxing a boxed int here throws
-                    // InvalidCastException.
-                    this.ResponseTimeoutRetries = (int) (double) entry.Value;
+                    // Hashtable values may be boxed ints or boxed doubles; both are converted.
+                    this.ResponseTimeoutRetries = (int) Convert.ToDouble(entry.Value);
                     break;
 
                 case XML_ResponseTimeoutTimerInterval:
@@ -1098,10 +1102,10 @@ namespace CommonLibrary.IO
                 }
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + me + ": StartIndex=" + this.receiveBuffer.StartIndex.ToString() + ", StopIndex=" + this.receiveBuffer.StopIndex.ToString());
-            // Any arriving data counts as a sign of life. The retry count goes back to zero and
-            // the timeout restarts before the bytes are parsed.
+            // Any arriving data counts as a sign of life. The retry count goes back to zero and,
+            // when a command is queued, the timeout restarts before the bytes are parsed.
             this.ResponseTimeoutCount = 0;
-            this.responseTimeoutTimerReset();
+            if (this.transmitQueue.Count > 0) this.responseTimeoutTimerReset();
 
             lock (this.transmitQueueLock)
                 {
