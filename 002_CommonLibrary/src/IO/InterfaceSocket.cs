@@ -1917,7 +1917,17 @@ namespace CommonLibrary.IO
             }
             // EndSend must be called on the socket that began the send, which is why that socket
             // travels in the state object rather than being read from the Socket property.
-            TxBytes = socket.EndSend(ar);
+            try
+            {
+                TxBytes = socket.EndSend(ar);
+            }
+            catch (Exception e)
+            {
+                Debugging.TRACE_EVENT(TraceEventType.Warning,
+                    LogMessageCategory.Warning,
+                    className + msg + ": Exception caught - " + e.Message);
+                TxBytes = 0;
+            }
             asyncState[2] = TxBytes;
             // update public properties
             int bytes = (int)asyncState[3];
