@@ -556,7 +556,7 @@ namespace CommonLibrary.IO
 			// While a receive is pending, the buffer is skipped by moving StartIndex up to
 			// StopIndex and the full clear is deferred via clearReceiveBuffer until the next
 			// receive starts, so the pending BeginReceive keeps writing at a valid offset.
-			if(receiving && receiveBuffer.StartIndex != receiveBuffer.StopIndex)
+			if(receiving)
 			{
 				receiveBuffer.StartIndex = receiveBuffer.StopIndex;
 				clearReceiveBuffer = true;
@@ -922,6 +922,7 @@ namespace CommonLibrary.IO
 				{
 					// Retry counter is exhausted, so abort.
 					ClearTransmitQueue();
+					ResponseTimeoutCount = 0;
 
 					// notify any subscribers
 					string str = "Failed to respond to " + cmd.ToString() + " command " + failedAttempts + ".";
@@ -1103,9 +1104,9 @@ namespace CommonLibrary.IO
 				#region Control
 
 				case XML_ResponseTimeoutRetries:
-					// Hashtable values are unboxed as double, so an entry stored as a boxed int
-					// throws InvalidCastException; the double is then truncated toward zero.
-					ResponseTimeoutRetries = (int)((double)entry.Value);
+					// The value may be a boxed int or double, so it is converted rather than
+					// unboxed; a double is truncated toward zero.
+					ResponseTimeoutRetries = (int)Convert.ToDouble(entry.Value);
 					break;
 
 				case XML_ResponseTimeoutTimerInterval:
@@ -1761,18 +1762,10 @@ namespace CommonLibrary.IO
 
 				try
 				{
-					// The loopback path never calls EndReceiveFrom here and counts bytes up to the
-					// first zero in the buffer from index 0, so binary data containing a zero byte
-					// is cut short at that byte.
-					int size = 0;
-					for(int j = 0; j < receiveBuffer.Buffer.Length; j++)
-					{
-						if(receiveBuffer.Buffer[j] == 0)
-						{
-							break;
-						}
-						size++;
-					}
+					// The byte count of this datagram is taken from EndReceiveFrom, which also
+					// completes the loopback receive.
+					EndPoint endPoint = (EndPoint)RemoteEndPoint;
+					int size = receiveBuffer.WorkSocket.EndReceiveFrom(ar, ref endPoint);
 					RxBytes = size;
 					receiveBuffer.StopIndex += size;
 					processReceiveBuffer();
@@ -1911,8 +1904,11 @@ namespace CommonLibrary.IO
 						// remove it from the queue and send the next one
 						if((command == null || origWaitForResponse == false) && !Disposed)
 						{
-							removeMessageFromTransmitQueue(command);
-							sendNextMessage();
+							lock(transmitQueueLock)
+							{
+								removeMessageFromTransmitQueue(command);
+								sendNextMessage();
+							}
 						}
 					}
 				}
