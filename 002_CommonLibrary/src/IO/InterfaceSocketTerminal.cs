@@ -237,6 +237,12 @@ namespace CommonLibrary.IO
 				OnUnknownTimeout(new InterfaceTimeoutEventArgs(ex));
 				return 0;
 			}
+			catch (SocketException ex)
+			{
+				Debugging.TRACE_EVENT(TraceEventType.Warning, Globals.warningHandle, className + TAG + ": write failed: " + ex.ToString());
+				OnUnknownTimeout(new InterfaceTimeoutEventArgs(ex));
+				return 0;
+			}
 
 			String message2 = className + TAG + ": wrote " + length.ToString() + " bytes.";
 			Debugging.TRACE_EVENT(TraceEventType.Information, Globals.dataHandle, message2);
@@ -476,9 +482,9 @@ namespace CommonLibrary.IO
 			switch ((string)entry.Key)
 			{
 				case XML_ResponseTimeoutRetries:
-					// The hashtable values are expected to be boxed doubles; unboxing any other
-					// numeric type throws InvalidCastException.
-					ResponseTimeoutRetries = (int)((double)entry.Value);
+					// The hashtable value may be a boxed int or double, so it is converted
+					// rather than unboxed.
+					ResponseTimeoutRetries = (int)Convert.ToDouble(entry.Value);
 					break;
 				case XML_ResponseTimeoutTimerInterval:
 					ResponseTimeoutTimerInterval = (int)((double)entry.Value);
@@ -522,8 +528,10 @@ namespace CommonLibrary.IO
 					asyncReceiveCallback,
 					receiveBuffer);
 			}
-			catch (SocketException)
+			catch (SocketException ex)
 			{
+				receiving = false;
+				Debugging.TRACE_EVENT(TraceEventType.Warning, Globals.warningHandle, className + TAG + ": SocketException caught - " + ex.ToString());
 			}
 			catch (Exception ex)
 			{
@@ -711,21 +719,10 @@ namespace CommonLibrary.IO
 
 				try
 				{
-					// read one byte at a time looking for the terminating zero byte
-					int i = 0;
-					// Received length is taken as the position of the first zero byte, scanning
-					// from index 0 rather than from StopIndex.
-					for (i = 0; i < receiveBuffer.Buffer.Length; ++i)
-					{
-						// check for zero terminator.
-						if (receiveBuffer.Buffer[i] == 0)
-						{
-							// found the zero terminator.
-							break;
-						}
-					}
-
-					int charactersReceived = i;
+					// The received length is taken from EndReceiveFrom, which also completes the
+					// loopback receive.
+					EndPoint senderEndPoint = RemoteEndPoint;
+					int charactersReceived = receiveBuffer.WorkSocket.EndReceiveFrom(ar, ref senderEndPoint);
 					receiveBuffer.StopIndex += charactersReceived;
 					processReceiveBuffer();
 				}
@@ -895,6 +892,7 @@ namespace CommonLibrary.IO
 
 								// Every WILL, WONT, DO or DONT option gets a three-byte reply:
 								// IAC, then a verb, then the same option code.
+								byte[] lastCommandData = lastTerminalData;
 								WriteByte(Verbs.IAC);
 
 								// try and be subservient :)
@@ -919,6 +917,8 @@ namespace CommonLibrary.IO
 								}
 
 								WriteByte((byte)optionCode);
+								// the last command, not the reply, stays the data resent on timeout
+								lastTerminalData = lastCommandData;
 
 								break;
 						}
