@@ -107,7 +107,10 @@ namespace CommonLibrary.Protocol
     {
       string methodName = "::GetHashCode";
       Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
-      return base.GetHashCode();
+      int hash = DataLength;
+      for (int i = 0; i < DataLength; i++)
+        hash = unchecked(hash * 31 + Data[i]);
+      return hash;
     }
     #endregion
 
