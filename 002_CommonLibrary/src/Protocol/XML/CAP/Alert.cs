@@ -432,7 +432,7 @@ namespace CommonLibrary.Protocol.XML.CAP
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.MAX_TRACE, className + "::" + "GetHashCode");
 
-            return base.GetHashCode() + (int)System.DateTime.Now.ToBinary();
+            return (Identifier ?? string.Empty).GetHashCode();
         }
 
         /// <summary>
