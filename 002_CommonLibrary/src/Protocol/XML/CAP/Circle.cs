@@ -220,7 +220,7 @@ namespace CommonLibrary.Protocol.XML.CAP
 		{
 			const string MethodName = "::GetHashCode";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.MyEventEntry.Component, className + MethodName);
-			return (base.GetHashCode() + (int)DateTime.Now.ToBinary());
+			return (((this.Center.X.GetHashCode() * 31) ^ this.Center.Y.GetHashCode()) * 31 ^ this.Radius);
 		}
 
 		/// <summary>
