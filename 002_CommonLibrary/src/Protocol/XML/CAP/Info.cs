@@ -424,9 +424,17 @@ namespace CommonLibrary.Protocol.XML.CAP
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,
                 16, className + methodName);
 
-            // The value depends on the current time as well as on the base hash, so two calls on
-            // the same object can return different numbers.
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            // The value is built from string fields that Equals compares exactly, so equal
+            // objects give the same number.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Language != null ? Language.GetHashCode() : 0);
+                hash = hash * 31 + (Category != null ? Category.GetHashCode() : 0);
+                hash = hash * 31 + (Event != null ? Event.GetHashCode() : 0);
+                hash = hash * 31 + (Headline != null ? Headline.GetHashCode() : 0);
+                return hash;
+            }
         }
 
         /// <summary>
