@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Xml.Serialization;
 
 using CommonLibrary.BaseTypes;
@@ -13,9 +14,7 @@ public class Polygon : JsonSerializableBase
 {
   #region Class Members Declarations
   private const string XML_polygon = "polygon";
-#if DEBUG
   private const string className = "Polygon";
-#endif
   #endregion
 
   [XmlIgnore]
@@ -70,15 +69,15 @@ public class Polygon : JsonSerializableBase
     string builder = string.Empty;
 
     foreach ( PointD pair in CoordinatePairs ) {
-      builder = builder + pair.X.ToString() + "," + pair.Y.ToString() + " ";
+      builder = builder + pair.X.ToString( CultureInfo.InvariantCulture ) + "," + pair.Y.ToString( CultureInfo.InvariantCulture ) + " ";
     }
 
     return builder.Remove( builder.LastIndexOf( ' ' ) );
   }
 
   public static bool TryParse( string value, out List<PointD> coordinatePairs ) {
-#if DEBUG
     string procName = "::TryParse";
+#if DEBUG
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
 
@@ -173,9 +172,9 @@ public class Polygon : JsonSerializableBase
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
 
-    Int64 hashCode = base.GetHashCode() + DateTime.Now.ToBinary();
+    int hashCode = ( CoordinatePairs == null ) ? 0 : CoordinatePairs.Count;
 
-    return (int)hashCode;
+    return hashCode;
   }
   #endregion
   #endregion
@@ -226,8 +225,8 @@ public class Polygon : JsonSerializableBase
 
   #region From XmlSerializableBase
   protected override void ParseXml( System.Xml.XmlReader reader ) {
-#if DEBUG
     string procName = "::ParseXml";
+#if DEBUG
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
     switch ( reader.Name ) {
@@ -259,8 +258,8 @@ public class Polygon : JsonSerializableBase
   }
 
   protected override void FromHashtable( DictionaryEntry entry ) {
-#if DEBUG
     string procName = "::FromHashtable";
+#if DEBUG
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
     string key = (string)entry.Key;
