@@ -198,7 +198,9 @@ public class Resource : JsonSerializableBase
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
 
-    Int64 hashCode = base.GetHashCode() + DateTime.Now.ToBinary();
+    Int64 hashCode = ( ResourceDesc ?? string.Empty ).GetHashCode() ^ ( MimeType ?? string.Empty ).GetHashCode()
+      ^ ( Size ?? string.Empty ).GetHashCode() ^ ( Uri ?? string.Empty ).GetHashCode()
+      ^ ( DerefUri ?? string.Empty ).GetHashCode() ^ ( Digest ?? string.Empty ).GetHashCode();
 
     return (int)hashCode;
   }
@@ -256,8 +258,8 @@ public class Resource : JsonSerializableBase
 
   #region From XmlSerializableBase
   protected override void ParseXml( System.Xml.XmlReader reader ) {
-#if DEBUG
     string procName = "::ParseXml";
+#if DEBUG
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
     switch ( reader.Name ) {
@@ -316,8 +318,8 @@ public class Resource : JsonSerializableBase
   }
 
   protected override void FromHashtable( DictionaryEntry entry ) {
-#if DEBUG
     string procName = "::FromHashtable";
+#if DEBUG
     Debugging.TRACE_EVENT( TraceEventType.Verbose, Tracing.SourceIdentifier, className + procName );
 #endif
     string key = (string)entry.Key;
