@@ -120,7 +120,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return Attribute == null ? 0 : Attribute.GetHashCode();
         }
 
         /// <summary>
