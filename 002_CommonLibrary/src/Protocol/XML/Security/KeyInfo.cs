@@ -134,7 +134,13 @@ namespace CommonLibrary.Protocol.XML.Security
             string functionName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_SIP, className + functionName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            int hash = (KeyName ?? String.Empty).GetHashCode();
+            hash = unchecked(hash * 31 + (RetrievalMethod ?? String.Empty).GetHashCode());
+            hash = unchecked(hash * 31 + (PGPData ?? String.Empty).GetHashCode());
+            hash = unchecked(hash * 31 + (SPKIData ?? String.Empty).GetHashCode());
+            hash = unchecked(hash * 31 + (MgmtData ?? String.Empty).GetHashCode());
+            hash = unchecked(hash * 31 + (X509Data == null ? 0 : X509Data.GetHashCode()));
+            return hash;
         }
 
         /// <summary>
@@ -491,7 +497,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string functionName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_SIP, className + functionName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return unchecked((X509SubjectName ?? String.Empty).GetHashCode() * 31 + (X509Certificate ?? String.Empty).GetHashCode());
         }
 
         /// <summary>
