@@ -90,7 +90,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string functionName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_SIP, className + functionName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return (RSAKeyValue != null ? 1 : 0) + (DSAKeyValue != null ? 2 : 0);
         }
 
         /// <summary>
