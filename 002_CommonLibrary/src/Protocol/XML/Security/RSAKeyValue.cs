@@ -104,9 +104,14 @@ namespace CommonLibrary.Protocol.XML.Security
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_POINT, className + location);
 
-            // Clock-based hash: it changes on every call and does not follow Equals. Do not use
-            // RSAKeyValue as a hash key.
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            // Built from the same fields that Equals compares.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Modulus == null ? 0 : Modulus.GetHashCode());
+                hash = hash * 31 + (Exponent == null ? 0 : Exponent.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
