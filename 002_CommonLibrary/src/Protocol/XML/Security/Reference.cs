@@ -188,10 +188,8 @@ namespace CommonLibrary.Protocol.XML.Security
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_POINT, className + location);
 
-            // Adds the current clock reading, so the same instance returns a different hash on
-            // each call. Equal objects are not guaranteed equal hashes, so Reference is not usable
-            // as a dictionary or set key.
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            // Built from the fields that equals compares, so equal objects return equal hashes.
+            return (Uri ?? String.Empty).GetHashCode() ^ (DigestValue ?? String.Empty).GetHashCode();
         }
 
         /// <summary>
