@@ -200,9 +200,8 @@ namespace CommonLibrary.Protocol.XML.Security
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_POINT, className + location);
 
-            // Clock-based hash that changes per call and does not follow Equals. Do not use
-            // Signature as a hash key.
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            // Hash is taken from SignatureValue, which Equals also compares.
+            return this.SignatureValue == null ? 0 : this.SignatureValue.GetHashCode();
         }
 
         /// <summary>
