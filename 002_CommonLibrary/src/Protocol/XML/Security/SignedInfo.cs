@@ -180,7 +180,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Colors.Green, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return Reference == null ? 0 : Reference.Length;
         }
 
         /// <summary>
