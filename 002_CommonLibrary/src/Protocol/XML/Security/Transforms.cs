@@ -158,7 +158,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Colors.Green, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return (Transform == null) ? 0 : Transform.Length;
         }
 
         /// <summary>
@@ -192,6 +192,7 @@ namespace CommonLibrary.Protocol.XML.Security
                 // for a similar one. The break ends only the inner loop.
                 for (int inner = 0; inner < transforms.Transform.Length; inner++)
                 {
+                    isFound = false;
                     for (int outer = 0; outer < Transform.Length; outer++)
                     {
                         if (Transform[outer].IsSimilar(transforms.Transform[inner]))
@@ -201,6 +202,11 @@ namespace CommonLibrary.Protocol.XML.Security
 
                             break;
                         }
+                    }
+
+                    if (!isFound)
+                    {
+                        return false;
                     }
                 }
 
