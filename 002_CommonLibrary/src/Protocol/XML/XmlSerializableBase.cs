@@ -53,7 +53,8 @@ namespace CommonLibrary.Protocol.XML
         /// <summary>
         /// The reader must already sit on the start element to be read. Its name and namespace
         /// become the root the serializer expects, so a type can be read from an element whose name
-        /// differs from its XmlRoot. A new XmlSerializer is built on every call.
+        /// differs from its XmlRoot. The XmlSerializer is built once per type, root name and
+        /// namespace and then reused.
         /// </summary>
         public static object DeserializeObject(XmlReader reader, Type type)
         {
@@ -68,8 +69,25 @@ namespace CommonLibrary.Protocol.XML
             XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
             xmlOverrides.Add(type, xmlAttributes);
 
-            XmlSerializer dser = new XmlSerializer(type, xmlOverrides);
+            XmlSerializer dser = GetCachedSerializer(type, xmlOverrides, xmlRootAttribute.ElementName, xmlRootAttribute.Namespace);
             return dser.Deserialize(reader);
+        }
+
+        private static readonly Dictionary<string, XmlSerializer> serializerCache = new Dictionary<string, XmlSerializer>();
+
+        private static XmlSerializer GetCachedSerializer(Type type, XmlAttributeOverrides xmlOverrides, string rootName, string rootNamespace)
+        {
+            string key = type.AssemblyQualifiedName + "|" + rootName + "|" + (rootNamespace == null ? "-" : "+" + rootNamespace);
+            lock (serializerCache)
+            {
+                XmlSerializer serializer;
+                if (!serializerCache.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(type, xmlOverrides);
+                    serializerCache.Add(key, serializer);
+                }
+                return serializer;
+            }
         }
 
         /// <summary>
@@ -88,7 +106,7 @@ namespace CommonLibrary.Protocol.XML
             XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
             xmlOverrides.Add(type, xmlAttributes);
 
-            XmlSerializer dser = new XmlSerializer(type, xmlOverrides);
+            XmlSerializer dser = GetCachedSerializer(type, xmlOverrides, rootElementName, null);
             dser.Serialize(xmlWriter, obj, ns);
         }
 
@@ -130,6 +148,20 @@ namespace CommonLibrary.Protocol.XML
         }
 
         /// <summary>
+        /// XmlSerializer expects the whole element to be read, so the end tag, or the self-closing
+        /// tag, that ReadXml(reader) stops on is read past here. The ParseXml methods that call
+        /// ReadXml(reader) for a child element read on from that end tag themselves.
+        /// </summary>
+        void IXmlSerializable.ReadXml(XmlReader reader)
+        {
+            ReadXml(reader);
+            if (reader.NodeType == XmlNodeType.EndElement || reader.IsEmptyElement)
+            {
+                reader.Read();
+            }
+        }
+
+        /// <summary>
         /// This virtual method is used to parse the XML elements to private class properties such that
         /// this data can be presented to outside websites or applications through these properties.
         /// </summary>
@@ -144,6 +176,10 @@ namespace CommonLibrary.Protocol.XML
                 // MoveToContent skips the declaration and whitespace. The first Read then moves
                 // past the outer element, so the outer element itself is never handed to ParseXml.
                 reader.MoveToContent();
+                if (reader.IsEmptyElement)
+                {
+                    return;
+                }
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
