@@ -809,10 +809,11 @@ namespace CommonLibrary.Servers
 					Debugging.TRACE_EVENT(TraceEventType.Critical, Debugging.Constants.TRACE_EVENT_INFORMATION, className + methodName + ":OPTIONS: " + requestStringLine);
 					OnClientRequestReceived(requestState.HttpListenerContext.Request, requestState.RequestString);
 					break;
-				// Other methods get no handler call, so no response is posted and no new
-				// BeginGetContext is issued, and listening does not resume for this request path.
+				// Other methods get no handler call; a Method Not Allowed response is posted here,
+				// which also resumes or stops listening according to AutoReset.
 				default:
 					Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.Constants.TRACE_EVENT_WARNING, className + methodName + ": " + "HttpMethod not supported: " + requestState.HttpListenerContext.Request.HttpMethod);
+					PostResponse((int)HttpStatusCode.MethodNotAllowed, "Method Not Allowed", string.Empty);
 					break;
 			}
 
