@@ -235,14 +235,24 @@ namespace CommonLibrary.Servers
 
                         try
                         {
-                            // Handshake failures other than cancellation are not caught here and
-                            // fault the accept task, which stops accepting.
+                            // I/O failures during the handshake drop that client only; the loop
+                            // keeps accepting.
                             createWebSocket(client);
                         }
                         catch (OperationCanceledException ex)
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Information, 8, className + methodName + ": " + ex.Message);
                             return;
+                        }
+                        catch (IOException ex)
+                        {
+                            Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.EventIdEnum.GenericWarning, className + methodName + ": " + ex.Message);
+                            client.Close();
+                        }
+                        catch (SocketException ex)
+                        {
+                            Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.EventIdEnum.GenericWarning, className + methodName + ": " + ex.Message);
+                            client.Close();
                         }
                     }
                 }, cancellationToken);
