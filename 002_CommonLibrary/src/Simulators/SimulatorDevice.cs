@@ -162,7 +162,7 @@ namespace CommonLibrary.Simulators
                 bytesProcessed = 0;
 
                 // Check for the start of a message.
-                if (IsStartOfMessage(dataBuffer[savedStartIndex]))
+                if (IsStartOfMessage(dataBuffer[startIndex]))
                 {
                     // The command stays null in this method, so this catch always logs "unknown
                     // command".
@@ -195,9 +195,6 @@ namespace CommonLibrary.Simulators
                             className + routine + text);
                     }
                 }
-                // Increment the saved start index.
-                savedStartIndex++;
-
                 // Terminate the loop if no data remains to be processed.
                 if (bytesProcessed == 0)
                 {
@@ -224,8 +221,8 @@ namespace CommonLibrary.Simulators
                 Debugging.TRC_LVL.COMMUNICATIONS,
                 className + routine + ": complete");
 
-            // The result is computed from the two indexes as they stand after the loop.
-            return savedStartIndex - startIndex;
+            // The result is the number of bytes consumed since the saved start index.
+            return startIndex - savedStartIndex;
         }
 
         // Required to process messages received by the port's UnsolicitedDataReceived subscription.
