@@ -107,8 +107,7 @@ namespace CommonLibrary
         {
             const string methodName = "::Read";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, new System.Diagnostics.StackTrace(new System.Diagnostics.StackFrame(true)), className + methodName);
-            // Returns null on a closed socket, and callers comparing with "" would then loop
-            // without end.
+            // Returns null on a closed socket, which the draining loops treat as the end.
             if (!tcpSocket.Connected) return null;
             StringBuilder sb = new StringBuilder();
             // Always waits at least one pause, so an idle line returns "" after about TimeOutMs.
@@ -144,7 +143,7 @@ namespace CommonLibrary
             {
                 s = Read();
                 Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, new System.Diagnostics.StackTrace(new System.Diagnostics.StackFrame(true)), s);
-            } while (s != "");
+            } while (!string.IsNullOrEmpty(s));
         }
 
         public void Rename(string path, string oldProcessName, string newProcessName)
@@ -164,7 +163,7 @@ namespace CommonLibrary
             {
                 s = Read();
                 Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, new System.Diagnostics.StackTrace(new System.Diagnostics.StackFrame(true)), s);
-            } while (s != "");
+            } while (!string.IsNullOrEmpty(s));
         }
 
         public void KillProcess(string processName)
@@ -188,7 +187,7 @@ namespace CommonLibrary
                 for (int i = 0; i < tokens.Length; i++)
                 {
                     // Make sure that we do not shoot ourself in the foot...
-                    if (!tokens[i].Contains("grep") && tokens[i] != "")
+                    if (!tokens[i].Contains("grep") && tokens[i] != "" && tokens[i].IndexOf("root") > 1)
                     {
                         // ps has output layout such as:
                         //
@@ -212,7 +211,7 @@ namespace CommonLibrary
             {
                 s = Read();
                 Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, new System.Diagnostics.StackTrace(new System.Diagnostics.StackFrame(true)), s);
-            } while (s != "");
+            } while (!string.IsNullOrEmpty(s));
         }
 
         /// <summary>
