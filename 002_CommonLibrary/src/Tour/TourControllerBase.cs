@@ -415,6 +415,12 @@ namespace CommonLibrary.Tour
                 return;
             }
 
+            // A stopped tour never starts the dwell timer.
+            if (this.IsRunning == false)
+            {
+                return;
+            }
+
             // While the dwell timer is still counting, further property changes do not restart it.
             if (this.TourPointComplete() == false)
             {
@@ -510,8 +516,16 @@ namespace CommonLibrary.Tour
             Debugging.TRACE_EVENT(TraceEventType.Verbose, ApplicationData.EventIdPanTilt, methodName);
 
             // Advances at least once, then keeps advancing past rows whose Enabled is false.
+            int steps = 0;
             do
             {
+                // A full pass with no enabled row ends the tour.
+                if (++steps > this.Count)
+                {
+                    this.StopTour();
+                    return;
+                }
+
                 this.TableIndex++;
 
                 if (this.TableIndex >= this.Count)
