@@ -480,7 +480,9 @@ namespace CommonLibrary.Tour
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRC_LVL.SUBROUTINE, className + routine);
 
             // This moves the reader one node forward. For an empty element, such as <Name/>, the
-            // next node is not text and the result is an empty string.
+            // reader is not moved and the result is an empty string.
+            if (reader.IsEmptyElement)
+                return string.Empty;
             reader.Read();
             if (reader.NodeType != XmlNodeType.Text)
                 return string.Empty;
