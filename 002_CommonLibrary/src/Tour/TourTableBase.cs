@@ -25,8 +25,8 @@ namespace CommonLibrary.Tour
         public event System.EventHandler<TourPointChangeEventArgs> TourPointChanged;
 
         /// <summary>
-        /// This name is used both as the end tag that stops ReadXml and as the element name each
-        /// row is written in.
+        /// This name is the element name each row is written in. ReadXml stops at the end tag of
+        /// the element it starts on, whatever its name.
         /// </summary>
         protected string ReadXmlEndElementName { get; set; }
 
@@ -171,6 +171,13 @@ namespace CommonLibrary.Tour
                 // end the loop early.
                 reader.MoveToContent();
 
+                int startDepth = reader.Depth;
+                if (reader.NodeType == XmlNodeType.Element && reader.IsEmptyElement)
+                {
+                    reader.Read();
+                    return;
+                }
+
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
@@ -180,8 +187,9 @@ namespace CommonLibrary.Tour
                         // Element text is only traced; no rows are created from the XML.
                         Debugging.TRACE_EVENT(TraceEventType.Information, ApplicationData.EventIdPanTilt, methodName + ": " + reader.Name + ": " + GetXmlText(reader));
                     }
-                    else if (reader.NodeType == XmlNodeType.EndElement && reader.Name == endElementName)
+                    else if (reader.NodeType == XmlNodeType.EndElement && reader.Depth <= startDepth)
                     {
+                        reader.Read();
                         break;
                     }
                 }
@@ -397,8 +405,13 @@ namespace CommonLibrary.Tour
             const string methodName = className + "::GetXmlText";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, ApplicationData.EventIdPanTilt, methodName);
                                   
-            // Moves the reader forward one node; for an empty element this leaves it past the
-            // start tag and returns an empty string.
+            // Moves the reader forward one node; for an empty element the reader is not moved and
+            // the result is an empty string.
+            if (reader.IsEmptyElement)
+            {
+                return string.Empty;
+            }
+
             reader.Read();
             if (reader.NodeType != XmlNodeType.Text)
             {
