@@ -50,9 +50,9 @@ namespace CommonLibrary.Utilities
 
   
         /// <summary>
-        /// Fires at most once per interval, measured from the previous call, using the latest
-        /// action and param. Example: interval 500 and a call 200 ms after the last one gives a 300
-        /// ms timer.
+        /// Fires at most once per interval, measured from the call that began the current interval,
+        /// using the latest action and param. Example: interval 500 and a call 200 ms into the
+        /// current interval gives a 300 ms timer.
         /// </summary>
         public void Throttle(int interval, Action<object> action,
                            object param = null,
@@ -60,6 +60,8 @@ namespace CommonLibrary.Utilities
                            Dispatcher disp = null)
         {
  
+            // A call made while an execution is pending stays in that execution's interval.
+            var pending = timer != null;
             timer?.Stop();
             timer = null;
             if (disp == null)
@@ -68,11 +70,14 @@ namespace CommonLibrary.Utilities
             // UTC is used so that local clock changes such as daylight saving do not distort the
             // elapsed time.
             var curTime = DateTime.UtcNow;
+            var newWindow = !pending && curTime.Subtract(timerStarted).TotalMilliseconds >= interval;
 
             // if timeout is not up yet - adjust timeout to fire 
             // with potentially new Action parameters           
             if (curTime.Subtract(timerStarted).TotalMilliseconds < interval)
                 interval -= (int) curTime.Subtract(timerStarted).TotalMilliseconds;
+            else if (pending)
+                interval = 1;
            
 
             timer = new DispatcherTimer(TimeSpan.FromMilliseconds(interval), priority, (s, e) =>
@@ -87,9 +92,10 @@ namespace CommonLibrary.Utilities
             }, disp);
 
             timer.Start();
-            // Recorded only after the timer starts. The initial value of one year ago makes the
-            // first call use the full interval.
-            timerStarted = curTime;
+            // Recorded only after the timer starts, and only when a new interval begins. The initial
+            // value of one year ago makes the first call use the full interval.
+            if (newWindow)
+                timerStarted = curTime;
             
         }
     }
