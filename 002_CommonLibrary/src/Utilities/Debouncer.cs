@@ -27,7 +27,7 @@ namespace CommonLibrary.Utilities
         public void Debounce(int interval, Action action)
         {
             timer?.Stop();
-            // The old timer is stopped but not disposed. The null check in the handler keeps a
+            // The old timer is stopped but not disposed. The sender check in the handler keeps a
             // late tick from the old timer from running its action.
             timer = default;
 
@@ -35,9 +35,8 @@ namespace CommonLibrary.Utilities
 
             timer.Elapsed += new ElapsedEventHandler((object s, ElapsedEventArgs e) =>
             {
-                // A non-null field could be a newer timer, since the closure reads the field
-                // rather than the timer it created.
-                if (timer == default) return;
+                // A tick from a timer other than the current one is ignored.
+                if (timer != s) return;
                 timer?.Stop();
                 timer = default;
 
@@ -48,7 +47,8 @@ namespace CommonLibrary.Utilities
 
         /// <summary>
         /// Executes <paramref name="action"/> after <paramref name="interval"/> milliseconds, shortened by the
-        /// time passed since the previous call; each call replaces the pending action.
+        /// time passed since the call that began the current interval; each call replaces the pending
+        /// action.
         /// </summary>
         /// <param name="interval"> in milliseconds, the least time between two executions.</param>
         /// <param name="action">the action to execute.</param>
@@ -58,33 +58,40 @@ namespace CommonLibrary.Utilities
         public void Throttle(int interval, Action action, object param = default,
             DispatcherPriority priority = DispatcherPriority.ApplicationIdle, Dispatcher disp = null)
         {
+            // A call made while an execution is pending stays in that execution's interval.
+            var pending = timer != null;
             timer?.Stop();
             timer = default;
-            // The dispatcher is resolved, but the action runs on a timer thread-pool thread, not
-            // through the dispatcher.
-            if (disp == null) disp = Dispatcher.CurrentDispatcher;
+            // The action runs through the given dispatcher, or the calling thread's one if it has
+            // one, at the given priority; without a dispatcher it runs on the timer thread.
+            if (disp == null) disp = Dispatcher.FromThread(Thread.CurrentThread);
             var now = DateTime.UtcNow;
+            var newWindow = !pending && now.Subtract(timerStarted).TotalMilliseconds >= interval;
 
-            // The wait is shortened by the time since the last call. For example, interval 500
-            // with the last call 200 ms ago gives a 300 ms wait; a call 600 ms later waits the
-            // full 500 ms.
+            // The wait is shortened by the time since the call that began the current interval.
+            // For example, interval 500 with that call 200 ms ago gives a 300 ms wait; a call
+            // 600 ms later waits the full 500 ms.
             if (now.Subtract(timerStarted).TotalMilliseconds < interval)
                 interval -= (int)now.Subtract(timerStarted).TotalMilliseconds;
+            else if (pending)
+                interval = 1;
 
             timer = new System.Timers.Timer(interval);
 
             timer.Elapsed += new ElapsedEventHandler((object s, ElapsedEventArgs e) =>
             {
-                if (timer == default) return;
+                if (timer != s) return;
                 timer?.Stop();
                 timer = default;
 
-                action();
+                if (disp == null) action();
+                else disp.BeginInvoke(action, priority);
             });
             timer.Start();
-            // The time of this call is recorded, not the time of the last execution, so frequent
-            // calls keep shortening the next wait.
-            this.timerStarted = now;
+            // The time of this call is recorded only when a new interval begins, so frequent calls
+            // do not push the next execution back.
+            if (newWindow)
+                this.timerStarted = now;
         }
 
         /// <summary>
