@@ -29,8 +29,7 @@ namespace CommonLibrary.Utilities
         private const string XML_IntervalTimeString = "IntervalTimeString";
 
         /// <summary>
-        /// A random value fixed at construction, so equal instances usually have different hash
-        /// codes and mutating an instance never changes its hash.
+        /// A random value fixed at construction.
         /// </summary>
         private int hash;
 
@@ -180,7 +179,7 @@ namespace CommonLibrary.Utilities
             Ticks = TimeSpan.FromSeconds(totalSeconds).Ticks;
             StartTicks = 0L; 
 
-            StopTicks = TimeSpan.FromSeconds(currentIntervalSeconds).Ticks;
+            IntervalTicks = TimeSpan.FromSeconds(currentIntervalSeconds).Ticks;
         }
 
 
@@ -306,11 +305,10 @@ namespace CommonLibrary.Utilities
                 return false;
             }
 
-            // base is object, so this compares references and only returns true for the same
-            // instance.
-            if (!base.Equals(value))
+            // The same instance is always equal to itself; otherwise the state is compared.
+            if (ReferenceEquals(this, value))
             {
-                return false;
+                return true;
             }
 
             return equals(this, value);
@@ -485,7 +483,15 @@ namespace CommonLibrary.Utilities
             const string methodName = className + "::" + "GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
 
-            return hash;
+            unchecked
+            {
+                int result = _ticks.GetHashCode();
+                result = result * 31 + Count;
+                result = result * 31 + StartTicks.GetHashCode();
+                result = result * 31 + StopTicks.GetHashCode();
+                result = result * 31 + IsRunning.GetHashCode();
+                return result;
+            }
         }
 
         public override string ToString()
