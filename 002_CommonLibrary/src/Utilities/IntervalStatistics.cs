@@ -329,8 +329,8 @@ namespace CommonLibrary.Utilities
         }
 
         /// <summary>
-        /// base.Equals(IntervalBase) compares references, so this returns true only for the same
-        /// instance.
+        /// Compares the same values as Equals(object), so distinct instances with identical values
+        /// are equal.
         /// </summary>
         public virtual bool Equals(IntervalStatistics value)
         {
@@ -341,9 +341,9 @@ namespace CommonLibrary.Utilities
                 return false;
             }
 
-            if (!base.Equals(value))
+            if (ReferenceEquals(this, value))
             {
-                return false;
+                return true;
             }
 
             return equals(this, value);
