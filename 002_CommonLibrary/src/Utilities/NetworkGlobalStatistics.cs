@@ -575,7 +575,7 @@ namespace CommonLibrary.Utilities {
       receivedPacketsWithAddressErrors = 0;
       receivedPacketsWithHeadersErrors = 0;
       receivedPacketsWithUnknownProtocol = 0;
-      // This value is chosen once per instance and is what GetHashCode returns.
+      // This value is chosen once per instance.
       hash = new Random().Next();
     } // NetworkGlobalStatistics()
     // =========================================================================
@@ -629,8 +629,8 @@ namespace CommonLibrary.Utilities {
       if (value == null) {
         return false;
       }
-      if (!base.Equals(value)) {
-        return false;
+      if (ReferenceEquals(this, value)) {
+        return true;
       }
 
       // Done...
@@ -911,8 +911,8 @@ namespace CommonLibrary.Utilities {
       string procName = @"::GetHashCode";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className+procName);
 
-      // The value comes from the constructor and does not depend on the stored counters.
-      return hash;
+      // The value is derived from the stored counters, so equal objects give equal hash codes.
+      return ToString().GetHashCode();
     } // GetHashCode()
 
     /// <summary>
