@@ -207,7 +207,7 @@ namespace CommonLibrary.Utilities
       }
 
       /// <summary>
-      /// The base check runs before the counter comparison, so both must hold for a true result.
+      /// The base check runs before the counter comparison, and either holding gives a true result.
       /// </summary>
       public virtual bool Equals( NetworkInterfaceStatistics value ) {
          string scopeName = "::Equals";
@@ -217,8 +217,8 @@ namespace CommonLibrary.Utilities
             return false;
          }
          // Compare the base classes
-         if ( ! base.Equals( value ) ) {
-            return false;
+         if ( base.Equals( value ) ) {
+            return true;
          }
          return equals( this, value );
       }
@@ -363,6 +363,11 @@ namespace CommonLibrary.Utilities
          string scopeName = "::GetHashCode";
          Debugging.TRACE_EVENT( TraceEventType.Verbose, TRACE_VERBOSE_ID,
                                 className + scopeName );
+         hash = ( bytesReceived ^ bytesSent ^ incomingPacketsDiscarded ^
+                  incomingPacketsWithErrors ^ incomingUnknownProtocolPackets ^
+                  nonUnicastPacketsReceived ^ nonUnicastPacketsSent ^
+                  outgoingPacketsDiscarded ^ outgoingPacketsWithErrors ^
+                  outputQueueLength ^ unicastPacketsReceived ^ unicastPacketsSent ).GetHashCode();
          return hash;
       }
 
