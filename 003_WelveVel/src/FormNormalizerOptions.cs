@@ -103,10 +103,13 @@ namespace WelveVel
             this.recordingDelayUserControl.RecordingDelay = Properties.Settings.Default.SettingRecordingDelay;
 
             // Determine fade in/out values and update the user interface
-            this.fadeInOutUserControl.EffectEnabled = Properties.Settings.Default.SettingFadeInOutEnabled;
+            this.audioNormalizer.FadeInOutEnabled = Properties.Settings.Default.SettingFadeInOutEnabled;
+            this.fadeInOutUserControl.EffectEnabled = this.audioNormalizer.FadeInOutEnabled;
             this.fadeIn = Properties.Settings.Default.SettingFadeIn;
+            this.audioNormalizer.FadeIn = this.fadeIn;
             this.fadeInOutUserControl.FadeIn = this.fadeIn;
             this.fadeOut = Properties.Settings.Default.SettingFadeOut;
+            this.audioNormalizer.FadeOut = this.fadeOut;
             this.fadeInOutUserControl.FadeOut = this.fadeOut;
         }
 
@@ -484,6 +487,13 @@ namespace WelveVel
             this.Controls.SetChildIndex(this.PanelMain, 0);
             this.Controls.SetChildIndex(this.buttonCancel, 0);
             this.Controls.SetChildIndex(this.buttonOk, 0);
+            this.resamplerUserControl.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.resamplerUserControl_PropertyChanged);
+            this.normalizerUserControl.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.normalizerUserControl_PropertyChanged);
+            this.trimUserControl.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.trimUserControl_PropertyChanged);
+            this.compressorUserControl.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.compressorUserControl_PropertyChanged);
+            this.filterBaseUserControlLpf.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.filterBaseUserControlLpf_PropertyChanged);
+            this.filterBaseUserControlHpf.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.filterBaseUserControlHpf_PropertyChanged);
+            this.fadeInOutUserControl.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.fadeInOutUserControl_PropertyChanged);
             this.PanelMain.ResumeLayout(false);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
