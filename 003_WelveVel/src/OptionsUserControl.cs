@@ -203,14 +203,15 @@ namespace WelveVel
             // is suspended so the clear and the add cause a single relayout.
             PanelOptionDetails.SuspendLayout();
             PanelOptionDetails.Controls.Clear();
-            // General node, Environment page or Debug page all show the Environment page when it
-            // exists; otherwise they fall back to the Debug page. Because this branch matches
+            // General node or Environment page show the Environment page when it exists; otherwise
+            // they, and the Debug page, fall back to the Debug page. Because this branch matches
             // first, the Environment and Debug branches below are only reached when its conditions
             // fail.
             if (((optionDetailsGeneralEnvironmentUserControl != null)
                 && (e.Node.Text == optionDetailsGeneralEnvironmentUserControl.Title))
                 || ((optionDetailsGeneralDebugUserControl != null)
-                && (e.Node.Text == optionDetailsGeneralDebugUserControl.Title))
+                && (e.Node.Text == optionDetailsGeneralDebugUserControl.Title)
+                && (optionDetailsGeneralEnvironmentUserControl == null))
                 || ((treeNodeEnvironment != null)
                     && e.Node.Text == treeNodeEnvironment.Text && e.Node.Parent == null))
             {
