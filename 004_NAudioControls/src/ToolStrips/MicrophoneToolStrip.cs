@@ -514,8 +514,10 @@ namespace NAudioControls.ToolStrips
 			{
 				this.currentMicrophoneProperties = null;
 
-				// Only the field is cleared. Any subscription already added to MaximumCalculated
-				// stays on the manager.
+				// Any subscription already added to MaximumCalculated is removed before the field
+				// is cleared.
+				if (this.microphoneManager != null)
+					this.microphoneManager.MaximumCalculated -= this.eventHandlerMicrophoneManagerMaximumCalculated;
 				this.eventHandlerMicrophoneManagerMaximumCalculated = null;
 
 				this.volumeControl = null;
@@ -535,6 +537,7 @@ namespace NAudioControls.ToolStrips
 			// PropertyChanged retries the connection.
 			this.currentMicrophoneProperties = null;
 
+			this.microphoneManager.MaximumCalculated -= this.eventHandlerMicrophoneManagerMaximumCalculated;
 			this.eventHandlerMicrophoneManagerMaximumCalculated = null;
 
 			this.volumeControl = null;
@@ -597,6 +600,7 @@ namespace NAudioControls.ToolStrips
 			if (this.microphoneManager != null)
 			{
 				this.microphoneManager.PropertyChanged -= this.eventHandlerMicrophoneManagerPropertyChanged;
+				this.microphoneManager.MaximumCalculated -= this.eventHandlerMicrophoneManagerMaximumCalculated;
 				this.microphoneManager = null;
 			}
 		}
@@ -1078,6 +1082,10 @@ namespace NAudioControls.ToolStrips
 		{
 			string methodName = "::comboBoxMicrophone_SelectedIndexChanged";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.TraceEventCode.function, className + methodName);
+
+			// No selection means there is no microphone to acquire.
+			if (this.comboBoxMicrophone.SelectedIndex < 0)
+				return;
 
 			// Make sure volumeControl gets updated.
 			MicrophoneDeviceManager.Instance.AcquireMicrophone(
