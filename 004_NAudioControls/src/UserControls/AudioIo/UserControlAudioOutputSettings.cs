@@ -206,9 +206,9 @@ namespace NAudioControls.UserControls.AudioIo
 				// and later removed from the singleton.
 				audioOutputDeviceManager.PropertyChanged += eventHandlerAudioOutputDeviceManagerPropertyChanged;
 			}
-			// With no wave-in devices at all, the lists are never built and the whole control
+			// With no wave-out devices at all, the lists are never built and the whole control
 			// starts disabled.
-			if (WaveIn.DeviceCount > 0)
+			if (WaveOut.DeviceCount > 0)
 			{
 				comboBoxAudioOutputInitialize();
 				comboBoxXpAudioInputInitialize();
