@@ -47,6 +47,27 @@ namespace Tests.Servers
 		}
 
 		[Fact]
+		public void ConnectionRenamesAFileWhenPsListsNoRootLine()
+		{
+			using (TelnetPeer peer = new TelnetPeer("admin", "s3cret"))
+			{
+				TelnetConnection connection = new TelnetConnection(Loopback.Address, peer.Port);
+				try
+				{
+					connection.Login("admin", "s3cret", 300);
+					File.WriteAllText(Path.Combine(peer.Folder, "daemon-7.old"), "x");
+
+					connection.Rename("", "daemon-7.old", "daemon-7.new");
+					Loopback.WaitUntil(() => File.Exists(Path.Combine(peer.Folder, "daemon-7.new")), "the renamed file");
+				}
+				finally
+				{
+					connection.Close();
+				}
+			}
+		}
+
+		[Fact]
 		public void ConnectionAgreesOnlyToSuppressGoAhead()
 		{
 			using (TelnetPeer peer = new TelnetPeer("admin", "s3cret"))
