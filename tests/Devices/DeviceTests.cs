@@ -117,6 +117,22 @@ namespace Tests.Devices
 		}
 
 		/// <summary>
+		/// Like EchoSimulator, but takes one request at a time, each up to the next "?".
+		/// </summary>
+		class RequestSimulator : EchoSimulator
+		{
+			public RequestSimulator(InterfaceSocketListener port) : base(port)
+			{
+			}
+
+			protected override int ProcessReceivedData(byte[] dataBuffer, int startIndex, int stopIndex)
+			{
+				int next = Array.IndexOf(dataBuffer, (byte)'?', startIndex + 1, stopIndex - startIndex - 1);
+				return base.ProcessReceivedData(dataBuffer, startIndex, (next < 0) ? stopIndex : next);
+			}
+		}
+
+		/// <summary>
 		/// The server side of a control protocol: acknowledges every request.
 		/// </summary>
 		class Acknowledger : NetworkControlListenerInterfaceDevice
@@ -393,6 +409,33 @@ namespace Tests.Devices
 		}
 
 		[Fact]
+		public void TerminalDeviceTalksWithStatusPollingTurnedOff()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (Console device = new Console(Loopback.Address, Loopback.PortOf(listener)))
+				{
+					var received = new BlockingCollection<string>();
+					device.TerminalDataReceived += (s, e) => received.Add(e.TerminalData);
+					device.StatusTimerInterval = 0;
+					device.Connect();
+					using (TcpClient server = Loopback.Accept(listener))
+					{
+						Loopback.Write(server.GetStream(), "ready> ");
+						string text;
+						Assert.True(received.TryTake(out text, 3000), "no terminal text");
+						Assert.Equal(ConnectionStateType.Connected, device.ConnectionState);
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
 		public void SimulatorDeviceAnswersItsMaster()
 		{
 			InterfaceSocketListener port = new InterfaceSocketListener();
@@ -409,6 +452,27 @@ namespace Tests.Devices
 					master.GetStream().ReadTimeout = 3000;
 					Loopback.Write(master.GetStream(), "?pump1");
 					Assert.Equal("!pump1", Loopback.ReadText(master.GetStream(), 6));
+				}
+			}
+		}
+
+		[Fact]
+		public void SimulatorDeviceAnswersEachRequestOfOneRead()
+		{
+			InterfaceSocketListener port = new InterfaceSocketListener();
+			port.Loopback = true;
+			port.NetworkProtocol = NetworkProtocolType.TCP;
+			port.RemoteIpAddress = Loopback.Address;
+			port.RemotePort = 0;
+			using (RequestSimulator device = new RequestSimulator(port))
+			{
+				device.Connect();
+				int listenPort = ((IPEndPoint)port.LocalEndPoint).Port;
+				using (TcpClient master = new TcpClient(Loopback.Address, listenPort))
+				{
+					master.GetStream().ReadTimeout = 3000;
+					Loopback.Write(master.GetStream(), "?pump1?pump2");
+					Assert.Equal("!pump1!pump2", Loopback.ReadText(master.GetStream(), 12));
 				}
 			}
 		}
@@ -468,6 +532,27 @@ namespace Tests.Devices
 		}
 
 		[Fact]
+		public void MulticastDeviceLoadedWithNoGroupsSendsNothing()
+		{
+			using (UdpClient broadcastPeer = Loopback.Udp())
+			using (UdpClient group1 = Loopback.Udp())
+			using (Fanout device = new Fanout())
+			{
+				device.NetworkProtocol = NetworkProtocolType.UDP;
+				device.SocketTimeOut = 200;
+				device.RemoteIpAddress = Loopback.Address;
+				device.RemotePort = Loopback.PortOf(broadcastPeer);
+				device.Connect();
+				device.AddEndPoint(new MulticastEndPoint(true, "g1", Loopback.Address, Loopback.PortOf(group1)));
+				device.FromHashtable(new System.Collections.Hashtable());
+
+				Assert.Equal(0, device.Send(new byte[] { 0x80, 0x60 }, 2));
+				Assert.Equal(0, broadcastPeer.Available);
+				Assert.Equal(0, group1.Available);
+			}
+		}
+
+		[Fact]
 		public void DiscoveryCollectsTheResponderAnswer()
 		{
 			int savedWait = DataManager.Instance.SettingDefaultDiscoveryResponseWaitTime;
@@ -499,6 +584,52 @@ namespace Tests.Devices
 					Assert.Equal("00:11:22:33:44:55", found.MacAddress);
 					Assert.Equal(5025, found.ControlPort);
 					Assert.Equal(NetworkDeviceDiscoveryStateType.Stopped, discovery.State);
+					discovery.Dispose();
+				}
+			}
+			finally
+			{
+				DataManager.Instance.SettingDefaultDiscoveryResponseWaitTime = savedWait;
+			}
+		}
+
+		[Fact]
+		public void DiscoveryStartedAgainWhileSearchingRunsTheNewSearch()
+		{
+			int savedWait = DataManager.Instance.SettingDefaultDiscoveryResponseWaitTime;
+			DataManager.Instance.SettingDefaultDiscoveryResponseWaitTime = 500;
+			try
+			{
+				using (UdpClient responder = Loopback.Udp())
+				{
+					System.Threading.Tasks.Task.Run(() =>
+					{
+						try
+						{
+							while (true)
+							{
+								IPEndPoint from = null;
+								responder.Receive(ref from);
+								responder.Send(Ascii("pump-7,00:11:22:33:44:55,5025"), 29, from);
+							}
+						}
+						catch (SocketException)
+						{
+						}
+						catch (ObjectDisposedException)
+						{
+						}
+					});
+					WhoDiscovery discovery = new WhoDiscovery();
+					discovery.ResponderPort = Loopback.PortOf(responder);
+					var done = new System.Threading.ManualResetEvent(false);
+					discovery.DiscoveryCompleted += (s, e) => { if (!e.Cancelled) done.Set(); };
+
+					discovery.StartDiscovery();
+					discovery.StartDiscovery();
+					Assert.True(done.WaitOne(5000), "the new search did not complete");
+					IDiscoveryResponse found = Assert.Single(discovery.DiscoveryResponseList);
+					Assert.Equal("pump-7", found.DeviceName);
 					discovery.Dispose();
 				}
 			}
