@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO.Ports;
+using System.Threading;
 using CommonLibrary.BaseTypes;
 using Xunit;
 
@@ -87,6 +89,16 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void SexagesimalMinutesMoveTheWholeAngle()
+        {
+            var angle = new SexagesimalDataType(-12.5);
+
+            angle.FractionalMinutes = 45.0;
+
+            Assert.Equal(-12.75, (double)angle, 6);
+        }
+
+        [Fact]
         public void CoordinatesParseNmeaFieldsAndSignedDegrees()
         {
             var latitude = new LatitudeCoordinateAngleDataType("4807.03800", "S");
@@ -97,6 +109,35 @@ namespace Tests.Library
             Assert.Equal(DirectionDataType.West, longitude.CoordinateDirection);
             Assert.Equal(-122.25, (double)longitude, 6);
             Assert.Equal("48° 7.03800' S", latitude.ToReallyLongString());
+        }
+
+        [Fact]
+        public void CoordinatesTakeTheTwoDigitsBeforeThePointAsWholeMinutes()
+        {
+            var latitude = new LatitudeCoordinateAngleDataType("4807.0380", "N");
+            var longitude = new LongitudeCoordinateAngleDataType("01131.0000", "E");
+            var angle = new CoordinateAngleDataType("4807.0380", "N");
+
+            Assert.Equal(48.1173, (double)latitude, 4);
+            Assert.Equal(11.516667, (double)longitude, 6);
+            Assert.Equal(48.1173, angle.CoordinateAngleInFractionalDegrees, 4);
+        }
+
+        [Fact]
+        public void CoordinatesReadNmeaMinutesUnderACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(-48.1173, (double)new LatitudeCoordinateAngleDataType("4807.03800", "S"), 4);
+                Assert.Equal(-11.516667, (double)new LongitudeCoordinateAngleDataType("01131.00000", "W"), 6);
+                Assert.Equal(48.1173, new CoordinateAngleDataType("4807.03800", "N").CoordinateAngleInFractionalDegrees, 4);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -170,6 +211,28 @@ namespace Tests.Library
             Assert.Equal("127.0.0.1", NetworkDeviceEndPoint.Parse("127.0.0.1").ToString());
             Assert.Throws<FormatException>(() => NetworkDeviceEndPoint.Parse("127.0.0.1:-1"));
             Assert.Throws<FormatException>(() => NetworkDeviceEndPoint.Parse("not an address:80"));
+        }
+
+        [Fact]
+        public void EndPointReadXmlStopsAtTheEndOfItsOwnElement()
+        {
+            var endPoint = new NetworkDeviceEndPoint();
+            var empty = new NetworkDeviceEndPoint();
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(
+                "<Device><Remote><Address>127.0.0.1</Address><Port>8080</Port></Remote><Local><Port>9</Port></Local></Device>")))
+            {
+                reader.ReadToDescendant("Remote");
+                endPoint.ReadXml(reader);
+            }
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(
+                "<Device><Remote /><Port>9</Port></Device>")))
+            {
+                reader.ReadToDescendant("Remote");
+                empty.ReadXml(reader);
+            }
+
+            Assert.Equal(8080, endPoint.Port);
+            Assert.Equal(0, empty.Port);
         }
 
         [Fact]
