@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Net.NetworkInformation;
+using CommonLibrary.BaseTypes;
+using CommonLibrary.Protocol;
 using CommonLibrary.Utilities;
 using Xunit;
 
@@ -45,6 +47,36 @@ namespace Tests.Library
             Assert.Equal("01:15", copy.TimeString);
             Assert.Equal(1, copy.Count);
             Assert.Equal(75 * second, copy.IntervalTicks);
+        }
+
+        [Fact]
+        public void IntervalStatisticsRestoreTheCurrentInterval()
+        {
+            var statistics = new IntervalStatistics(2, 120, 30, 40, 20);
+
+            Assert.Equal(30 * second, statistics.IntervalTicks);
+            Assert.Equal(120 * second, statistics.Ticks);
+        }
+
+        [Fact]
+        public void EqualValuesAreEqualThroughEachOverloadAndHashAlike()
+        {
+            var interval = new IntervalStatistics(2, 120, 30, 40, 20);
+            var intervalCopy = new IntervalStatistics(2, 120, 30, 40, 20);
+            var global = new NetworkGlobalStatistics(64, false, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21);
+            var globalCopy = new NetworkGlobalStatistics(64, false, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21);
+            var card = new NetworkInterfaceStatistics(1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
+            var cardCopy = new NetworkInterfaceStatistics(1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
+            var port = new SerialPortProperties("COM3", 9600);
+            var portCopy = new SerialPortProperties("COM3", 9600);
+            var message = new DeviceMessage("AB");
+            var messageCopy = new DeviceMessage("AB");
+
+            Assert.True(((IntervalBase)interval).Equals((IntervalBase)intervalCopy));
+            Assert.True(interval.Equals(intervalCopy));
+            Assert.True(global.Equals(globalCopy));
+            Assert.True(card.Equals(cardCopy));
+            Assert.Equal(5, new HashSet<object> { interval, intervalCopy, global, globalCopy, card, cardCopy, port, portCopy, message, messageCopy }.Count);
         }
 
         [Fact]
