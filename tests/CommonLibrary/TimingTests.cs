@@ -51,6 +51,23 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void DebouncerThrottleRunsDuringASteadyStreamOfCalls()
+        {
+            int runs = 0, runsWhileCalling;
+            using (var debouncer = new Debouncer())
+            {
+                for (int i = 0; i < 25; i++)
+                {
+                    debouncer.Throttle(300, () => Interlocked.Increment(ref runs));
+                    Thread.Sleep(50);
+                }
+                runsWhileCalling = runs;
+            }
+
+            Assert.True(runsWhileCalling >= 2);
+        }
+
+        [Fact]
         public void DispatcherDebounceRunsOnceOnTheDispatcherThreadWithItsParameter()
         {
             var results = new List<object>();
@@ -74,6 +91,38 @@ namespace Tests.Library
 
             Assert.Equal(new List<object> { 2 }, results);
             Assert.Equal(dispatcherThread, actionThread);
+        }
+
+        [Fact]
+        public void DispatcherThrottleRunsDuringASteadyStreamOfCalls()
+        {
+            int runs = 0, calls = 0, runsWhileCalling = 0;
+            var thread = new Thread(() =>
+            {
+                var dispatcher = Dispatcher.CurrentDispatcher;
+                var debouncer = new DebounceDispatcher();
+                // Twenty-five calls 40 ms apart, then a quiet spell longer than the interval before
+                // the shutdown, so no throttle tick is left pending.
+                var caller = new DispatcherTimer(TimeSpan.FromMilliseconds(50), DispatcherPriority.Normal, (s, e) =>
+                {
+                    calls++;
+                    if (calls <= 25)
+                        debouncer.Throttle(300, p => runs++, null, DispatcherPriority.Normal, dispatcher);
+                    if (calls == 25)
+                        runsWhileCalling = runs;
+                    if (calls == 38)
+                    {
+                        ((DispatcherTimer)s).Stop();
+                        dispatcher.InvokeShutdown();
+                    }
+                }, dispatcher);
+                caller.Start();
+                Dispatcher.Run();
+            });
+            thread.Start();
+            Assert.True(thread.Join(10000));
+
+            Assert.True(runsWhileCalling >= 2);
         }
 
         [Fact]
