@@ -160,6 +160,24 @@ namespace Tests.Controls
 			});
 		}
 
+		[Fact]
+		public void ClickSelectsAndFramesTheDeviceBehindOneThatIsNoLocationDevice()
+		{
+			WithNavigator(new[] { new LocationDevice("gate", 39.998, -104.997) }, (navigator, fleet, map) =>
+			{
+				fleet.AddDevice(new NetworkStreamInterfaceDevice { DeviceName = "pump-7", RemoteIpAddress = Tests.Ports.Loopback.Address });
+				fleet.MoveDevice(1, 0);
+
+				Mouse("OnMouseDown", map, new Point(302, 197));
+				Assert.Equal("gate", fleet.SelectedDevice.DeviceName);
+				using (Bitmap drawn = new Bitmap(map.Width, map.Height))
+				{
+					map.DrawToBitmap(drawn, new Rectangle(Point.Empty, map.Size));
+					Assert.Equal(Color.Yellow.ToArgb(), drawn.GetPixel(276, 182).ToArgb());
+				}
+			});
+		}
+
 		#region Rules the jobs rest on
 
 		[Fact]
