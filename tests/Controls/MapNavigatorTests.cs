@@ -205,6 +205,22 @@ namespace Tests.Controls
 		}
 
 		[Fact]
+		public void SelectModeCanBeChosenAfterReadOnlyIsSwitchedOff()
+		{
+			WithNavigator(new[] { new LocationDevice("gate", 39.998, -104.997) }, (navigator, fleet, map) =>
+			{
+				ToolStripControlHostCheckBox grab = (ToolStripControlHostCheckBox)Item(navigator, "toolStripControlHostCheckBoxGrab");
+				ToolStripControlHostCheckBox select = (ToolStripControlHostCheckBox)Item(navigator, "toolStripControlHostCheckBoxSelect");
+				navigator.ReadOnly = false;
+
+				Click(select.CheckBoxControl);
+				Assert.False(grab.Checked);
+				Mouse("OnMouseDown", map, new Point(302, 197));
+				Assert.Equal(0, fleet.SelectedDeviceIndex);
+			});
+		}
+
+		[Fact]
 		public void NavigatorReloadsItsMapsWhenTheSavedListChanges()
 		{
 			WithNavigator(new LocationDevice[0], (navigator, fleet, map) =>
