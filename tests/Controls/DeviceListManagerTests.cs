@@ -92,6 +92,23 @@ namespace Tests.Controls
 		}
 
 		[Fact]
+		public void ClosingTheListLeavesTheDevicesOfTheManagerUsable()
+		{
+			UiThread.Run(() =>
+			{
+				using (Fleet fleet = new Fleet(null))
+				{
+					using (DeviceListManagerUserControl manager = new DeviceListManagerUserControl())
+					{
+						manager.DeviceManager = fleet;
+						manager.LoadDeviceList();
+					}
+					Assert.False(((NetworkStreamInterfaceDevice)Assert.Single(fleet.DeviceList)).Disposed);
+				}
+			});
+		}
+
+		[Fact]
 		public void ListsDiscoveredDevicesAndAddsRemovesAndReordersDevices()
 		{
 			int savedWait = DataManager.Instance.SettingDefaultDiscoveryResponseWaitTime;
