@@ -62,6 +62,17 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void EmptyPolygonLeavesTheGeocodeAfterItToTheArea()
+        {
+            var alert = new Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>id-3</identifier><info><event>Fire</event><area><areaDesc>Hills</areaDesc>" +
+                "<polygon/><geocode><valueName>SAME</valueName><value>006109</value></geocode></area></info></alert>");
+
+            var area = alert.Info[0].Area[0];
+            Assert.Empty(area.Polygon.CoordinatePairs);
+            Assert.Equal("006109", area.Geocode[0].Value);
+        }
+
+        [Fact]
         public void SignedCap12SampleRoundTripsThroughJson()
         {
             var alert = new Alert(CapSamples.UsgsEarthquakeAlert);
@@ -170,6 +181,19 @@ namespace Tests.Library
             Assert.NotEqual(key, other);
             other.Exponent = "AQAB";
             Assert.Equal(key, other);
+        }
+
+        [Fact]
+        public void KeyValuesListedInOneElementAllReadThroughXmlSerializer()
+        {
+            var xml = "<ArrayOfRSAKeyValue><RSAKeyValue><Modulus>xpVvSZiG8a==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>" +
+                "<RSAKeyValue><Modulus>0nRsb2pQ9w==</Modulus><Exponent>AAAB</Exponent></RSAKeyValue></ArrayOfRSAKeyValue>";
+
+            var keys = XmlText.Read<RSAKeyValue[]>(xml);
+
+            Assert.Equal(2, keys.Length);
+            Assert.Equal("0nRsb2pQ9w==", keys[1].Modulus);
+            Assert.Equal("AAAB", keys[1].Exponent);
         }
     }
 }
