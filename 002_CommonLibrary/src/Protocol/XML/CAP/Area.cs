@@ -182,9 +182,9 @@ namespace CommonLibrary.Protocol.XML.CAP
 		{
 			const string MethodName = "::GetHashCode";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.MyEventEntry.Component, className + MethodName);
-			// The current time is added to the base hash, so one object gives a different hash on
-			// each call. Equal areas are not guaranteed equal hashes.
-			return (base.GetHashCode() + (int)DateTime.Now.ToBinary());
+			// The hash is taken from AreaDesc, which equals also compares, so equal areas give equal
+			// hashes.
+			return ((this.AreaDesc == null) ? 0 : this.AreaDesc.GetHashCode());
 		}
 
 		/// <summary>
