@@ -73,6 +73,39 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void EqualCapAndSignaturePartsHashAlike()
+        {
+            var first = new Alert(CapSamples.UsgsEarthquakeAlert);
+            var second = new Alert(CapSamples.UsgsEarthquakeAlert);
+            var shapes = "<alert><info><area><areaDesc>River</areaDesc><polygon>38.47,-120.14 38.34,-119.95 38.47,-120.14</polygon></area></info></alert>";
+            var pairs = new List<object[]>
+            {
+                new object[] { first, second },
+                new object[] { first.Info[0], second.Info[0] },
+                new object[] { first.Info[0].Area[0], second.Info[0].Area[0] },
+                new object[] { first.Info[0].Area[0].Circle, second.Info[0].Area[0].Circle },
+                new object[] { new Alert(shapes).Info[0].Area[0].Polygon, new Alert(shapes).Info[0].Area[0].Polygon },
+                new object[] { new Resource { Uri = "http://example.org/map" }, new Resource { Uri = "http://example.org/map" } },
+                new object[] { first.Signature, second.Signature },
+                new object[] { first.Signature.SignedInfo, second.Signature.SignedInfo },
+                new object[] { first.Signature.SignedInfo.SignatureMethod, second.Signature.SignedInfo.SignatureMethod },
+                new object[] { first.Signature.SignedInfo.Reference[0], second.Signature.SignedInfo.Reference[0] },
+                new object[] { first.Signature.SignedInfo.Reference[0].Transforms[0], second.Signature.SignedInfo.Reference[0].Transforms[0] },
+                new object[] { first.Signature.KeyInfo, second.Signature.KeyInfo },
+                new object[] { first.Signature.KeyInfo.KeyValue, second.Signature.KeyInfo.KeyValue },
+                new object[] { first.Signature.KeyInfo.KeyValue.RSAKeyValue, second.Signature.KeyInfo.KeyValue.RSAKeyValue },
+                new object[] { new DSAKeyValue { P = "AQAB", Y = "AAAB" }, new DSAKeyValue { P = "AQAB", Y = "AAAB" } },
+                new object[] { new X509Data { X509SubjectName = "CN=usgs" }, new X509Data { X509SubjectName = "CN=usgs" } },
+            };
+
+            foreach (var pair in pairs)
+            {
+                Assert.Equal(pair[0], pair[1]);
+                Assert.Contains(pair[1], new HashSet<object> { pair[0] });
+            }
+        }
+
+        [Fact]
         public void SignedCap12SampleRoundTripsThroughJson()
         {
             var alert = new Alert(CapSamples.UsgsEarthquakeAlert);
