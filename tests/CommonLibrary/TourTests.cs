@@ -106,6 +106,36 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void EndlessTourWithEveryPointDisabledStops()
+        {
+            var tour = tourOf("door", "gate");
+            tour.TourTable[0].Enabled = false;
+            tour.TourTable[1].Enabled = false;
+            tour.MaximumCycleCount = 0;
+
+            tour.StartTour();
+            var deadline = DateTime.Now.AddSeconds(5);
+            while (tour.IsRunning && DateTime.Now < deadline)
+                Thread.Sleep(10);
+
+            Assert.False(tour.IsRunning);
+            tour.Dispose();
+        }
+
+        [Fact]
+        public void DeviceMovingWhileTheTourIsStoppedDoesNotStartIt()
+        {
+            var tour = tourOf("door", "gate");
+
+            ((ConnectedDevice)tour.Device).Arrived();
+            Thread.Sleep(200);
+
+            Assert.False(tour.IsRunning);
+            Assert.Empty(tour.Visited);
+            tour.Dispose();
+        }
+
+        [Fact]
         public void TourIsRefusedWithoutAConnectedDeviceOrRows()
         {
             var tour = tourOf("door");
