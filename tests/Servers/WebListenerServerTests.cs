@@ -90,6 +90,23 @@ namespace Tests.Servers
 		}
 
 		[Fact]
+		public void ListenerAnswersAnUnhandledMethodAndListensOn()
+		{
+			int port = Peers.FreeTcpPort();
+			WebListenerServer server = EchoServer(port);
+			try
+			{
+				server.StartListening(new[] { Prefix(port) });
+				Assert.Equal(HttpStatusCode.MethodNotAllowed, Send(Prefix(port), "PROPFIND", null).Item1);
+				Assert.Equal("POST after", Send(Prefix(port), "POST", "after").Item2);
+			}
+			finally
+			{
+				server.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ListenerWithBasicAuthenticationAnswersItsUserAndReportsAWrongPassword()
 		{
 			int port = Peers.FreeTcpPort();
