@@ -1,4 +1,5 @@
 using System;
+using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -56,6 +57,30 @@ namespace Tests.Servers
 				Assert.Equal(text, Receive(client));
 				listener.Stop();
 				Assert.False(listener.IsListening);
+			}
+		}
+
+		[Fact]
+		public void ListenerAcceptsAClientAfterAnotherDroppedDuringTheHandshake()
+		{
+			int port = Peers.FreeTcpPort();
+			using (WebSocketListener listener = new WebSocketListener())
+			using (ClientWebSocket client = new ClientWebSocket())
+			{
+				listener.Port = port;
+				bool bound = false;
+				listener.PropertyChanged += (sender, e) => bound |= e.PropertyName == "IsListening";
+				listener.Start();
+				Loopback.WaitUntil(() => bound, "the listener to bind its port");
+				using (TcpClient dropped = Peers.Connect(port))
+				{
+					Loopback.Write(dropped.GetStream(), "GET / HTTP/1.1\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\n\r\n");
+					// A zero linger time makes the close reset the connection.
+					dropped.LingerState = new LingerOption(true, 0);
+				}
+				Assert.True(client.ConnectAsync(new Uri("ws://" + Loopback.Address + ":" + port + "/"), CancellationToken.None).Wait(5000),
+					"no handshake");
+				listener.Stop();
 			}
 		}
 	}
