@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using CommonLibrary;
 using Xunit;
 
@@ -147,6 +148,16 @@ namespace Tests.Servers
 					File.Delete(upload);
 				}
 			}
+		}
+
+		[Fact]
+		public void CloneKeepsItsCertificatesOutOfOtherConfigurations()
+		{
+			FtpUpLoaderConfiguration configuration = new FtpUpLoaderConfiguration();
+			configuration.ClientCertificates = new X509CertificateCollection { new X509Certificate() };
+			FtpUpLoaderConfiguration copy = configuration.Clone();
+			Assert.Single(copy.ClientCertificates);
+			Assert.Empty(new FtpUpLoaderConfiguration().ClientCertificates);
 		}
 	}
 }
