@@ -524,9 +524,9 @@ namespace CommonLibrary.IO
             switch ((String)entry.Key)
             {
                 case XML_ResponseTimeoutRetries:
-                    // Both values must be boxed Doubles. A boxed int throws InvalidCastException
-                    // here. The fraction is dropped, so 2500.7 becomes 2500.
-                    ResponseTimeoutRetries = (int)(Double)(entry.Value);
+                    // The retry count may be a boxed int or Double, so it is converted; the
+                    // interval must be a boxed Double. The fraction is dropped, so 2500.7 becomes 2500.
+                    ResponseTimeoutRetries = (int)Convert.ToDouble(entry.Value);
                     break;
 
                 case XML_ResponseTimeoutTimerInterval:
