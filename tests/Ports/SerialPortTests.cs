@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Text;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
@@ -31,6 +32,19 @@ namespace Tests.Ports
 				Assert.Equal(data, pty.ReadPeer(data.Length));
 
 				port.Close("test done");
+				Assert.False(port.Connected);
+			}
+		}
+
+		[Fact]
+		public void SerialPortReportsANewPortNameItCannotOpen()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerial port = new InterfaceSerial())
+			{
+				port.Connect(pty.PortName, 9600);
+
+				Assert.ThrowsAny<IOException>(() => port.PortName = pty.PortName + "-missing");
 				Assert.False(port.Connected);
 			}
 		}
