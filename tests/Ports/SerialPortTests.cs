@@ -73,6 +73,53 @@ namespace Tests.Ports
 		}
 
 		[Fact]
+		public void SerialControlPortRaisesNoTimeoutForDataWithNothingQueued()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerialControl port = new InterfaceSerialControl())
+			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
+			{
+				var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
+				var unsolicited = new BlockingCollection<UnsolicitedDataReceivedEventArgs>();
+				port.ResponseTimeout += (s, e) => timeouts.Add(e);
+				port.UnsolicitedDataReceived += (s, e) => unsolicited.Add(e);
+				port.Connect(pty.PortName, 9600);
+				port.ResponseTimeoutTimerInterval = 200;
+
+				pty.WritePeer(Ascii("ALARM 3\0"));
+				UnsolicitedDataReceivedEventArgs data;
+				Assert.True(unsolicited.TryTake(out data, 3000), "no unsolicited data");
+				InterfaceTimeoutEventArgs timeout;
+				Assert.False(timeouts.TryTake(out timeout, 1000), "a timeout with nothing queued");
+			}
+		}
+
+		[Fact]
+		public void SerialControlPortRetriesACommandAfterAnEarlierOneTimedOut()
+		{
+			using (PtyPair pty = new PtyPair())
+			using (InterfaceSerialControl port = new InterfaceSerialControl())
+			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
+			{
+				var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
+				port.ResponseTimeout += (s, e) => timeouts.Add(e);
+				port.Connect(pty.PortName, 9600);
+				port.ResponseTimeoutTimerInterval = 200;
+				port.ResponseTimeoutRetries = 1;
+				InterfaceTimeoutEventArgs timeout;
+
+				port.AddCommandToTransmitQueue(new DeviceCommand("A\r", true));
+				Assert.Equal("A\rA\r", Encoding.ASCII.GetString(pty.ReadPeer(4)));
+				Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
+
+				// the later command gets its own retry before it too is reported
+				port.AddCommandToTransmitQueue(new DeviceCommand("B\r", true));
+				Assert.Equal("B\rB\r", Encoding.ASCII.GetString(pty.ReadPeer(4)));
+				Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
+			}
+		}
+
+		[Fact]
 		public void SerialListenerPassesDataOnAndSendsItsMessages()
 		{
 			using (PtyPair pty = new PtyPair())
