@@ -126,6 +126,29 @@ namespace Tests.Ports
 		}
 
 		[Fact]
+		public void LoopbackControlPortPassesEachDatagramOnWhole()
+		{
+			using (InterfaceSocketControl port = new InterfaceSocketControl())
+			using (UdpClient peer = Loopback.Udp())
+			{
+				var received = new BlockingCollection<string>();
+				port.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+				port.Loopback = true;
+				port.NetworkProtocol = NetworkProtocolType.UDP;
+				port.Connect(Loopback.Address, 0);
+				IPEndPoint to = new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)port.LocalEndPoint).Port);
+				string text;
+
+				peer.Send(Ascii("AB"), 2, to);
+				Assert.True(received.TryTake(out text, 3000), "first datagram not passed on");
+				Assert.Equal("AB", text);
+				peer.Send(Ascii("C\0D"), 3, to);
+				Assert.True(received.TryTake(out text, 3000), "second datagram not passed on");
+				Assert.Equal("C\0D", text);
+			}
+		}
+
+		[Fact]
 		public void ListenerReceivesFromItsClientAndAnswersIt()
 		{
 			using (InterfaceSocketListener port = new InterfaceSocketListener())
@@ -213,6 +236,40 @@ namespace Tests.Ports
 						Assert.IsType<TimeoutException>(timeout.Exception);
 						Assert.Equal(0, port.TransmitQueueCount);
 						Assert.False(timeouts.TryTake(out timeout, 500), "more than one timeout reported");
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void ControlPortRetriesACommandAfterAnEarlierOneTimedOut()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (InterfaceSocketControl port = new InterfaceSocketControl())
+				{
+					var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
+					port.ResponseTimeout += (s, e) => timeouts.Add(e);
+					port.NetworkProtocol = NetworkProtocolType.TCP;
+					port.Connect(Loopback.Address, Loopback.PortOf(listener));
+					port.ResponseTimeoutTimerInterval = 200;
+					port.ResponseTimeoutRetries = 1;
+					using (TcpClient peer = Loopback.Accept(listener))
+					{
+						InterfaceTimeoutEventArgs timeout;
+						port.AddCommandToTransmitQueue(new DeviceCommand("A\r", true));
+						Assert.Equal("A\rA\r", Loopback.ReadText(peer.GetStream(), 4));
+						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
+
+						// the later command gets its own retry before it too is reported
+						port.AddCommandToTransmitQueue(new DeviceCommand("B\r", true));
+						Assert.Equal("B\rB\r", Loopback.ReadText(peer.GetStream(), 4));
+						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
 					}
 				}
 			}
