@@ -209,6 +209,58 @@ namespace Tests.Ports
 			}
 		}
 
+		[Fact]
+		public void LoopbackTelnetTerminalPassesTextAfterAZeroByteOn()
+		{
+			using (InterfaceSocketTerminal port = new InterfaceSocketTerminal())
+			using (UdpClient peer = Loopback.Udp())
+			{
+				var received = new BlockingCollection<string>();
+				port.TerminalDataReceived += (s, e) => received.Add(e.TerminalData);
+				port.Loopback = true;
+				port.NetworkProtocol = NetworkProtocolType.UDP;
+				port.Connect(Loopback.Address, 0);
+				IPEndPoint to = new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)port.LocalEndPoint).Port);
+
+				// a telnet CR is followed by a NUL
+				peer.Send(Ascii("ok\r\0go"), 6, to);
+				string text;
+				Assert.True(received.TryTake(out text, 3000), "terminal passed no text on");
+				Assert.Equal("ok\rgo", text);
+			}
+		}
+
+		[Fact]
+		public void TelnetTerminalResendsItsCommandNotItsNegotiationReply()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (InterfaceSocketTerminal port = new InterfaceSocketTerminal())
+				{
+					port.NetworkProtocol = NetworkProtocolType.TCP;
+					port.Connect(Loopback.Address, Loopback.PortOf(listener));
+					port.ResponseTimeoutTimerInterval = 300;
+					port.ResponseTimeoutRetries = 1;
+					using (TcpClient server = Loopback.Accept(listener))
+					{
+						NetworkStream stream = server.GetStream();
+						port.WriteLine("show");
+						Assert.Equal("show\n", Loopback.ReadText(stream, 5));
+
+						// IAC DO SUPPRESS-GO-AHEAD is answered, then no reply comes
+						stream.Write(new byte[] { 255, 253, 3 }, 0, 3);
+						Assert.Equal(new byte[] { 255, 251, 3 }, Loopback.Read(stream, 3));
+						Assert.Equal("show\n", Loopback.ReadText(stream, 5));
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
 		#region Rules the jobs rest on
 
 		[Fact]
