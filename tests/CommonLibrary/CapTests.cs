@@ -62,6 +62,50 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void EmptyPolygonLeavesTheGeocodeAfterItToTheArea()
+        {
+            var alert = new Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>id-3</identifier><info><event>Fire</event><area><areaDesc>Hills</areaDesc>" +
+                "<polygon/><geocode><valueName>SAME</valueName><value>006109</value></geocode></area></info></alert>");
+
+            var area = alert.Info[0].Area[0];
+            Assert.Empty(area.Polygon.CoordinatePairs);
+            Assert.Equal("006109", area.Geocode[0].Value);
+        }
+
+        [Fact]
+        public void EqualCapAndSignaturePartsHashAlike()
+        {
+            var first = new Alert(CapSamples.UsgsEarthquakeAlert);
+            var second = new Alert(CapSamples.UsgsEarthquakeAlert);
+            var shapes = "<alert><info><area><areaDesc>River</areaDesc><polygon>38.47,-120.14 38.34,-119.95 38.47,-120.14</polygon></area></info></alert>";
+            var pairs = new List<object[]>
+            {
+                new object[] { first, second },
+                new object[] { first.Info[0], second.Info[0] },
+                new object[] { first.Info[0].Area[0], second.Info[0].Area[0] },
+                new object[] { first.Info[0].Area[0].Circle, second.Info[0].Area[0].Circle },
+                new object[] { new Alert(shapes).Info[0].Area[0].Polygon, new Alert(shapes).Info[0].Area[0].Polygon },
+                new object[] { new Resource { Uri = "http://example.org/map" }, new Resource { Uri = "http://example.org/map" } },
+                new object[] { first.Signature, second.Signature },
+                new object[] { first.Signature.SignedInfo, second.Signature.SignedInfo },
+                new object[] { first.Signature.SignedInfo.SignatureMethod, second.Signature.SignedInfo.SignatureMethod },
+                new object[] { first.Signature.SignedInfo.Reference[0], second.Signature.SignedInfo.Reference[0] },
+                new object[] { first.Signature.SignedInfo.Reference[0].Transforms[0], second.Signature.SignedInfo.Reference[0].Transforms[0] },
+                new object[] { first.Signature.KeyInfo, second.Signature.KeyInfo },
+                new object[] { first.Signature.KeyInfo.KeyValue, second.Signature.KeyInfo.KeyValue },
+                new object[] { first.Signature.KeyInfo.KeyValue.RSAKeyValue, second.Signature.KeyInfo.KeyValue.RSAKeyValue },
+                new object[] { new DSAKeyValue { P = "AQAB", Y = "AAAB" }, new DSAKeyValue { P = "AQAB", Y = "AAAB" } },
+                new object[] { new X509Data { X509SubjectName = "CN=usgs" }, new X509Data { X509SubjectName = "CN=usgs" } },
+            };
+
+            foreach (var pair in pairs)
+            {
+                Assert.Equal(pair[0], pair[1]);
+                Assert.Contains(pair[1], new HashSet<object> { pair[0] });
+            }
+        }
+
+        [Fact]
         public void SignedCap12SampleRoundTripsThroughJson()
         {
             var alert = new Alert(CapSamples.UsgsEarthquakeAlert);
@@ -170,6 +214,19 @@ namespace Tests.Library
             Assert.NotEqual(key, other);
             other.Exponent = "AQAB";
             Assert.Equal(key, other);
+        }
+
+        [Fact]
+        public void KeyValuesListedInOneElementAllReadThroughXmlSerializer()
+        {
+            var xml = "<ArrayOfRSAKeyValue><RSAKeyValue><Modulus>xpVvSZiG8a==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>" +
+                "<RSAKeyValue><Modulus>0nRsb2pQ9w==</Modulus><Exponent>AAAB</Exponent></RSAKeyValue></ArrayOfRSAKeyValue>";
+
+            var keys = XmlText.Read<RSAKeyValue[]>(xml);
+
+            Assert.Equal(2, keys.Length);
+            Assert.Equal("0nRsb2pQ9w==", keys[1].Modulus);
+            Assert.Equal("AAAB", keys[1].Exponent);
         }
     }
 }

@@ -126,6 +126,29 @@ namespace Tests.Ports
 		}
 
 		[Fact]
+		public void LoopbackControlPortPassesEachDatagramOnWhole()
+		{
+			using (InterfaceSocketControl port = new InterfaceSocketControl())
+			using (UdpClient peer = Loopback.Udp())
+			{
+				var received = new BlockingCollection<string>();
+				port.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+				port.Loopback = true;
+				port.NetworkProtocol = NetworkProtocolType.UDP;
+				port.Connect(Loopback.Address, 0);
+				IPEndPoint to = new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)port.LocalEndPoint).Port);
+				string text;
+
+				peer.Send(Ascii("AB"), 2, to);
+				Assert.True(received.TryTake(out text, 3000), "first datagram not passed on");
+				Assert.Equal("AB", text);
+				peer.Send(Ascii("C\0D"), 3, to);
+				Assert.True(received.TryTake(out text, 3000), "second datagram not passed on");
+				Assert.Equal("C\0D", text);
+			}
+		}
+
+		[Fact]
 		public void ListenerReceivesFromItsClientAndAnswersIt()
 		{
 			using (InterfaceSocketListener port = new InterfaceSocketListener())
@@ -186,6 +209,58 @@ namespace Tests.Ports
 			}
 		}
 
+		[Fact]
+		public void LoopbackTelnetTerminalPassesTextAfterAZeroByteOn()
+		{
+			using (InterfaceSocketTerminal port = new InterfaceSocketTerminal())
+			using (UdpClient peer = Loopback.Udp())
+			{
+				var received = new BlockingCollection<string>();
+				port.TerminalDataReceived += (s, e) => received.Add(e.TerminalData);
+				port.Loopback = true;
+				port.NetworkProtocol = NetworkProtocolType.UDP;
+				port.Connect(Loopback.Address, 0);
+				IPEndPoint to = new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)port.LocalEndPoint).Port);
+
+				// a telnet CR is followed by a NUL
+				peer.Send(Ascii("ok\r\0go"), 6, to);
+				string text;
+				Assert.True(received.TryTake(out text, 3000), "terminal passed no text on");
+				Assert.Equal("ok\rgo", text);
+			}
+		}
+
+		[Fact]
+		public void TelnetTerminalResendsItsCommandNotItsNegotiationReply()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (InterfaceSocketTerminal port = new InterfaceSocketTerminal())
+				{
+					port.NetworkProtocol = NetworkProtocolType.TCP;
+					port.Connect(Loopback.Address, Loopback.PortOf(listener));
+					port.ResponseTimeoutTimerInterval = 300;
+					port.ResponseTimeoutRetries = 1;
+					using (TcpClient server = Loopback.Accept(listener))
+					{
+						NetworkStream stream = server.GetStream();
+						port.WriteLine("show");
+						Assert.Equal("show\n", Loopback.ReadText(stream, 5));
+
+						// IAC DO SUPPRESS-GO-AHEAD is answered, then no reply comes
+						stream.Write(new byte[] { 255, 253, 3 }, 0, 3);
+						Assert.Equal(new byte[] { 255, 251, 3 }, Loopback.Read(stream, 3));
+						Assert.Equal("show\n", Loopback.ReadText(stream, 5));
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
 		#region Rules the jobs rest on
 
 		[Fact]
@@ -213,6 +288,40 @@ namespace Tests.Ports
 						Assert.IsType<TimeoutException>(timeout.Exception);
 						Assert.Equal(0, port.TransmitQueueCount);
 						Assert.False(timeouts.TryTake(out timeout, 500), "more than one timeout reported");
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void ControlPortRetriesACommandAfterAnEarlierOneTimedOut()
+		{
+			TcpListener listener = Loopback.Listen();
+			try
+			{
+				using (InterfaceSocketControl port = new InterfaceSocketControl())
+				{
+					var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
+					port.ResponseTimeout += (s, e) => timeouts.Add(e);
+					port.NetworkProtocol = NetworkProtocolType.TCP;
+					port.Connect(Loopback.Address, Loopback.PortOf(listener));
+					port.ResponseTimeoutTimerInterval = 200;
+					port.ResponseTimeoutRetries = 1;
+					using (TcpClient peer = Loopback.Accept(listener))
+					{
+						InterfaceTimeoutEventArgs timeout;
+						port.AddCommandToTransmitQueue(new DeviceCommand("A\r", true));
+						Assert.Equal("A\rA\r", Loopback.ReadText(peer.GetStream(), 4));
+						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
+
+						// the later command gets its own retry before it too is reported
+						port.AddCommandToTransmitQueue(new DeviceCommand("B\r", true));
+						Assert.Equal("B\rB\r", Loopback.ReadText(peer.GetStream(), 4));
+						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
 					}
 				}
 			}
