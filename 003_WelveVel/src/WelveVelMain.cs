@@ -962,10 +962,9 @@ namespace WelveVel
 				methodName
 			);
 
-			// In this loop, retry == true means done and retry == false means try again. A Retry
-			// answer sets it to false so the writer is constructed again after the user frees the
-			// file.
-			bool retry = true;
+			// A Retry answer sets done to false so the writer is constructed again after the user
+			// frees the file.
+			bool done = true;
 
 			do
 			{
@@ -981,7 +980,7 @@ namespace WelveVel
 						methodName + ": " + msg
 					);
 					// Success ends the do/while loop.
-					retry = true;
+					done = true;
 				}
 				catch (UnauthorizedAccessException e)
 				{
@@ -994,7 +993,7 @@ namespace WelveVel
 					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
 					if (r == DialogResult.Retry)
 					{
-						retry = false;
+						done = false;
 					}
 					else
 					{
@@ -1020,7 +1019,7 @@ namespace WelveVel
 					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
 					if (r == DialogResult.Retry)
 					{
-						retry = false;
+						done = false;
 					}
 					else
 					{
@@ -1051,7 +1050,7 @@ namespace WelveVel
 					// Any other failure is reported once and rethrown without offering a retry.
 					throw exception;
 				}
-			} while (!retry);
+			} while (!done);
 		}
 
 		private void closeAudioFileReader()
@@ -1468,7 +1467,7 @@ namespace WelveVel
 
 			// Same loop rule as initializeWaveFileWriter: true ends the loop and false repeats the
 			// delete after the user answers Retry.
-			bool retry = true;
+			bool done = true;
 			
 			do
 			{
@@ -1477,7 +1476,7 @@ namespace WelveVel
 					// File.Delete does not throw when the file is already missing, so a file
 					// removed between attempts also ends the loop.
 					System.IO.File.Delete(filePath);
-					retry = true;
+					done = true;
 				}
 				catch (UnauthorizedAccessException e)
 				{
@@ -1490,7 +1489,7 @@ namespace WelveVel
 					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
 					if (r == DialogResult.Retry)
 					{
-						retry = false;
+						done = false;
 					}
 					else
 					{
@@ -1514,7 +1513,7 @@ namespace WelveVel
 					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
 					if (r == DialogResult.Retry)
 					{
-						retry = false;
+						done = false;
 					}
 					else
 					{
@@ -1544,7 +1543,7 @@ namespace WelveVel
 
 					throw exception;
 				}
-			} while (!retry);
+			} while (!done);
 		}
 
 
@@ -2177,7 +2176,7 @@ namespace WelveVel
 					if (this.tempRecordedAudioFilePath != this.RecordedFilePathFull)
 					{
 						// Allow user to change output directory if previous output directory is now invalid.
-						bool retry = true;
+						bool done = true;
 						// The loop repeats until RecordedFilePathFull is non-empty, that is, until
 						// the folder exists and a name is set. Choosing No deletes the temp
 						// recording and gives up.
@@ -2196,10 +2195,10 @@ namespace WelveVel
 									string previousPath = this.folderBrowserDialogRecordedFilePath.SelectedPath;
 									if (this.ShowDialog(this.folderBrowserDialogRecordedFilePath) == DialogResult.OK)
 									{
-										// overwriteFile returning false leaves retry false, so the
+										// overwriteFile returning false leaves done false, so the
 										// old folder is restored and the question is asked again.
-										retry = this.overwriteFile(this.RecordedFilePathFull);
-										if (!retry)
+										done = this.overwriteFile(this.RecordedFilePathFull);
+										if (!done)
 										{
 											this.folderBrowserDialogRecordedFilePath.SelectedPath = previousPath;
 										}
@@ -2226,11 +2225,11 @@ namespace WelveVel
 							}
 							else
 							{
-								retry = true;
+								done = true;
 							}
-						} while (!retry);
+						} while (!done);
 
-						retry = true;
+						done = true;
 						do
 						{
 							// Make sure there is enough recorded audio disk space...
@@ -2265,8 +2264,8 @@ namespace WelveVel
 									string previousPath = this.folderBrowserDialogRecordedFilePath.SelectedPath;
 									if (this.ShowDialog(this.folderBrowserDialogRecordedFilePath) == DialogResult.OK)
 									{
-										retry = this.overwriteFile(this.RecordedFilePathFull);
-										if (!retry)
+										done = this.overwriteFile(this.RecordedFilePathFull);
+										if (!done)
 										{
 											this.folderBrowserDialogRecordedFilePath.SelectedPath = previousPath;
 										}
@@ -2293,9 +2292,9 @@ namespace WelveVel
 							}
 							else
 							{
-								retry = true;
+								done = true;
 							}
-						} while (!retry);
+						} while (!done);
 
 						// File.Move throws if the target exists. The overwriteFile calls above
 						// delete it only when automatic overwrite is off.
@@ -2303,7 +2302,7 @@ namespace WelveVel
 					}
 
 					// Allow user to change output directory if previous output directory is now invalid.
-					bool retry2 = true;
+					bool normalizedDone = true;
 					// Same directory check for the normalized output, but choosing No here keeps
 					// the recording and only skips normalizing.
 					do
@@ -2321,8 +2320,8 @@ namespace WelveVel
 								string previousPath = this.folderBrowserDialogNormalizedFilePath.SelectedPath;
 								if (this.ShowDialog(this.folderBrowserDialogNormalizedFilePath) == DialogResult.OK)
 								{
-									retry2 = this.overwriteFile(this.NormalizedFilePathFull);
-									if (!retry2)
+									normalizedDone = this.overwriteFile(this.NormalizedFilePathFull);
+									if (!normalizedDone)
 									{
 										this.folderBrowserDialogNormalizedFilePath.SelectedPath = previousPath;
 									}
@@ -2335,11 +2334,11 @@ namespace WelveVel
 						}
 						else
 						{
-							retry2 = true;
+							normalizedDone = true;
 						}
-					} while (!retry2);
+					} while (!normalizedDone);
 
-					retry2 = true;
+					normalizedDone = true;
 					do
 					{
 						// Make sure there is enough disk space for the normaize output file...
@@ -2369,8 +2368,8 @@ namespace WelveVel
 								string previousPath = this.folderBrowserDialogNormalizedFilePath.SelectedPath;
 								if (this.ShowDialog(this.folderBrowserDialogNormalizedFilePath) == DialogResult.OK)
 								{
-									retry2 = this.overwriteFile(this.NormalizedFilePathFull);
-									if (!retry2)
+									normalizedDone = this.overwriteFile(this.NormalizedFilePathFull);
+									if (!normalizedDone)
 									{
 										this.folderBrowserDialogNormalizedFilePath.SelectedPath = previousPath;
 									}
@@ -2383,9 +2382,9 @@ namespace WelveVel
 						}
 						else
 						{
-							retry2 = true;
+							normalizedDone = true;
 						}
-					} while (!retry2);
+					} while (!normalizedDone);
 
 					// Make sure the GUI matches the actual normalized output directory...
 					this.setTextBoxRecordedAudioPath();
@@ -2403,7 +2402,7 @@ namespace WelveVel
 					}
 
 					// Allow user to change output directory if previous output directory is now invalid.
-					bool retry = true;
+					bool done = true;
 					do
 					{
 						if (string.IsNullOrEmpty(this.RecordedFilePathFull))
@@ -2418,8 +2417,8 @@ namespace WelveVel
 								string previousPath = this.folderBrowserDialogRecordedFilePath.SelectedPath;
 								if (this.ShowDialog(this.folderBrowserDialogRecordedFilePath) == DialogResult.OK)
 								{
-									retry = this.overwriteFile(this.RecordedFilePathFull);
-									if (!retry)
+									done = this.overwriteFile(this.RecordedFilePathFull);
+									if (!done)
 									{
 										this.folderBrowserDialogRecordedFilePath.SelectedPath = previousPath;
 									}
@@ -2436,9 +2435,9 @@ namespace WelveVel
 						}
 						else
 						{
-							retry = true;
+							done = true;
 						}
-					} while (!retry);
+					} while (!done);
 
 					// Recording goes straight to the target when it is on a fixed drive. Otherwise
 					// it goes to a temp file under a GUID name, which the stop branch later moves
