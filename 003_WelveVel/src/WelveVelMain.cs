@@ -191,7 +191,7 @@ namespace WelveVel
 			try
 			{
 				// manually accessing the settings file to see if we need to upgrade
-				bool blah = CommonLibrary.DataManager.Instance.SettingUpgrade;
+				_ = CommonLibrary.DataManager.Instance.SettingUpgrade;
 			}
 			catch (Exception)
 			{
@@ -1038,7 +1038,7 @@ namespace WelveVel
 					string caption = "Audio Output Error";
 					MessageBoxIcon icon = MessageBoxIcon.Error;
 					MessageBoxButtons buttons = MessageBoxButtons.OK;
-					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+					this.ShowMessageDialog(msg, caption, buttons, icon);
 
 					DBG.TRACE_EVENT
 					(
@@ -1128,7 +1128,7 @@ namespace WelveVel
 				string caption = "Audio Format Error";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				DBG.TRACE_EVENT
 				(
 						TraceEventType.Warning,
@@ -1532,7 +1532,7 @@ namespace WelveVel
 					string caption = "Audio Output Error";
 					MessageBoxIcon icon = MessageBoxIcon.Error;
 					MessageBoxButtons buttons = MessageBoxButtons.OK;
-					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+					this.ShowMessageDialog(msg, caption, buttons, icon);
 
 					DBG.TRACE_EVENT
 					(
@@ -1573,7 +1573,7 @@ namespace WelveVel
 				string caption = "Input File Does Not Exists";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				return;
 			}
 
@@ -2143,7 +2143,7 @@ namespace WelveVel
 				string caption = "Invalid Recorded Audio File Name";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				this.textBoxRecordedFileName.Select();
 			}
 			else if (string.IsNullOrEmpty(this.textBoxNormalizedFileName.Text) ||
@@ -2153,7 +2153,7 @@ namespace WelveVel
 				string caption = "Invalid Normalized Ouptut Audio File Name";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				this.textBoxRecordedFileName.Select();
 			}
 			else if (this.microphoneManager == null || this.microphoneManager.MicrophoneAcquired == null)
@@ -2162,7 +2162,7 @@ namespace WelveVel
 				string caption = "Invalid Audio Input";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 			}
 			else
 			{
@@ -2241,7 +2241,7 @@ namespace WelveVel
 								string caption = "Recording Error";
 								System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 								System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-								DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+								this.ShowMessageDialog(msg, caption, buttons, icon);
 								this.setButtonEnableStates();
 								return;
 							}
@@ -2350,7 +2350,7 @@ namespace WelveVel
 							string caption = "Recording Error";
 							System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 							System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-							DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+							this.ShowMessageDialog(msg, caption, buttons, icon);
 							this.setButtonEnableStates();
 							return;
 						}
@@ -2555,7 +2555,7 @@ namespace WelveVel
 				string caption = "Input File Does Not Exists";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				this.setButtonPlayRecordedEnableState(false);
 				// The Play button is disabled so the user cannot retry a file that is gone.
 				return;
@@ -2582,7 +2582,7 @@ namespace WelveVel
 					string caption = "File Playback Error";
 					System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 					System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+					this.ShowMessageDialog(msg, caption, buttons, icon);
 
 					DBG.TRACE_EVENT
 					(
@@ -2678,7 +2678,7 @@ namespace WelveVel
 				string caption = "Input File Does Not Exists";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-				DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+				this.ShowMessageDialog(msg, caption, buttons, icon);
 				this.setButtonPlayNormalizedEnableState(false);
 				return;
 			}
@@ -2703,7 +2703,7 @@ namespace WelveVel
 					string caption = "File Playback Error";
 					System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 					System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
-					DialogResult r = this.ShowMessageDialog(msg, caption, buttons, icon);
+					this.ShowMessageDialog(msg, caption, buttons, icon);
 
 					DBG.TRACE_EVENT
 					(
