@@ -876,15 +876,15 @@ namespace CommonControls.Components
                     className + MethodName);
                 return 0;
             }
-            int debugvalue = 0;
+            int value = 0;
             // The out value is already 0 when TryParse fails; the reset below makes that explicit.
             // The cast still throws InvalidCastException if the cell holds a non-string value.
-            bool status = int.TryParse((string)this.Rows[row].Cells[col].Value, out debugvalue);
+            bool status = int.TryParse((string)this.Rows[row].Cells[col].Value, out value);
             if (!status)
             {
-                debugvalue = 0;
+                value = 0;
             }
-            return debugvalue;
+            return value;
 
             #endregion implementation
         }

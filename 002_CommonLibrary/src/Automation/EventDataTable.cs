@@ -455,13 +455,13 @@ namespace CommonLibrary.Automation
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + mn);
 
-            var alichanns = new ArrayList();
+            var rowTables = new ArrayList();
             foreach (var row in Rows)
             {
-                alichanns.Add((row as EventDataRow).ToHashtable());
+                rowTables.Add((row as EventDataRow).ToHashtable());
             }
 
-            hashtable.Add(EventDataRow.className, alichanns);
+            hashtable.Add(EventDataRow.className, rowTables);
         }
 
         /// <summary>
@@ -478,22 +478,22 @@ namespace CommonLibrary.Automation
             {
                 case EventDataRow.className:
                     {
-                        var alichanns = entry.Value as ArrayList;
-                        if (alichanns == null)
+                        var rowTables = entry.Value as ArrayList;
+                        if (rowTables == null)
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + mn);
                             break;
                         }
-                        foreach (var item in alichanns)
+                        foreach (var item in rowTables)
                         {
-                            var alichann = item as Hashtable;
-                            if (alichann == null)
+                            var rowTable = item as Hashtable;
+                            if (rowTable == null)
                             {
                                 Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + mn);
                                 continue;
                             }
                             var row = GetNewRow();
-                            row.FromHashtable(alichann);
+                            row.FromHashtable(rowTable);
                             Add(row);
                         }
                         break;

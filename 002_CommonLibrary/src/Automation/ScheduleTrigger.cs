@@ -324,10 +324,10 @@ namespace CommonLibrary.Automation
 				timerTimeSpan = TimeSpan.FromMilliseconds(MAX_INTERVAL_MILLISECONDS);
 			}
 
-			DateTime foo = new DateTime(dateTime.Ticks);
-			foo = foo.Add(timerTimeSpan);
+			DateTime nextFireTime = new DateTime(dateTime.Ticks);
+			nextFireTime = nextFireTime.Add(timerTimeSpan);
 
-			msg = ": " + foo.DayOfWeek.ToString() + ", " + foo.ToString() + " (" + dateTime.ToString() + " + " + timerTimeSpan.ToString() + "), day initially scheduled: " + ScheduleDateTime.DayOfWeek.ToString();
+			msg = ": " + nextFireTime.DayOfWeek.ToString() + ", " + nextFireTime.ToString() + " (" + dateTime.ToString() + " + " + timerTimeSpan.ToString() + "), day initially scheduled: " + ScheduleDateTime.DayOfWeek.ToString();
 			// Logged at Critical so the next fire time shows even with verbose tracing off.
 			Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + "::Arm: " + ToString() + ": next timer" + msg);
 			// Disarm runs before startTimer so Armed reflects only the new timer.
@@ -527,20 +527,20 @@ namespace CommonLibrary.Automation
 			if (ticks >= 10e6)
 				return ticks;
 
-			DateTime foo = new DateTime(ScheduleDateTime.Ticks);
+			DateTime nextFireTime = new DateTime(ScheduleDateTime.Ticks);
 
 			// handle variable months
 			if (ScheduleType == ScheduleType.month)
 			{
 				// Months differ in length, so they are added by calendar rather than by fixed
 				// span; Day 31 plus AddMonths clamps to the month end, e.g. Jan 31 becomes Feb 28.
-				foo = new DateTime(ScheduleDateTime.Year, ScheduleDateTime.Month, ScheduleDateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
+				nextFireTime = new DateTime(ScheduleDateTime.Year, ScheduleDateTime.Month, ScheduleDateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
 				// Steps forward until strictly after now; an interval of 0 would never advance and
 				// would not end.
-				while (foo.Ticks <= dateTime.Ticks)
-					foo = foo.AddMonths((int)ScheduleInterval);
+				while (nextFireTime.Ticks <= dateTime.Ticks)
+					nextFireTime = nextFireTime.AddMonths((int)ScheduleInterval);
 
-				ticks = foo.Ticks - dateTime.Ticks;
+				ticks = nextFireTime.Ticks - dateTime.Ticks;
 				return ticks;
 			}
 
@@ -591,24 +591,24 @@ namespace CommonLibrary.Automation
 			int days = (int)timeSpan.TotalDays;
 
 			if (days > 0)
-				foo = new DateTime(ScheduleDateTime.Year, ScheduleDateTime.Month, ScheduleDateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
+				nextFireTime = new DateTime(ScheduleDateTime.Year, ScheduleDateTime.Month, ScheduleDateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
 			else
-				foo = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
+				nextFireTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
 
 			TimeSpan oneDay = new TimeSpan(1, 0, 0, 0);
 			// Walks back to no later than now before stepping forward in whole intervals.
-			while (dateTime < foo)
-				foo = foo.Subtract(oneDay);
+			while (dateTime < nextFireTime)
+				nextFireTime = nextFireTime.Subtract(oneDay);
 
-			while (foo.Ticks <= dateTime.Ticks)
-				foo = foo.Add(timeSpan);
+			while (nextFireTime.Ticks <= dateTime.Ticks)
+				nextFireTime = nextFireTime.Add(timeSpan);
 
-			ticks = foo.Ticks - dateTime.Ticks;
+			ticks = nextFireTime.Ticks - dateTime.Ticks;
 			// A result under one second would fire almost at once, so one more interval is added.
 			if (ticks < 10e6)
 			{
-				foo = foo.Add(timeSpan);
-				ticks = foo.Ticks - dateTime.Ticks;
+				nextFireTime = nextFireTime.Add(timeSpan);
+				ticks = nextFireTime.Ticks - dateTime.Ticks;
 			}
 			return ticks;
 		}

@@ -332,10 +332,10 @@ namespace CommonLibrary.Servers
                     String guid = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11";
                     // Takes the rest of the header line after the key name and trims the trailing
                     // carriage return; an absent header gives an empty key.
-                    String secWebSKXKey = new System.Text.RegularExpressions.Regex("Sec-WebSocket-Key: (.*)").Match(requestMessage).Groups[1].Value.Trim() + guid;
+                    String secWebSocketKeyWithGuid = new System.Text.RegularExpressions.Regex("Sec-WebSocket-Key: (.*)").Match(requestMessage).Groups[1].Value.Trim() + guid;
 
                     // Computes the accept key as the Base64 encoded SHA1 hash of the UTF8 key
-                    byte[] secWebSocketKeyBytes = Encoding.UTF8.GetBytes(secWebSKXKey);
+                    byte[] secWebSocketKeyBytes = Encoding.UTF8.GetBytes(secWebSocketKeyWithGuid);
                     // Accept value = Base64(SHA-1(key + GUID)); for a 24-character key that is 60
                     // bytes hashed into a 20-byte digest, giving 28 Base64 characters.
                     String secWebSocketKeyResponse = Convert.ToBase64String(SHA1.Create().ComputeHash(secWebSocketKeyBytes));

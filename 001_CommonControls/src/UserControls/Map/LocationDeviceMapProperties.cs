@@ -276,16 +276,16 @@ namespace CommonControls.UserControls.Map
             // set the selection region to be about the image diagonal...
             double a = this.Image.Width / 2;
             double b = this.Image.Height / 2;
-            double biggy = Math.Sqrt((a * a) + (b * b));
+            double halfDiagonal = Math.Sqrt((a * a) + (b * b));
             // The radius is half the image diagonal, so a click anywhere over the image, corners
             // included, falls inside the selection circle. Width and Height are ints, so each is
             // halved with integer division before it becomes a double; an odd size such as 41
             // gives 20. For a 40 by 40 image, a and b are 20, the diagonal half is the square root
             // of 800, about 28.28, and the radius is 28.
-            this.SelectionRadius = (int)Math.Round(biggy);
+            this.SelectionRadius = (int)Math.Round(halfDiagonal);
             // The diameter is rounded from the unrounded value rather than doubled from the
             // radius, so it can be one more than twice the radius: 56.57 gives 57, not 56.
-            this.SelectionDiameter = (int)Math.Round(2 * biggy);
+            this.SelectionDiameter = (int)Math.Round(2 * halfDiagonal);
         }
 
         /// <summary>Initializes the fields of the instance.</summary>
