@@ -315,23 +315,23 @@ namespace CommonLibrary.Protocol.XML.CAP
             }
             if (Parameter != null && Parameter.Length > 0)
             {
-                foreach (Parameter val2 in Parameter)
+                foreach (Parameter parameter in Parameter)
                 {
-                    val2.WriteXml(writer);
+                    parameter.WriteXml(writer);
                 }
             }
             if (Resource != null && Resource.Length > 0)
             {
-                foreach (Resource val3 in Resource)
+                foreach (Resource resource in Resource)
                 {
-                    val3.WriteXml(writer);
+                    resource.WriteXml(writer);
                 }
             }
             if (Area != null && Area.Length > 0)
             {
-                foreach (Area val4 in Area)
+                foreach (Area area in Area)
                 {
-                    val4.WriteXml(writer);
+                    area.WriteXml(writer);
                 }
             }
             writer.WriteEndElement();

@@ -47,8 +47,8 @@ namespace CommonLibrary.Protocol.XML.Security
                     objXmlReader.MoveToContent();
                     objClass = XmlSerializableBase.DeserializeObject(objXmlReader, type) as Signature;
                 }
-                long sec = sw.ElapsedMilliseconds;
-                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "deserialize: " + sec);
+                long elapsedMilliseconds = sw.ElapsedMilliseconds;
+                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "deserialize: " + elapsedMilliseconds);
 
                 MemoryStream inputStream = new MemoryStream();
                 XmlWriterSettings settings = new XmlWriterSettings();
@@ -72,8 +72,8 @@ namespace CommonLibrary.Protocol.XML.Security
                     objSerializer.Serialize(objXmlWriter, objClass, ns);
                 }
 
-                sec = sw.ElapsedMilliseconds;
-                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "serialize: " + sec);
+                elapsedMilliseconds = sw.ElapsedMilliseconds;
+                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "serialize: " + elapsedMilliseconds);
 
                 // Substring(1) drops the first decoded character, which is the byte order mark
                 // written by the UTF-8 writer.

@@ -37,8 +37,8 @@ namespace CommonLibrary.Protocol.XML.Security
                     objXmlReader.MoveToContent();
                     objClass = XmlSerializableBase.DeserializeObject(objXmlReader, type) as Transforms;
                 }
-                long sec = sw.ElapsedMilliseconds;
-                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "deserialize: " + sec);
+                long elapsedMilliseconds = sw.ElapsedMilliseconds;
+                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "deserialize: " + elapsedMilliseconds);
 
                 // A StringBuilder target keeps the output as text, so no byte order mark appears
                 // and no encoding setting is needed.
@@ -56,8 +56,8 @@ namespace CommonLibrary.Protocol.XML.Security
                     objClass.WriteXml(objXmlWriter);
                 }
 
-                sec = sw.ElapsedMilliseconds;
-                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "serialize: " + sec);
+                elapsedMilliseconds = sw.ElapsedMilliseconds;
+                Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.BlueViolet, "serialize: " + elapsedMilliseconds);
 
                 Debugging.TRACE_EVENT(TraceEventType.Critical, Colors.DarkGreen, inputStream.ToString());
             }
