@@ -1,131 +1,247 @@
-using CommonLibrary.Protocol.JSON;
 using System;
-using System.Collections.Specialized;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Xml.Serialization;
+
+using CommonLibrary.Automation;
+using CommonLibrary.Devices;
+using CommonLibrary.Utilities;
 
 namespace CommonLibrary.Devices
 {
-	/// <summary>
-	/// unknown is -1 so that 0 and 1 stay Static and DHCP.
-	/// </summary>
-	public enum AddressConfigurationType { unknown = -1, Static = 0, DHCP = 1 }
+    /// <summary>
+    /// Interface for devices management device, the devices manager configures the user interface depending on the LoadDevices option
+    /// </summary>
+    public interface IDeviceManager: IDisposable, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Device discovery progressed - the progress percentage and user state will be passed as arguments
+        /// </summary>
+        event ProgressChangedEventHandler ProgressChanged;
 
-	/// <summary>
-	/// current state of communication device
-	/// </summary>
-	public enum ConnectionStateType { Cannot_Connect, Not_Connected, Connected, Connecting, Waiting, Online, Unavailable, Undefined }
+        /// <summary>
+        /// Device discovery completed - the completion state will be passed as an argument
+        /// </summary>
+        event RunWorkerCompletedEventHandler ProgressCompleted;
 
-	public enum DeviceManagerStateType
-	{
-		/// <summary>
-		/// 	Waiting for port. Used for USB serial devices.
-		/// </summary>
-		Waiting_For_Port,
+        /// <summary>
+        /// Device discovery error event - this could occur if port 30303 is in use by another device of provider
+        /// </summary>
+        event EventHandler DiscoveryPortAccessError;
 
-		/// <summary>
-		/// 	Communication port is open, sending discovery message(s).
-		/// </summary>
-		Searching,
+        /// <summary>
+        /// One of the managed devices has disconnected
+        /// </summary>
+        event EventHandler<DeviceCommunicationTimeoutEventArgs> DeviceCommunicationTimeout;
 
-		/// <summary>
-		/// 	Not connected.
-		/// </summary>
-		Not_Connected,
+        /// <summary>
+        /// One of the the managed devices property has changed
+        /// </summary>
+        event EventHandler<DevicePropertyChangedEventArgs> DevicePropertyChanged;
 
-		/// <summary>
-		/// 	Attempting connection.
-		/// </summary>
-		Connecting,
+        /// <summary>
+        /// An API call which is made by automation events
+        /// </summary>
+        event EventHandler<AutomationEventArgs> AutomationExecuted;
 
-		/// <summary>
-		/// 	Is connected.
-		/// </summary>
-		Connected,
+        /// <summary>
+        /// Automation events have been changed - this indicates that an automation event has been added or removed
+        /// </summary>
+        event EventHandler AutomationEventsChanged;
 
-		/// <summary>
-		/// 	Device turned off.
-		/// </summary>
-		Power_Off,
+        /// <summary>
+        /// Automation active state has changed  or has been removed
+        /// </summary>
+        event EventHandler AutomationActiveStateChanged;
 
-		/// <summary>
-		/// 	Discovery asked to start, the discovery has not begun its search yet.
-		/// </summary>
-		StartingDiscovery,
+        /// <summary>
+        /// An automation property has changed
+        /// </summary>
+        event PropertyChangedEventHandler AutomationPropertyChanged;
 
-		/// <summary>
-		/// 	Discovery is searching for devices.
-		/// </summary>
-		Discovering
-	}
+        /// <summary>
+        /// Watchdog timeout event. It uses a plain EventHandler, so unlike
+        /// DeviceCommunicationTimeout it carries no device or timeout details in its arguments. A
+        /// subscriber that needs to know what state the manager is in must read it back from
+        /// members such as Connected, Reconnecting, ConnectedDeviceCount or DeviceList. Because
+        /// this interface also implements IDisposable, a subscriber should detach its handler
+        /// before or during Dispose so it does not outlive the manager.
+        /// </summary>
+        event EventHandler WatchdogTimeout;
 
-	public interface ICommunicationsDevice : IXmlSerializable, IDisposable, IJsonSerializable, INotifyPropertyChanged
-	{
-		ConnectionStateType ConnectionState { get; }
-		/// <summary>
-		/// Separate from ConnectionState so callers can test one flag; keep it consistent with that
-		/// state.
-		/// </summary>
-		bool NotConnected { get; }
-		bool Reconnecting { get; }
+        /// <summary>
+        /// Number of connected control devices
+        /// </summary>
+        int ConnectedDeviceCount { get; }
 
-		string DeviceName { get; set; }
-		string DeviceDescription { get; set; }
-		/// <summary>
-		/// Null for a top-level device.
-		/// </summary>
-		ICommunicationsDevice Parent { get; set; }
+        /// <summary>
+        /// Number of devices in the managed device list
+        /// </summary>
+        int DeviceCount { get; }
 
-		void Connect();
+        /// <summary>
+        /// Device interface list
+        /// </summary>
+        ReadOnlyCollection<ICommunicationsDevice> DeviceList { get; }
 
-		void Reconnect();
-		/// <summary>
-		/// The delay is between successive attempts; the unit is set by the implementation.
-		/// </summary>
-		void Reconnect(int delayBetweenAttempts);
-		/// <summary>
-		/// The reason text is for logging and state reporting.
-		/// </summary>
-		void Close(string reason);
+        /// <summary>
+        /// Currently selected device
+        /// </summary>
+        ICommunicationsDevice SelectedDevice { get; }
 
-		/// <summary>
-		/// 	Returns a System.String that represents the current System.Object.
-		/// </summary>
-		/// <returns>A System.String that represents the current System.Object.</returns>
-		string ToString();
+        /// <summary>
+        /// Index of the currently selected device
+        /// </summary>
+        int SelectedDeviceIndex { get; set; }
 
-		/// <summary>
-		/// 	Determines whether the specified System.Object is equal to the current System.Object.
-		/// </summary>
-		/// <param name="obj">The System.Object to compare with the current System.Object.</param>
-		/// <returns>true if the specified System.Object is equal to the current System.Object; otherwise, false.</returns>
-		bool Equals(object obj);
+        /// <summary>
+        /// Device discovery state
+        /// </summary>
+        DeviceManagerStateType State { get; }
 
-		/// <summary>
-		/// 	Serves as a hash function for a particular type.
-		/// </summary>
-		/// <returns>A hash code for the current System.Object.</returns>
-		int GetHashCode();
+        /// <summary>
+        /// Number of discovery responses
+        /// </summary>
+        int DiscoveryResponseCount { get; }
 
-		/// <summary>
-		/// extract string array from string list
-		/// </summary>
-		/// <returns>The extracted array.</returns>
-		string[] ToStringArray();
+        /// <summary>
+        /// Discovery response list
+        /// </summary>
+        ReadOnlyCollection<Protocol.IDiscoveryResponse> DiscoveryResponseList { get; }
 
-		/// <summary>
-		/// 	This function can change from breaking to non-breaking.
-		/// 	If obsolete is set to false, can cause deadlock, as when a serial port is already in use.
-		/// </summary>
-		/// <param name="propertiesList">properties list</param>
-		/// <param name="startIndex">start index</param>
-		/// <returns>returns the next index</returns>
-		[Obsolete("InitializeProperties is deprecated, please use ParseJson instead.", false)]
-		int InitializeProperties(StringCollection propertiesList, int startIndex);
+        /// <summary>
+        /// Discovered device list
+        /// </summary>
+        ReadOnlyCollection<ICommunicationsDevice> DiscoveredDevices { get; }
+        
+        /// <summary>
+        /// The connection state, true when the device is connected otherwise false.
+        /// </summary>
+        bool Connected { get; }
 
-		/// <summary>
-		/// 	Loads the device option settings. Should be called within the constructor of "DerivedClassName" derived from IDeviceManager object within the object.
-		/// </summary>
-		void LoadOptionSettings();
-	}
+        /// <summary>
+        /// The reconnect state, true when the device is reconnecting otherwise false.
+        /// </summary>
+        bool Reconnecting { get; }
+
+        /// <summary>
+        /// If true devices were closed by the user, used for automatic device reconnects
+        /// </summary>
+        bool ExternalClose { get; set; }
+
+        /// <summary>
+        /// A logging device for discovery responses and device connection state changes
+        /// </summary>
+        IDeviceEventLogger DeviceEventLogger { get; set; }
+
+        /// <summary>
+        /// Automation manager owned by this device manager. The property has a getter only, so
+        /// callers cannot swap the automation manager through this interface; replacing it is up to
+        /// the implementing class. The device manager also exposes AutomationExecuted,
+        /// AutomationEventsChanged, AutomationActiveStateChanged and AutomationPropertyChanged
+        /// directly. A client that only needs to observe automation activity can subscribe to those
+        /// events without keeping a reference to this object. A client that caches the returned
+        /// reference should not assume it stays valid after the device manager is disposed.
+        /// </summary>
+        IAutomationManager AutomationManager { get; }
+
+        /// <summary>
+        /// If true the web information server is running otherwise false.
+        /// </summary>
+        bool WebInformationServerIsRunning { get; }
+
+        /// <summary>
+        /// Start the discovery process
+        /// </summary>
+        void StartDiscovery();
+
+        /// <summary>
+        /// Stop the discovery process
+        /// </summary>
+        void CancelDiscovery();
+
+        /// <summary>
+        /// Connect the device interfaces
+        /// </summary>
+        void Connect();
+
+        /// <summary>
+        /// Close the device interfaces
+        /// </summary>
+        void Close();
+
+        /// <summary>
+        /// Return the list (array) index for any device in the device command list
+        /// </summary>
+        /// <param name="device">Device to locate in the device list</param>
+        /// <returns>Valid zero based index for the specified device, device was not found ==> If device not found - 1 is returned</returns>
+        int IndexOf(ICommunicationsDevice device);
+
+        /// <summary>
+        /// Load the IP Control device list
+        /// </summary>
+        void LoadDeviceList();
+
+        /// <summary>
+        /// Save the IP Control device list
+        /// </summary>
+        void SaveDeviceList();
+
+        /// <summary>
+        /// Load the IP Device manager option settings from xml file
+        /// </summary>
+        void LoadOptionSettings();
+
+        /// <summary>
+        /// Start a web server that provides device information.
+        /// </summary>
+        void StartWebInformationServer();
+        
+        /// <summary>
+        /// Stop the web information server.
+        /// </summary>
+        void StopWebInfomationServer();
+
+        /// <summary>
+        /// Add device interface to the device list.
+        /// </summary>
+        /// <param name="discoveryResponse">ipDevice discovery response to add to the device manager</param>
+        void AddDevice(Protocol.IDiscoveryResponse discoveryResponse);
+        
+        /// <summary>
+        /// Add device interface to the device list.
+        /// </summary>
+        void AddDevice(ICommunicationsDevice device);
+        
+        /// <summary>
+        /// Remove a single device from the device list
+        /// </summary>
+        /// <param name="index">Index of the device to remove from the device list (unused indices will be ignored)</param>
+        void RemoveDevice(int index);
+
+        /// <summary>
+        /// Remove one or more devices from the device list
+        /// </summary>
+        /// <param name="deviceIndices">List of devices to remove</param>
+        void RemoveDevice(List<int> deviceIndices);
+
+        /// <summary>
+        /// Move a device down in the device list, the index of this device and the next device(s) is incremented (unless at the top of the list)
+        /// </summary>
+        /// <param name="deviceIndex">Index of the device to move</param>
+        void MoveDeviceDown(int deviceIndex);
+
+        /// <summary>
+        /// Move a device up in the device list, the index of this device and the previous device(s) is decremented (unless at the end of the list)
+        /// </summary>
+        /// <param name="deviceIndex">Index of the device to move</param>
+        void MoveDeviceUp(int deviceIndex);
+
+        /// <summary>
+        /// Move a device to the specified list index position and remove it from the current list index position.
+        /// </summary>
+        /// <param name="deviceIndex">Existing device list index of the device to move</param>
+        /// <param name="targetIndex">Target device list index position</param>
+        void MoveDevice(int deviceIndex, int targetIndex);
+    }
 }
