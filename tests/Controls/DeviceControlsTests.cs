@@ -55,7 +55,7 @@ namespace Tests.Controls
 			typeof(ToolStripItem).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { e });
 		}
 
-		#region Jobs
+		#region End-to-end use
 
 		[Fact]
 		public void DeviceToolStripEnablesItsItemsOnlyWhileTheDeviceIsConnected()
@@ -164,7 +164,7 @@ namespace Tests.Controls
 
 		#endregion
 
-		#region Rules the jobs rest on
+		#region Underlying rules
 
 		[Fact]
 		public void ToolStripAndStatusPanelFollowACloseOnAnotherThread()

@@ -178,7 +178,7 @@ namespace Tests.Controls
 			});
 		}
 
-		#region Rules the jobs rest on
+		#region Underlying rules
 
 		[Fact]
 		public void OnlyGrabModeDragsTheMapAndOnlySelectModeSelects()

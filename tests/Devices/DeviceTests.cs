@@ -239,7 +239,7 @@ namespace Tests.Devices
 
 		#endregion
 
-		#region Jobs
+		#region End-to-end use
 
 		[Fact]
 		public void NetworkStreamDeviceSendsItsStream()
@@ -695,7 +695,7 @@ namespace Tests.Devices
 
 		#endregion
 
-		#region Rules the jobs rest on
+		#region Underlying rules
 
 		[Fact]
 		public void ControlDeviceReconnectsAfterThePeerCloses()

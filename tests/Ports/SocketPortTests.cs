@@ -261,7 +261,7 @@ namespace Tests.Ports
 			}
 		}
 
-		#region Rules the jobs rest on
+		#region Underlying rules
 
 		[Fact]
 		public void ControlPortResendsAnUnansweredCommandThenReportsTheTimeout()

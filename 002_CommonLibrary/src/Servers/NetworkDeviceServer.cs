@@ -823,8 +823,7 @@ namespace CommonLibrary.Servers
             {
                 return;
             }
-            // base.StopListening runs first. That presumably clears IsRunning before sockets are
-            // closed, though the base class is not shown here.
+            // base.StopListening runs first and clears IsRunning before the sockets are closed.
             base.StopListening();
             if ( udpClient != null )
             {

@@ -365,8 +365,8 @@ namespace CommonLibrary.Utilities
 
                 foreach (DictionaryEntry entry in hashtable)
                 {
-                    // Each entry goes to an overload that takes a DictionaryEntry, declared
-                    // outside this class's shown part of the partial class.
+                    // Each entry goes to the overload that takes a DictionaryEntry, in
+                    // IntervalBase.Hashtable.cs.
                     FromHashtable(entry);
                 }
                 
