@@ -236,32 +236,32 @@ namespace CommonLibrary
                 {
                     case -1:
                         break;
-                    case (int)Verbs.IAC:
+                    case Verbs.IAC:
                         // Interpret as command
                         int inputverb = tcpSocket.GetStream().ReadByte();
                         if (inputverb == -1) break;
                         switch (inputverb)
                         {
                             // A doubled 255 is data, not a command.
-                            case (int)Verbs.IAC:
+                            case Verbs.IAC:
                                 //literal IAC = 255 escaped, so append char 255 to string
                                 sb.Append((char)inputverb);
                                 break;
-                            case (int)Verbs.DO:
-                            case (int)Verbs.DONT:
-                            case (int)Verbs.WILL:
-                            case (int)Verbs.WONT:
+                            case Verbs.DO:
+                            case Verbs.DONT:
+                            case Verbs.WILL:
+                            case Verbs.WONT:
                                 int inputoption = tcpSocket.GetStream().ReadByte();
                                 if (inputoption == -1) break;
                                 // Every DO, DONT, WILL or WONT gets a three-byte reply: IAC,
                                 // answer, same option.
-                                tcpSocket.GetStream().WriteByte((byte)Verbs.IAC);
+                                tcpSocket.GetStream().WriteByte(Verbs.IAC);
 
                                 // Agree to the LogIn option, refuse all others
-                                if (inputoption == (int)Options.LOGIN)
-                                    tcpSocket.GetStream().WriteByte(inputverb == (int)Verbs.DO ? (byte)Verbs.WILL : (byte)Verbs.DO);
+                                if (inputoption == Options.LOGIN)
+                                    tcpSocket.GetStream().WriteByte(inputverb == Verbs.DO ? Verbs.WILL : Verbs.DO);
                                 else
-                                    tcpSocket.GetStream().WriteByte(inputverb == (int)Verbs.DO ? (byte)Verbs.WONT : (byte)Verbs.DONT);
+                                    tcpSocket.GetStream().WriteByte(inputverb == Verbs.DO ? Verbs.WONT : Verbs.DONT);
 
                                 tcpSocket.GetStream().WriteByte((byte)inputoption);
 

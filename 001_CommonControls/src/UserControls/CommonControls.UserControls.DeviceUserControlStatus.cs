@@ -58,7 +58,7 @@ namespace CommonControls.UserControls {
         // Row 0 holds display text, so spaces become underscores to match enum member names such
         // as Not_Connected. Enum.Parse throws if the text is not a member name, so a localized
         // display string must read back as the enum name or this getter fails.
-        String connectionStateText = GetDataGridViewRowValue((Int32) 0).Replace(' ', '_');
+        String connectionStateText = GetDataGridViewRowValue(0).Replace(' ', '_');
         ConnectionStateType connectionState = (ConnectionStateType)Enum.Parse(typeof(ConnectionStateType), connectionStateText);
 
         return connectionState;
@@ -67,21 +67,21 @@ namespace CommonControls.UserControls {
       // Not_Connected clear it. Any other value leaves the row unchanged.
       protected set {
         if(value == ConnectionStateType.Connecting) {
-          SetDataGridViewRowValue((Int32) 0, StringResourceManager.Instance.GetConnectionStateString(value));
-          SetDataGridViewRowErrorState((Int32) 0);
+          SetDataGridViewRowValue(0, StringResourceManager.Instance.GetConnectionStateString(value));
+          SetDataGridViewRowErrorState(0);
         }
         else if(value == ConnectionStateType.Connected) {
-          SetDataGridViewRowValue((Int32) 0, StringResourceManager.Instance.GetConnectionStateString(value));
-          ClearDataGridViewRowErrorState((Int32) 0);
+          SetDataGridViewRowValue(0, StringResourceManager.Instance.GetConnectionStateString(value));
+          ClearDataGridViewRowErrorState(0);
         }
         else if(value == ConnectionStateType.Waiting) {
-          SetDataGridViewRowValue((Int32) 0, StringResourceManager.Instance.GetConnectionStateString(value));
-          ClearDataGridViewRowErrorState((Int32) 0);
+          SetDataGridViewRowValue(0, StringResourceManager.Instance.GetConnectionStateString(value));
+          ClearDataGridViewRowErrorState(0);
         }
         else if(value == ConnectionStateType.Not_Connected) {
           // Not_Connected uses its own resource string rather than GetConnectionStateString.
-          SetDataGridViewRowValue((Int32) 0, StringResourceManager.Instance.NotConnected);
-          ClearDataGridViewRowErrorState((Int32) 0);
+          SetDataGridViewRowValue(0, StringResourceManager.Instance.NotConnected);
+          ClearDataGridViewRowErrorState(0);
         }
       }
     }
@@ -91,10 +91,10 @@ namespace CommonControls.UserControls {
     [Browsable(false)]
     public String IpAddress {
       get {
-        return GetDataGridViewRowValue((Int32) 1);
+        return GetDataGridViewRowValue(1);
       }
       protected set {
-        SetDataGridViewRowValue((Int32) 1, value);
+        SetDataGridViewRowValue(1, value);
       }
     }
     
@@ -103,10 +103,10 @@ namespace CommonControls.UserControls {
     [Browsable(false)]
     public String Port {
       get {
-        return GetDataGridViewRowValue((Int32) 2);
+        return GetDataGridViewRowValue(2);
       }
       protected set {
-        SetDataGridViewRowValue((Int32) 2, value);
+        SetDataGridViewRowValue(2, value);
       }
     }
     #endregion

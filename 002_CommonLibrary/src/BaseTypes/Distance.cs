@@ -95,7 +95,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertMilesToKilometers(double miles)
         {
             // Example: 10 miles × 1.609344 = 16.09344 km.
-            return (double)miles * KILOMETERS_PER_STATUTE_MILE;
+            return miles * KILOMETERS_PER_STATUTE_MILE;
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertMilesToKnots(double miles)
         {
             // Example: 10 miles × 0.868976242 ≈ 8.69 nautical miles.
-            return (double)miles * KNOTS_PER_STATUTE_MILE;
+            return miles * KNOTS_PER_STATUTE_MILE;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace CommonLibrary.BaseTypes
         /// </returns>
         public static double ConvertMilesToFeet(double miles)
         {
-            return (double)miles * FEET_PER_STATUTE_MILE;
+            return miles * FEET_PER_STATUTE_MILE;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace CommonLibrary.BaseTypes
         {
             // This is the reciprocal of KILOMETERS_PER_STATUTE_MILE, rounded to nine decimals. So
             // 16.09344 km comes back as about 9.99999999 miles.
-            return (double)kilometers * STATUTE_MILES_PER_KILOMETER;
+            return kilometers * STATUTE_MILES_PER_KILOMETER;
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace CommonLibrary.BaseTypes
         /// </returns>
         public static double ConvertKilometersToFeet(double kilometers)
         {
-            return (double)kilometers * FEET_PER_KILOMETER;
+            return kilometers * FEET_PER_KILOMETER;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace CommonLibrary.BaseTypes
         /// </returns>
         public static double ConvertKilometersToKnots(double kilometers)
         {
-            return (double)kilometers * KNOTS_PER_KILOMETER;
+            return kilometers * KNOTS_PER_KILOMETER;
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertKnotsToKilometers(double knots)
         {
             // Example: 5 × 1.852 = 9.26 km.
-            return (double)knots * KILOMETERS_PER_KNOT;
+            return knots * KILOMETERS_PER_KNOT;
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace CommonLibrary.BaseTypes
         /// </returns>
         public static double ConvertKnotsToMiles(double knots)
         {
-            return (double)knots * STATUTE_MILES_PER_KNOT;
+            return knots * STATUTE_MILES_PER_KNOT;
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertKnotsToFeet(double knots)
         {
             // Example: 2 × 6076.1158854167 ≈ 12152.23 ft.
-            return (double)knots * FEET_PER_KNOT;
+            return knots * FEET_PER_KNOT;
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertFeetToKilometers(double feet)
         {
             // Example: 1000 ft × 0.0003048 = 0.3048 km.
-            return (double)feet * KILOMETERS_PER_FOOT;
+            return feet * KILOMETERS_PER_FOOT;
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace CommonLibrary.BaseTypes
         /// </returns>
         public static double ConvertFeetToMiles(double feet)
         {
-            return (double)feet * STATUTE_MILES_PER_FOOT;
+            return feet * STATUTE_MILES_PER_FOOT;
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace CommonLibrary.BaseTypes
         public static double ConvertFeetToKnots(double feet)
         {
             // Example: 6076.1158854167 ft × 0.00016454430227 ≈ 1.0.
-            return (double)feet * KNOTS_PER_FOOT;
+            return feet * KNOTS_PER_FOOT;
         }
 
         #endregion Methods
