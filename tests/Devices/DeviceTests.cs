@@ -108,27 +108,14 @@ namespace Tests.Devices
 				return data == (byte)'?';
 			}
 
-			protected override int ProcessReceivedData(byte[] dataBuffer, int startIndex, int stopIndex)
-			{
-				string request = Encoding.ASCII.GetString(dataBuffer, startIndex, stopIndex - startIndex);
-				AddMessageToTransmitQueue(new DeviceMessage("!" + request.Substring(1)));
-				return stopIndex - startIndex;
-			}
-		}
-
-		/// <summary>
-		/// Like EchoSimulator, but takes one request at a time, each up to the next "?".
-		/// </summary>
-		class RequestSimulator : EchoSimulator
-		{
-			public RequestSimulator(InterfaceSocketListener port) : base(port)
-			{
-			}
-
+			// Takes one request at a time, each up to the next "?".
 			protected override int ProcessReceivedData(byte[] dataBuffer, int startIndex, int stopIndex)
 			{
 				int next = Array.IndexOf(dataBuffer, (byte)'?', startIndex + 1, stopIndex - startIndex - 1);
-				return base.ProcessReceivedData(dataBuffer, startIndex, (next < 0) ? stopIndex : next);
+				int length = ((next < 0) ? stopIndex : next) - startIndex;
+				string request = Encoding.ASCII.GetString(dataBuffer, startIndex, length);
+				AddMessageToTransmitQueue(new DeviceMessage("!" + request.Substring(1)));
+				return length;
 			}
 		}
 
@@ -452,25 +439,8 @@ namespace Tests.Devices
 					master.GetStream().ReadTimeout = 3000;
 					Loopback.Write(master.GetStream(), "?pump1");
 					Assert.Equal("!pump1", Loopback.ReadText(master.GetStream(), 6));
-				}
-			}
-		}
 
-		[Fact]
-		public void SimulatorDeviceAnswersEachRequestOfOneRead()
-		{
-			InterfaceSocketListener port = new InterfaceSocketListener();
-			port.Loopback = true;
-			port.NetworkProtocol = NetworkProtocolType.TCP;
-			port.RemoteIpAddress = Loopback.Address;
-			port.RemotePort = 0;
-			using (RequestSimulator device = new RequestSimulator(port))
-			{
-				device.Connect();
-				int listenPort = ((IPEndPoint)port.LocalEndPoint).Port;
-				using (TcpClient master = new TcpClient(Loopback.Address, listenPort))
-				{
-					master.GetStream().ReadTimeout = 3000;
+					// two requests that arrive in one read are each answered
 					Loopback.Write(master.GetStream(), "?pump1?pump2");
 					Assert.Equal("!pump1!pump2", Loopback.ReadText(master.GetStream(), 12));
 				}

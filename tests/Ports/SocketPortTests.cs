@@ -288,39 +288,10 @@ namespace Tests.Ports
 						Assert.IsType<TimeoutException>(timeout.Exception);
 						Assert.Equal(0, port.TransmitQueueCount);
 						Assert.False(timeouts.TryTake(out timeout, 500), "more than one timeout reported");
-					}
-				}
-			}
-			finally
-			{
-				listener.Stop();
-			}
-		}
 
-		[Fact]
-		public void ControlPortRetriesACommandAfterAnEarlierOneTimedOut()
-		{
-			TcpListener listener = Loopback.Listen();
-			try
-			{
-				using (InterfaceSocketControl port = new InterfaceSocketControl())
-				{
-					var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
-					port.ResponseTimeout += (s, e) => timeouts.Add(e);
-					port.NetworkProtocol = NetworkProtocolType.TCP;
-					port.Connect(Loopback.Address, Loopback.PortOf(listener));
-					port.ResponseTimeoutTimerInterval = 200;
-					port.ResponseTimeoutRetries = 1;
-					using (TcpClient peer = Loopback.Accept(listener))
-					{
-						InterfaceTimeoutEventArgs timeout;
-						port.AddCommandToTransmitQueue(new DeviceCommand("A\r", true));
-						Assert.Equal("A\rA\r", Loopback.ReadText(peer.GetStream(), 4));
-						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
-
-						// the later command gets its own retry before it too is reported
+						// the later command gets its own resends before it too is reported
 						port.AddCommandToTransmitQueue(new DeviceCommand("B\r", true));
-						Assert.Equal("B\rB\r", Loopback.ReadText(peer.GetStream(), 4));
+						Assert.Equal("B\rB\rB\r", Loopback.ReadText(peer.GetStream(), 6));
 						Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout");
 					}
 				}
