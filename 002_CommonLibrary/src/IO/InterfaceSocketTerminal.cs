@@ -231,13 +231,7 @@ namespace CommonLibrary.IO
 					responseTimeoutTimerStart();
 				}
 			}
-			catch (IOException ex)
-			{
-				Debugging.TRACE_EVENT(TraceEventType.Warning, Globals.warningHandle, className + TAG + ": write failed: " + ex.ToString());
-				OnUnknownTimeout(new InterfaceTimeoutEventArgs(ex));
-				return 0;
-			}
-			catch (SocketException ex)
+			catch (Exception ex) when (ex is IOException || ex is SocketException)
 			{
 				Debugging.TRACE_EVENT(TraceEventType.Warning, Globals.warningHandle, className + TAG + ": write failed: " + ex.ToString());
 				OnUnknownTimeout(new InterfaceTimeoutEventArgs(ex));

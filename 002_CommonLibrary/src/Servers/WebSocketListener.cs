@@ -244,12 +244,7 @@ namespace CommonLibrary.Servers
                             Debugging.TRACE_EVENT(TraceEventType.Information, 8, className + methodName + ": " + ex.Message);
                             return;
                         }
-                        catch (IOException ex)
-                        {
-                            Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.EventIdEnum.GenericWarning, className + methodName + ": " + ex.Message);
-                            client.Close();
-                        }
-                        catch (SocketException ex)
+                        catch (Exception ex) when (ex is IOException || ex is SocketException)
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.EventIdEnum.GenericWarning, className + methodName + ": " + ex.Message);
                             client.Close();
