@@ -2176,7 +2176,7 @@ namespace WelveVel
 					if (this.tempRecordedAudioFilePath != this.RecordedFilePathFull)
 					{
 						// Allow user to change output directory if previous output directory is now invalid.
-						bool done = true;
+						bool done = false;
 						// The loop repeats until RecordedFilePathFull is non-empty, that is, until
 						// the folder exists and a name is set. Choosing No deletes the temp
 						// recording and gives up.
@@ -2302,7 +2302,7 @@ namespace WelveVel
 					}
 
 					// Allow user to change output directory if previous output directory is now invalid.
-					bool normalizedDone = true;
+					bool normalizedDone = false;
 					// Same directory check for the normalized output, but choosing No here keeps
 					// the recording and only skips normalizing.
 					do
@@ -2402,7 +2402,7 @@ namespace WelveVel
 					}
 
 					// Allow user to change output directory if previous output directory is now invalid.
-					bool done = true;
+					bool done = false;
 					do
 					{
 						if (string.IsNullOrEmpty(this.RecordedFilePathFull))
