@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using CommonControls.Forms;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Wave;
 using Tests.AudioIo;
@@ -42,6 +43,28 @@ namespace Tests.MainWindow
 			Assert.InRange(recorded.Length, 7 * BufferSamples, (buffers - before - 5) * BufferSamples);
 			Assert.Equal(StandInMicrophone.Expected(file, (before + 5) * BufferSamples, recorded.Length, 100), recorded);
 			Assert.Equal(Factor, Peak(Path.Combine(Folder, "take_NORMALIZED.wav")), 3);
+		}
+
+		/// <summary>
+		/// With the recording folder gone, cancelling the folder dialog asks again; No then leaves
+		/// the window stopped.
+		/// </summary>
+		[Fact]
+		public void CancelledFolderChoiceAsksAgainBeforeRecording()
+		{
+			int questions = 0;
+			WhenShown<MessageDialog>(dialog => dialog.DialogResult = ++questions == 1 ? DialogResult.Yes : DialogResult.No);
+			WhenShown(form => form.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm", form => form.DialogResult = DialogResult.Cancel);
+
+			Run(window =>
+			{
+				Field<FolderBrowserDialog>(window, "folderBrowserDialogRecordedFilePath").SelectedPath = Path.Combine(Folder, "gone");
+				Field<TextBox>(window, "textBoxRecordedFileName").Text = "take";
+				Click(window, "buttonMicrophone");
+				Assert.Equal(AudioNormalizerStateType.Stopped, window.AudioNormalizerState);
+			});
+
+			Assert.Equal(2, questions);
 		}
 
 		/// <summary>
