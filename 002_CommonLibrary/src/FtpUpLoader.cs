@@ -585,7 +585,7 @@ namespace CommonLibrary
                 result = result + ", TargetUri={" + TargetUri.ToString() + "}";
 
             result = result + ", UserName=" + this.UserName;
-            result = result + ", Password=" + this.Password;
+            result = result + ", Password=****";
 
             return result;
         }
