@@ -269,10 +269,8 @@ namespace CommonLibrary
                         break;
                     }
 
-                    // The element text is not used: any non-empty value installs one certificate
-                    // built from a fixed 100-byte zero buffer.
-                    byte[] certByte = new byte[100];
-                    X509Certificate cert = new X509Certificate(certByte);
+                    // The element text is the file name of the one certificate installed.
+                    X509Certificate cert = new X509Certificate(value);
                     X509CertificateCollection certCollection = new X509CertificateCollection();
                     certCollection.Add(cert);
                     this.ClientCertificates = certCollection;
@@ -406,8 +404,7 @@ namespace CommonLibrary
                         break;
                     }
 
-                    byte[] certByte = new byte[100];
-                    X509Certificate cert = new X509Certificate(certByte);
+                    X509Certificate cert = new X509Certificate(value);
                     X509CertificateCollection certCollection = new X509CertificateCollection();
                     certCollection.Add(cert);
                     this.ClientCertificates = certCollection;
