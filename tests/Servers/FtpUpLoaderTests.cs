@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Xml;
 using CommonLibrary;
 using Xunit;
 
@@ -158,6 +160,40 @@ namespace Tests.Servers
 			FtpUpLoaderConfiguration copy = configuration.Clone();
 			Assert.Single(copy.ClientCertificates);
 			Assert.Empty(new FtpUpLoaderConfiguration().ClientCertificates);
+		}
+
+		[Fact]
+		public void UploaderTextMasksItsPassword()
+		{
+			string text = new FtpUpLoader("127.0.0.1", "/", FtpPeer.User, FtpPeer.Password).ToString();
+			Assert.Contains("Password=****", text);
+			Assert.DoesNotContain(FtpPeer.Password, text);
+		}
+
+		[Fact]
+		public void ConfigurationLoadsItsClientCertificateFromTheNamedFile()
+		{
+			// A self-signed DER certificate for CN=ftp.
+			string path = Local("client.cer");
+			File.WriteAllBytes(path, Convert.FromBase64String("MIHYMIGLAhQ56SLlqiM5pb6iANFvnKQVI7E4nDAFBgMrZXAwDjEMMAoGA1UEAwwDZnRwMCAXDTI2MTIxNzE1NTYwOFoYDzIxMjYxMTIzMTU1NjA4WjAOMQwwCgYDVQQDDANmdHAwKjAFBgMrZXADIQCH6J5c0OYHvVl4g4sLqVfYA1AuSwGBk/uJcm2SigpVGzAFBgMrZXADQQA59Qqn0rqbVZJeTkgxH3EJEJWCMVbwKs9tkFd7RFGVup6gOJiE+8y/wLuuigLoJIG8UgVIvO6dEeNH9HpQM4gJ"));
+			try
+			{
+				FtpUpLoaderConfiguration fromXml = new FtpUpLoaderConfiguration();
+				string xml = "<FtpUpLoaderConfiguration><ClientCertificates>" + path + "</ClientCertificates></FtpUpLoaderConfiguration>";
+				using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+				{
+					fromXml.ReadXml(reader);
+				}
+				Assert.Equal("CN=ftp", ((X509Certificate)Assert.Single(fromXml.ClientCertificates)).Subject);
+
+				FtpUpLoaderConfiguration fromTable = new FtpUpLoaderConfiguration();
+				fromTable.FromHashtable(new Hashtable { { FtpUpLoaderConfiguration.XML_ClientCertificates, path } });
+				Assert.Equal("CN=ftp", ((X509Certificate)Assert.Single(fromTable.ClientCertificates)).Subject);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 	}
 }
