@@ -311,20 +311,18 @@ namespace CommonLibrary.Protocol.XML.Security
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TRACE_POINT, className + location);
 
-            // Hashtable.Add throws on a duplicate key. With two or more transforms the second Add
-            // of the Transforms key throws ArgumentException, so only zero or one transform can be
-            // written to a table.
             hashtable.Add(XML_URI, Uri);
 
             if (this.Transforms != null
                 && this.Transforms.Length > 0)
             {
+                // All transforms go under the single key XML_Transforms, as a list.
+                ArrayList transformList = new ArrayList();
                 foreach (Transforms transform in Transforms)
                 {
-                    // All transforms share the single key XML_Transforms; see the duplicate-key
-                    // rule above.
-                    hashtable.Add(XML_Transforms, transform.ToHashtable());
+                    transformList.Add(transform.ToHashtable());
                 }
+                hashtable.Add(XML_Transforms, transformList);
             }
 
             if (DigestMethod != null)
@@ -354,11 +352,14 @@ namespace CommonLibrary.Protocol.XML.Security
 
                 case XML_Transforms:
                     {
-                        Transforms transform = new Transforms();
+                        foreach (object value in (ArrayList)entry.Value)
+                        {
+                            Transforms transform = new Transforms();
 
-                        transform.FromHashtable((Hashtable)entry.Value);
+                            transform.FromHashtable((Hashtable)value);
 
-                        transformsList.Add(transform);
+                            transformsList.Add(transform);
+                        }
                     }
                     break;
 
