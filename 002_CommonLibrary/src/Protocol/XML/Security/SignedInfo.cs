@@ -330,16 +330,19 @@ namespace CommonLibrary.Protocol.XML.Security
             }
             if (Reference != null && Reference.Length > 0)
             {
+                // All references go under the single key XML_Reference, as a list.
+                ArrayList referenceTables = new ArrayList();
                 foreach (Reference reference in Reference)
                 {
-                    hashtable.Add(XML_Reference, reference.ToHashtable());
+                    referenceTables.Add(reference.ToHashtable());
                 }
+                hashtable.Add(XML_Reference, referenceTables);
             }
         }
 
         /// <summary>
-        /// Handles one hashtable entry. Each value is expected to be a nested Hashtable, and the
-        /// cast throws if it is not.
+        /// Handles one hashtable entry. Each value is expected to be a nested Hashtable, or a list
+        /// of them for the references, and the cast throws if it is not.
         /// </summary>
         protected override void FromHashtable(DictionaryEntry entry)
         {
@@ -366,10 +369,13 @@ namespace CommonLibrary.Protocol.XML.Security
 
                 case XML_Reference:
                     {
-                        Reference reference = new Reference();
-                        reference.FromHashtable((Hashtable)entry.Value);
+                        foreach (object value in (ArrayList)entry.Value)
+                        {
+                            Reference reference = new Reference();
+                            reference.FromHashtable((Hashtable)value);
 
-                        referenceList.Add(reference);
+                            referenceList.Add(reference);
+                        }
 
                         break;
                     }
