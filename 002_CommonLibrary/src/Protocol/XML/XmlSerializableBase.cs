@@ -201,9 +201,15 @@ namespace CommonLibrary.Protocol.XML
             }
             catch (System.Xml.XmlException xee)
             {
-                // After an XmlException the reader continues from its current node. The do-while
-                // examines that node before it advances.
+                // A reader left in the error state by malformed XML reads no further, so the
+                // exception goes to the caller rather than a partly read object. Otherwise the
+                // reader continues from its current node. The do-while examines that node before
+                // it advances.
                 Debugging.TRACE_EVENT(TraceEventType.Error, (int)TraceEventType.Error, xee.ToString());
+                if (reader.ReadState == ReadState.Error)
+                {
+                    throw;
+                }
                 try
                 {
                     do
