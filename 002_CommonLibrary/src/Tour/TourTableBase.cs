@@ -184,8 +184,12 @@ namespace CommonLibrary.Tour
                     {
                         string readerName = reader.Name;
 
-                        // Element text is only traced; no rows are created from the XML.
-                        Debugging.TRACE_EVENT(TraceEventType.Information, ApplicationData.EventIdPanTilt, methodName + ": " + reader.Name + ": " + GetXmlText(reader));
+                        // Each row element, as WriteXml writes it, is read into a new row up to
+                        // its own end tag.
+                        Debugging.TRACE_EVENT(TraceEventType.Information, ApplicationData.EventIdPanTilt, methodName + ": " + reader.Name);
+                        TourPointBase row = this.GetNewTourPoint() as TourPointBase;
+                        row.ReadXml(reader, ReadXmlEndElementName);
+                        AddTourPoint(row);
                     }
                     else if (reader.NodeType == XmlNodeType.EndElement && reader.Depth <= startDepth)
                     {
