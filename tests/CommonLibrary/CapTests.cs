@@ -73,6 +73,12 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void MalformedAlertXmlThrowsInsteadOfGivingAPartAlert()
+        {
+            Assert.Throws<XmlException>(() => new Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>id-4</identifier><info><event>Fire</info></alert>"));
+        }
+
+        [Fact]
         public void EqualCapAndSignaturePartsHashAlike()
         {
             var first = new Alert(CapSamples.UsgsEarthquakeAlert);
@@ -195,6 +201,28 @@ namespace Tests.Library
 
             Assert.Equal(new[] { "first", "second" }, signature.Object);
             Assert.Equal(new[] { "first", "second" }, fromJson.Object);
+        }
+
+        [Fact]
+        public void SignedInfoWithTwoReferencesOfTwoTransformsGoesToJsonAndBack()
+        {
+            var transforms = "<Transforms><Transform Algorithm=\"a\"/></Transforms><Transforms><Transform Algorithm=\"b\"/></Transforms>";
+            var xml = "<SignedInfo><Reference URI=\"#one\">" + transforms + "<DigestValue>MQ==</DigestValue></Reference>" +
+                "<Reference URI=\"#two\">" + transforms + "<DigestValue>Mg==</DigestValue></Reference></SignedInfo>";
+            SignedInfo signedInfo;
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                signedInfo = (SignedInfo)XmlSerializableBase.DeserializeObject(reader, typeof(SignedInfo));
+            }
+            var fromJson = new SignedInfo();
+
+            fromJson.ParseJson(signedInfo.Stringify());
+
+            Assert.Equal(2, fromJson.Reference.Length);
+            Assert.Equal(2, fromJson.Reference[1].Transforms.Length);
+            Assert.Equal("b", fromJson.Reference[1].Transforms[1].Transform[0].Attribute);
+            Assert.Equal(signedInfo, fromJson);
         }
 
         [Fact]
