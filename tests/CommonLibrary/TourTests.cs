@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
+using System.IO;
+using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Schema;
@@ -179,6 +181,39 @@ namespace Tests.Library
                 DataManager.Instance.SettingDefaultTour = saved;
                 DataManager.Instance.Save();
             }
+        }
+
+        [Fact]
+        public void TourTableReadsBackTheRowsItWrites()
+        {
+            var table = new PresetTable();
+            foreach (var name in new[] { "door", "gate" })
+            {
+                table.AddTourPoint((ITourPoint)table.GetNewTourPoint());
+                table[table.Count - 1].Name = name;
+            }
+            table[1].Dwell = 7;
+            table[1].Enabled = false;
+            var text = new StringBuilder();
+            using (var writer = XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("Tour");
+                table.WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            var loaded = new PresetTable();
+            loaded.AddTourPoint((ITourPoint)loaded.GetNewTourPoint());
+
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                loaded.ReadXml(reader);
+            }
+
+            Assert.Equal(2, loaded.Count);
+            Assert.Equal("door", loaded[0].Name);
+            Assert.Equal("gate", loaded[1].Name);
+            Assert.Equal(7, loaded[1].Dwell);
+            Assert.False(loaded[1].Enabled);
         }
 
         [Fact]
