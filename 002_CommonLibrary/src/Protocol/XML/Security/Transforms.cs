@@ -259,7 +259,7 @@ namespace CommonLibrary.Protocol.XML.Security
         #region JSON Methods
 
         /// <summary>
-        /// Transforms are stored under the single key Transform, one Add per element.
+        /// Transforms are stored under the single key Transform, as a list.
         /// </summary>
         protected override void ToHashtable(Hashtable hashtable)
         {
@@ -268,16 +268,18 @@ namespace CommonLibrary.Protocol.XML.Security
 
             if (Transform != null && Transform.Length > 0)
             {
+                ArrayList transformTables = new ArrayList();
                 foreach (Transform transform2Write in Transform)
                 {
-                    hashtable.Add(XML_Transform, transform2Write.ToHashtable());
+                    transformTables.Add(transform2Write.ToHashtable());
                 }
+                hashtable.Add(XML_Transform, transformTables);
             }
         }
 
         /// <summary>
-        /// Each entry value must be a Hashtable describing one Transform, and the cast throws
-        /// otherwise.
+        /// Each entry value must be a list of Hashtables, each describing one Transform, and the
+        /// cast throws otherwise.
         /// </summary>
         protected override void FromHashtable(DictionaryEntry entry)
         {
@@ -290,11 +292,14 @@ namespace CommonLibrary.Protocol.XML.Security
             {
                 case XML_Transform:
                     {
-                        Transform transform = new Transform();
+                        foreach (object value in (ArrayList)entry.Value)
+                        {
+                            Transform transform = new Transform();
 
-                        transform.FromHashtable((Hashtable)entry.Value);
+                            transform.FromHashtable((Hashtable)value);
 
-                        transformList.Add(transform);
+                            transformList.Add(transform);
+                        }
 
                         break;
                     }
