@@ -206,7 +206,7 @@ namespace Tests.Library
         [Fact]
         public void SignedInfoWithTwoReferencesOfTwoTransformsGoesToJsonAndBack()
         {
-            var transforms = "<Transforms><Transform Algorithm=\"a\"/></Transforms><Transforms><Transform Algorithm=\"b\"/></Transforms>";
+            var transforms = "<Transforms><Transform Algorithm=\"a\"/></Transforms><Transforms><Transform Algorithm=\"b\"/><Transform Algorithm=\"c\"/></Transforms>";
             var xml = "<SignedInfo><Reference URI=\"#one\">" + transforms + "<DigestValue>MQ==</DigestValue></Reference>" +
                 "<Reference URI=\"#two\">" + transforms + "<DigestValue>Mg==</DigestValue></Reference></SignedInfo>";
             SignedInfo signedInfo;
@@ -221,7 +221,7 @@ namespace Tests.Library
 
             Assert.Equal(2, fromJson.Reference.Length);
             Assert.Equal(2, fromJson.Reference[1].Transforms.Length);
-            Assert.Equal("b", fromJson.Reference[1].Transforms[1].Transform[0].Attribute);
+            Assert.Equal("c", fromJson.Reference[1].Transforms[1].Transform[1].Attribute);
             Assert.Equal(signedInfo, fromJson);
         }
 
