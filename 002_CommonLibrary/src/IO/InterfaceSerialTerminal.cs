@@ -194,6 +194,9 @@ namespace CommonLibrary.IO
 
                 SerialPort.Write(buffer, offset, length);
 
+                // Every write is reported as sent, whether or not the response timeout is on.
+                OnTerminalDataSent(buffer, offset, length);
+
                 if (!ResponseTimeoutTimerDisabled)
                 {
                     // The bytes are copied because the caller may reuse the buffer, and a retry
@@ -201,8 +204,6 @@ namespace CommonLibrary.IO
                     // kept, and an expiry would report a timeout instead of resending.
                     lastTerminalData = new byte[length];
                     Array.Copy(buffer, offset, lastTerminalData, 0, length);
-
-                    OnTerminalDataSent(buffer, offset, length);
 
                     // Once we're sure the data has been written, we can start the
                     // response timeout timer.
