@@ -978,9 +978,11 @@ namespace CommonLibrary.IO
 				Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + s + ": wrote message: " + message.ToString());
 
 				// Write swallows its own errors and returns 0, so a failed write surfaces here as
-				// this exception to the caller of sendNextMessage.
+				// this exception to the caller of sendNextMessage. The message is dropped first, so
+				// the next one added finds an empty queue and is sent.
 				if (messageBytes != message.DataLength)
 				{
+					removeMessageFromTransmitQueue(message);
 					throw new Exception(className + s + ": bytesSent != deviceMessage.DataLength");
 				}
 			} // end if don't send commands is false
@@ -1089,6 +1091,9 @@ namespace CommonLibrary.IO
 					var local_s = ": " + RemoteEndPoint.ToString() + " asyncState.WorkSocket.Connected is false";
 					Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + s + local_s);
 					endReceive(ar);
+					// The socket was closed when a new client replaced it, so with this receive ended
+					// one is started on the new client.
+					BeginReceive();
 					OnResponseTimeout(new InterfaceTimeoutEventArgs(new Exception(local_s)));
 					return;
 				}
