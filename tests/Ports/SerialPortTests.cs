@@ -147,11 +147,15 @@ namespace Tests.Ports
 			using (new PtyPair.Pump(PtyPair.Pump.Of(port)))
 			{
 				var text = new StringBuilder();
+				string sent = null;
 				port.TerminalDataReceived += (s, e) => { lock (text) text.Append(e.TerminalData); };
+				port.TerminalDataSent += (s, e) => sent = e.TerminalData;
 				port.Connect(pty.PortName, 115200);
 
+				// the response timeout is off, and the written line is still reported as sent
 				port.WriteLine("show version");
 				Assert.Equal("show version\n", Encoding.ASCII.GetString(pty.ReadPeer(13)));
+				Assert.Equal("show version\n", sent);
 
 				pty.WritePeer(Ascii("firmware 4.2\r\n> "));
 				Loopback.WaitUntil(() => { lock (text) return text.ToString() == "firmware 4.2\r\n> "; }, "the terminal text");
