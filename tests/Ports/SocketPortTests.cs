@@ -374,6 +374,44 @@ namespace Tests.Ports
 			}
 		}
 
+		[Fact]
+		public void ListenerServesASecondClientThatConnectsWhileTheFirstIsOpen()
+		{
+			using (InterfaceSocketListener port = new InterfaceSocketListener())
+			{
+				var received = new BlockingCollection<string>();
+				port.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+				port.Loopback = true;
+				port.NetworkProtocol = NetworkProtocolType.TCP;
+				port.Connect(Loopback.Address, 0);
+				int listenPort = ((IPEndPoint)port.LocalEndPoint).Port;
+				string text;
+
+				// the write fails with no client to take it
+				Assert.ThrowsAny<Exception>(() => port.AddMessageToTransmitQueue(new DeviceMessage("early")));
+
+				using (TcpClient first = new TcpClient(Loopback.Address, listenPort))
+				{
+					Loopback.Write(first.GetStream(), "one");
+					Assert.True(received.TryTake(out text, 3000), "first client not heard");
+					Assert.Equal("one", text);
+
+					// the second client replaces the first, whose receive is still pending
+					using (TcpClient second = new TcpClient(Loopback.Address, listenPort))
+					{
+						second.GetStream().ReadTimeout = 3000;
+						Loopback.Write(second.GetStream(), "two");
+						Assert.True(received.TryTake(out text, 3000), "second client not heard");
+						Assert.Equal("two", text);
+
+						// the message that failed no longer blocks the queue
+						port.AddMessageToTransmitQueue(new DeviceMessage("welcome"));
+						Assert.Equal("welcome", Loopback.ReadText(second.GetStream(), 7));
+					}
+				}
+			}
+		}
+
 		#endregion
 	}
 }
