@@ -216,8 +216,10 @@ namespace CommonLibrary.IO
 					throw (new Exception(message));
 				}
 
+				OnTerminalDataSent(buffer, offset, length);
+
 				// While the timeout is disabled (interval 0, or before an interval is set),
-				// nothing is kept for resend and TerminalDataSent is not raised.
+				// nothing is kept for resend.
 				if (!ResponseTimeoutTimerDisabled)
 				{
 					// copy the package to send.
@@ -225,8 +227,6 @@ namespace CommonLibrary.IO
 					// This keeps a private copy of the sent bytes so a timeout can resend them
 					// even if the caller reuses its buffer.
 					Array.Copy(buffer, offset, lastTerminalData, 0, length);
-
-					OnTerminalDataSent(buffer, offset, length);
 
 					responseTimeoutTimerStart();
 				}
