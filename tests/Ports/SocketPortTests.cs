@@ -184,6 +184,8 @@ namespace Tests.Ports
 				{
 					var received = new BlockingCollection<string>();
 					port.TerminalDataReceived += (s, e) => received.Add(e.TerminalData);
+					var sent = new BlockingCollection<string>();
+					port.TerminalDataSent += (s, e) => sent.Add(e.TerminalData);
 					port.NetworkProtocol = NetworkProtocolType.TCP;
 					port.Connect(Loopback.Address, Loopback.PortOf(listener));
 					using (TcpClient server = Loopback.Accept(listener))
@@ -200,6 +202,8 @@ namespace Tests.Ports
 
 						port.WriteLine("guest");
 						Assert.Equal("guest\n", Loopback.ReadText(stream, 6));
+						// the response timeout is off, and the written line is still reported as sent
+						Assert.Contains("guest\n", sent);
 					}
 				}
 			}
