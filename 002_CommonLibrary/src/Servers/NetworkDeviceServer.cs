@@ -456,9 +456,9 @@ namespace CommonLibrary.Servers
             WriteString( writer, XML_Port, Port.ToString() );
             WriteString( writer, XML_NetworkProtocol, NetworkProtocol.ToString() );
             WriteString( writer, XML_AllowSameIpMultipleConnections, AllowSameIpMultipleConnections.ToString() );
-            // The encoding is written as its type name. ParseXml reads the value back through
+            // The encoding is written as its web name, which ParseXml reads back through
             // GetEncoding.
-            WriteString( writer, XML_Encoding, Encoding.ToString() );
+            WriteString( writer, XML_Encoding, Encoding.WebName );
             WriteString( writer, XML_Description, Description.ToString() );
         }
 
@@ -1048,7 +1048,7 @@ namespace CommonLibrary.Servers
             hashtable.Add( XML_Port, Port );
             hashtable.Add( XML_NetworkProtocol, NetworkProtocol );
             hashtable.Add( XML_AllowSameIpMultipleConnections, AllowSameIpMultipleConnections );
-            hashtable.Add( XML_Encoding, Encoding.ToString() );
+            hashtable.Add( XML_Encoding, Encoding.WebName );
             hashtable.Add( XML_Description, Description.ToString() );
         }
 
