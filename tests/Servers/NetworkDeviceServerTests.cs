@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
 using Tests.Ports;
@@ -159,6 +161,30 @@ namespace Tests.Servers
 				// The server ends its send in a callback that fails on a closed socket, and that
 				// failure would end the process: give the callback time to run before disposing.
 				Thread.Sleep(500);
+			}
+		}
+
+		[Fact]
+		public void SavedEncodingReadsBackFromXmlAndJson()
+		{
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, 502))
+			using (NetworkDeviceServer fromJson = new NetworkDeviceServer())
+			using (NetworkDeviceServer fromXml = new NetworkDeviceServer())
+			{
+				fromJson.ParseJson(server.Stringify());
+				StringBuilder builder = new StringBuilder();
+				using (XmlWriter writer = XmlWriter.Create(builder))
+				{
+					writer.WriteStartElement("NetworkDeviceServer");
+					server.WriteXml(writer);
+					writer.WriteEndElement();
+				}
+				using (XmlReader reader = XmlReader.Create(new StringReader(builder.ToString())))
+				{
+					fromXml.ReadXml(reader);
+				}
+				Assert.Equal(Encoding.ASCII, fromJson.Encoding);
+				Assert.Equal(Encoding.ASCII, fromXml.Encoding);
 			}
 		}
 	}
