@@ -107,6 +107,11 @@ namespace Tests.Servers
 				RunWorkerCompletedEventArgs got = Complete(client, () => client.StartAsynchronousDataGet(false));
 				Assert.Null(got.Error);
 				Assert.Equal("status ok", got.Result);
+
+				// The peer answers in ASCII, so this UTF-8 body of 9 bytes comes back as 7.
+				client.Encoding = Encoding.UTF8;
+				posted = Complete(client, () => client.StartAsynchronousDataPost("\u20ac\u20ac\u20ac", false));
+				Assert.Equal("got ???", (string)posted.Result);
 			}
 		}
 
