@@ -526,6 +526,9 @@ namespace CommonLibrary.Automation
 			ticks = ScheduleDateTime.Ticks - dateTime.Ticks;
 			if (ticks >= 10e6)
 				return ticks;
+			// A zero interval never steps the fire time forward, so there is no next fire.
+			if (ScheduleInterval == 0)
+				return -1;
 
 			DateTime nextFireTime = new DateTime(ScheduleDateTime.Ticks);
 
@@ -535,8 +538,7 @@ namespace CommonLibrary.Automation
 				// Months differ in length, so they are added by calendar rather than by fixed
 				// span; Day 31 plus AddMonths clamps to the month end, e.g. Jan 31 becomes Feb 28.
 				nextFireTime = new DateTime(ScheduleDateTime.Year, ScheduleDateTime.Month, ScheduleDateTime.Day, ScheduleDateTime.Hour, ScheduleDateTime.Minute, ScheduleDateTime.Second, 0, dateTime.Kind);
-				// Steps forward until strictly after now; an interval of 0 would never advance and
-				// would not end.
+				// Steps forward until strictly after now.
 				while (nextFireTime.Ticks <= dateTime.Ticks)
 					nextFireTime = nextFireTime.AddMonths((int)ScheduleInterval);
 
