@@ -166,11 +166,19 @@ namespace CommonLibrary.BaseTypes
 
             string ipAddress = hostPort[0];
             // With more than one colon, every field except the last is rejoined as the address.
-            // "fe80::1:8080" gives the address "fe80::1" with port 8080.
+            // "fe80::1:8080" gives the address "fe80::1" with port 8080. When those fields are no
+            // address or the last is no port, as in "fe80::1", the whole text is the address.
             if(hostPort.Length > 2)
             {
                 // ipv6
                 ipAddress = String.Join(":", hostPort, 0, hostPort.Length - 1);
+                IPAddress address;
+                int lastPort;
+                if(!IPAddress.TryParse(ipAddress, out address) ||
+                    !int.TryParse(hostPort[hostPort.Length - 1], NumberStyles.None, NumberFormatInfo.CurrentInfo, out lastPort))
+                {
+                    return Parse(endPoint, 0);
+                }
             }
 
             int port;
