@@ -132,14 +132,14 @@ namespace CommonLibrary.BaseTypes
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.ResultSuccess, className + method);
             // Uses four decimals, matching the precision kept for fractional minutes, for example
             // "12° 30.0000'".
-            return Degrees.ToString() + "° " + FractionalMinutes.ToString("f4") + "'";
+            return (FractionalDegrees < 0.0 ? "-" : "") + Math.Abs(Degrees).ToString() + "° " + FractionalMinutes.ToString("f4") + "'";
         }
 
         public string ToLongString()
         {
             string method = "::ToString";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.ResultSuccess, className + method);
-            return Degrees.ToString() + "° " + Minutes.ToString() + "' " + Seconds.ToString("f2")+"\"";
+            return (FractionalDegrees < 0.0 ? "-" : "") + Math.Abs(Degrees).ToString() + "° " + Minutes.ToString() + "' " + Seconds.ToString("f2")+"\"";
         }
 
         #region Testing Interfaces (11)
