@@ -107,11 +107,6 @@ namespace CommonLibrary
             const string methodName = "::Clear";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, new StackTrace(new StackFrame(true)), className + methodName);
 
-            // Zeroed before raising, so Clear always reports min 0 and max 0 and drops the partial
-            // batch.
-            this.maxValue = 0;
-            this.minValue = 0;
-
             OnMaximumCalculated();
 
             Reset();
