@@ -87,6 +87,20 @@ namespace Tests.Library
             Assert.False(trigger.Armed);
         }
 
+        [Fact]
+        public void RepeatingTriggerWithZeroIntervalArmsWithoutHanging()
+        {
+            foreach (var type in new[] { ScheduleType.minute, ScheduleType.month })
+            {
+                var trigger = new ScheduleTrigger(new DateTime(2020, 1, 1, 8, 0, 0), type, 0);
+
+                var arm = System.Threading.Tasks.Task.Run(() => trigger.Arm(new DateTime(2020, 1, 1, 8, 0, 30)));
+
+                Assert.True(arm.Wait(5000));
+                trigger.Dispose();
+            }
+        }
+
         static EventDataTable sampleTable()
         {
             var table = new EventDataTable();
