@@ -99,6 +99,15 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void SexagesimalJustBelowZeroPrintsItsSign()
+        {
+            var angle = new SexagesimalDataType(-0.5);
+
+            Assert.StartsWith("-0° 30", angle.ToMediumString());
+            Assert.StartsWith("-0° 30' ", angle.ToLongString());
+        }
+
+        [Fact]
         public void CoordinatesParseNmeaFieldsAndSignedDegrees()
         {
             var latitude = new LatitudeCoordinateAngleDataType("4807.03800", "S");
@@ -211,6 +220,17 @@ namespace Tests.Library
             Assert.Equal("127.0.0.1", NetworkDeviceEndPoint.Parse("127.0.0.1").ToString());
             Assert.Throws<FormatException>(() => NetworkDeviceEndPoint.Parse("127.0.0.1:-1"));
             Assert.Throws<FormatException>(() => NetworkDeviceEndPoint.Parse("not an address:80"));
+        }
+
+        [Fact]
+        public void Ipv6EndPointTextWithoutPortParsesAsTheWholeAddress()
+        {
+            foreach (var address in new[] { "::1", "2001:db8::1", "fe80::1:abcd" })
+            {
+                var endPoint = new NetworkDeviceEndPoint(address, 0);
+
+                Assert.Equal(endPoint, NetworkDeviceEndPoint.Parse(endPoint.ToString()));
+            }
         }
 
         [Fact]
