@@ -139,6 +139,20 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void SampleAggregatorClearReportsThePartialBatchRange()
+        {
+            var aggregator = new SampleAggregatorType { NotificationCount = 4 };
+            var reports = new List<Tuple<float, float>>();
+            aggregator.MaximumCalculated += (sender, e) => reports.Add(Tuple.Create(e.MinSample, e.MaxSample));
+
+            aggregator.Add(-0.5f);
+            aggregator.Add(0.7f);
+            aggregator.Clear();
+
+            Assert.Equal(new List<Tuple<float, float>> { Tuple.Create(-0.5f, 0.7f) }, reports);
+        }
+
+        [Fact]
         public void SampleAggregatorWithoutCountReportsOnlyOnClear()
         {
             var aggregator = new SampleAggregatorType();
