@@ -193,6 +193,17 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void ProtocolTranscieverCloneKeepsItsPlainSides()
+        {
+            var statistics = new ProtocolTranscieverStatistics();
+            statistics.RxData.Bytes = 300;
+
+            var copy = (ProtocolTranscieverStatistics)statistics.Clone();
+
+            Assert.Equal(300, copy.TotalBytes);
+        }
+
+        [Fact]
         public void DataTranscieverCopiesAndClearsItsSides()
         {
             var rx = new DataTransferStatistics();
