@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Xml;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
+using Tests.Library;
 using Tests.Ports;
 using Xunit;
 
@@ -169,20 +168,9 @@ namespace Tests.Servers
 		{
 			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, 502))
 			using (NetworkDeviceServer fromJson = new NetworkDeviceServer())
-			using (NetworkDeviceServer fromXml = new NetworkDeviceServer())
+			using (NetworkDeviceServer fromXml = XmlText.Read<NetworkDeviceServer>(XmlText.Write(server)))
 			{
 				fromJson.ParseJson(server.Stringify());
-				StringBuilder builder = new StringBuilder();
-				using (XmlWriter writer = XmlWriter.Create(builder))
-				{
-					writer.WriteStartElement("NetworkDeviceServer");
-					server.WriteXml(writer);
-					writer.WriteEndElement();
-				}
-				using (XmlReader reader = XmlReader.Create(new StringReader(builder.ToString())))
-				{
-					fromXml.ReadXml(reader);
-				}
 				Assert.Equal(Encoding.ASCII, fromJson.Encoding);
 				Assert.Equal(Encoding.ASCII, fromXml.Encoding);
 			}
