@@ -1115,6 +1115,9 @@ namespace CommonLibrary.IO
 
 					if (read > 0)
 					{
+						// Data from the client is its response, so the response timeout is stopped.
+						responseTimeoutTimerStop();
+
 						// StopIndex moves past the new bytes before processing; e.g. StopIndex 10
 						// and 6 bytes read gives 16.
 						receiveBuffer.StopIndex += read;
