@@ -154,7 +154,10 @@ namespace Tests.Ports
 			using (InterfaceSocketListener port = new InterfaceSocketListener())
 			{
 				var received = new BlockingCollection<string>();
+				var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
 				port.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+				port.ResponseTimeout += (s, e) => timeouts.Add(e);
+				port.ResponseTimeoutTimerInterval = 200;
 				port.Loopback = true;
 				port.NetworkProtocol = NetworkProtocolType.TCP;
 				port.Connect(Loopback.Address, 0);
@@ -170,6 +173,18 @@ namespace Tests.Ports
 
 					port.AddMessageToTransmitQueue(new DeviceMessage("welcome"));
 					Assert.Equal("welcome", Loopback.ReadText(client.GetStream(), 7));
+
+					// a reply in time stops the response timeout
+					Loopback.Write(client.GetStream(), "ok");
+					Assert.True(received.TryTake(out text, 3000), "reply not passed on");
+					Assert.Equal("ok", text);
+					InterfaceTimeoutEventArgs timeout;
+					Assert.False(timeouts.TryTake(out timeout, 400), "response timeout raised after a reply");
+
+					// no reply raises it
+					port.AddMessageToTransmitQueue(new DeviceMessage("again"));
+					Assert.Equal("again", Loopback.ReadText(client.GetStream(), 5));
+					Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout without a reply");
 				}
 			}
 		}
