@@ -257,6 +257,18 @@ namespace CommonLibrary.Utilities
         }
 
 
+        /// <summary>
+        /// A full copy of the state, the running interval included; ToHashtable keeps only display
+        /// strings.
+        /// </summary>
+        public IntervalStatistics Clone()
+        {
+            const string methodName = className + "::" + "Clone";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
+
+            return (IntervalStatistics)MemberwiseClone();
+        }
+
         public override void Stop()
         {
 

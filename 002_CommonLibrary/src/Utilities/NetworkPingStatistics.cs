@@ -531,14 +531,15 @@ namespace CommonLibrary.Utilities
             // triggers Reset.
             IpAddress = networkPingStatistics.IpAddress;
 
-            RxData = networkPingStatistics.RxData;
-            TxData = networkPingStatistics.TxData;
+            // Cloned so that samples added to the copy never change the source's counters.
+            RxData = networkPingStatistics.RxData.Clone() as DataTransferStatistics;
+            TxData = networkPingStatistics.TxData.Clone() as DataTransferStatistics;
 
-            RxProtocolData = networkPingStatistics.RxProtocolData;
-            TxProtocolData = networkPingStatistics.TxProtocolData;
+            RxProtocolData = networkPingStatistics.RxProtocolData.Clone() as ProtocolTransferStatistics;
+            TxProtocolData = networkPingStatistics.TxProtocolData.Clone() as ProtocolTransferStatistics;
 
-            RxVpnData = networkPingStatistics.RxVpnData;
-            TxVpnData = networkPingStatistics.TxVpnData;
+            RxVpnData = networkPingStatistics.RxVpnData.Clone() as ProtocolTransferStatistics;
+            TxVpnData = networkPingStatistics.TxVpnData.Clone() as ProtocolTransferStatistics;
 
             AverageRoundtripTime = networkPingStatistics.AverageRoundtripTime;
             RoundtripTime = networkPingStatistics.RoundtripTime;
@@ -560,8 +561,8 @@ namespace CommonLibrary.Utilities
             StopTicks = networkPingStatistics.StopTicks;
             Ticks = networkPingStatistics.Ticks;
 
-            AvailabilityStatistics = networkPingStatistics.AvailabilityStatistics;
-            UnavailabilityStatistics = networkPingStatistics.UnavailabilityStatistics;
+            AvailabilityStatistics = networkPingStatistics.AvailabilityStatistics.Clone();
+            UnavailabilityStatistics = networkPingStatistics.UnavailabilityStatistics.Clone();
 
             LastStatus = networkPingStatistics.LastStatus;
         }
