@@ -300,6 +300,7 @@ namespace CommonLibrary.Protocol.XML.CAP
 				bool found = false;
 				for (int i = 0; i < area.Geocode.Length; i++)
 				{
+					found = false;
 					for (int j = 0; j < Geocode.Length; j++)
 					{
 						if (this.Geocode[j].IsSimilar(area.Geocode[i]))
@@ -310,6 +311,10 @@ namespace CommonLibrary.Protocol.XML.CAP
 							j = Geocode.Length;	// force the exit
 							break;				// redundant
 						}
+					}
+					if (found == false)
+					{
+						break;
 					}
 				}
 				// if a match not found, fail
@@ -437,6 +442,7 @@ namespace CommonLibrary.Protocol.XML.CAP
 					bool found = false;
 					for (int i = 0; i < area.Geocode.Length; i++)
 					{
+						found = false;
 						for (int j = 0; j < Geocode.Length; j++)
 						{
 							if (this.Geocode[j].IsSimilar(area.Geocode[i]))
@@ -445,6 +451,10 @@ namespace CommonLibrary.Protocol.XML.CAP
 								j = Geocode.Length;	// force the exit
 								break;				// redundant
 							}
+						}
+						if (found == false)
+						{
+							break;
 						}
 					}
 					// if a match not found, fail
