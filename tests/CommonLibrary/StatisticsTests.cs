@@ -130,6 +130,26 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void CopiedPingStatisticsGoOnWithoutChangingTheOriginal()
+        {
+            var statistics = new NetworkPingStatistics { IpAddress = "127.0.0.1" };
+            long t0 = DateTime.Now.Ticks;
+            statistics.AddSample(10, IPStatus.Success, 32, 32, t0);
+            statistics.AddSample(0, IPStatus.TimedOut, 32, 0, t0 + 1 * second);
+            var bytes = new[] { statistics.TotalBytes, statistics.TotalProtocolBytes, statistics.TotalVpnBytes };
+
+            var copy = new NetworkPingStatistics(statistics);
+            copy.AddSample(10, IPStatus.Success, 32, 32, t0 + 3 * second);
+            copy.Stop();
+
+            Assert.Equal(96, copy.TxData.TotalBytes);
+            Assert.Equal(2 * second, copy.UnavailabilityStatistics.Ticks);
+            Assert.Equal(bytes, new[] { statistics.TotalBytes, statistics.TotalProtocolBytes, statistics.TotalVpnBytes });
+            Assert.Equal(1, statistics.AvailabilityStatistics.Count);
+            Assert.True(statistics.UnavailabilityStatistics.IsRunning);
+        }
+
+        [Fact]
         public void TransferStatisticsCountPacketsAndAddProtocolOverhead()
         {
             var plain = new DataTransferStatistics();
