@@ -22,6 +22,17 @@ namespace Tests.Library
             return text.Replace("<circle>18.083,-66.907 0.0</circle>", "<circle></circle>");
         }
 
+        static Area areaWithGeocodes(params string[] values)
+        {
+            var geocodes = string.Empty;
+            foreach (var value in values)
+            {
+                geocodes += "<geocode><valueName>SAME</valueName><value>" + value + "</value></geocode>";
+            }
+            return new Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>id-5</identifier><info><event>Fire</event><area><areaDesc>Hills</areaDesc>" +
+                geocodes + "</area></info></alert>").Info[0].Area[0];
+        }
+
         [Fact]
         public void SignedCap12SampleParsesAndIsWrittenBack()
         {
@@ -135,6 +146,17 @@ namespace Tests.Library
 
             Assert.Equal(2, fromJson.Info[0].Area[0].Geocode.Length);
             Assert.Equal("006043", fromJson.Info[0].Area[0].Geocode[1].Value);
+        }
+
+        [Fact]
+        public void AreaIsSimilarOnlyWhenEveryComparatorGeocodeIsInIt()
+        {
+            var hills = areaWithGeocodes("006109", "006043");
+
+            Assert.True(hills.IsSimilar(areaWithGeocodes("006043", "006109")));
+            Assert.True(hills.IsSimilar(areaWithGeocodes("006043")));
+            Assert.False(hills.IsSimilar(areaWithGeocodes("006109", "006003")));
+            Assert.Equal("Geocode(006109,006043;006109,006003)", hills.GetDifferences(areaWithGeocodes("006109", "006003")));
         }
 
         [Fact]
