@@ -419,11 +419,21 @@ namespace CommonLibrary.Servers
                 }
                 Debugging.TRACE_EVENT(TraceEventType.Error, 2,
                        className + trace + ": " + webExceptionMessage);
+
+                if (requestState.RunWorkerCompleted != null)
+                {
+                    requestState.RunWorkerCompleted(requestState, new RunWorkerCompletedEventArgs(null, webException, false));
+                }
             }
             catch (System.Exception exception)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Error, 2,
                        className + trace + ": " + exception.Message);
+
+                if (requestState.RunWorkerCompleted != null)
+                {
+                    requestState.RunWorkerCompleted(requestState, new RunWorkerCompletedEventArgs(null, exception, false));
+                }
             }
         }
         static void onResponse(IAsyncResult asyncResult)
