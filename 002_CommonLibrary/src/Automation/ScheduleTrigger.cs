@@ -46,6 +46,11 @@ namespace CommonLibrary.Automation
 		/// Delay to the next fire, computed by Arm and read by startTimer.
 		/// </summary>
 		TimeSpan timerTimeSpan;
+		/// <summary>
+		/// Set by Arm when the delay was clamped to MAX_INTERVAL_MILLISECONDS; the fire at the cap
+		/// then only re-arms.
+		/// </summary>
+		bool timerClamped;
 
 		//---------------------------------------------------------------------------
 		public TimerCallback TimerElapsed;
@@ -316,9 +321,10 @@ namespace CommonLibrary.Automation
 			if (timerTimeSpan.TotalSeconds < 1)
 				Debugging.TRACE_EVENT(TraceEventType.Warning, 16, className + "::Arm: TotalSeconds < 1");
 
-			// Delays of about 49.7 days or more are clamped; the trigger then fires early at the
-			// cap and re-arms from that time.
-			if (timerTimeSpan.TotalMilliseconds >= MAX_INTERVAL_MILLISECONDS)
+			// Delays of about 49.7 days or more are clamped; at the cap the timer only re-arms from
+			// that time, without raising TimerElapsed.
+			timerClamped = timerTimeSpan.TotalMilliseconds >= MAX_INTERVAL_MILLISECONDS;
+			if (timerClamped)
 			{
 				Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + "::Arm: timer interval out of range: " + timerTimeSpan.TotalMilliseconds.ToString() + ". Setting to max value.");
 				timerTimeSpan = TimeSpan.FromMilliseconds(MAX_INTERVAL_MILLISECONDS);
@@ -510,7 +516,7 @@ namespace CommonLibrary.Automation
 
 			// The callback runs while disarmed, so a handler calling Arm or Disarm is overridden
 			// by the re-arm that follows.
-			if (TimerElapsed != null)
+			if (TimerElapsed != null && !timerClamped)
 				TimerElapsed(this);
 
 			if (reArm)
