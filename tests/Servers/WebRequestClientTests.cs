@@ -194,7 +194,23 @@ namespace Tests.Servers
 				WebException thrown = Assert.Throws<WebException>(() => client.PostDataSynchronously("lost"));
 				Assert.Equal(WebExceptionStatus.ConnectFailure, thrown.Status);
 
-				RunWorkerCompletedEventArgs got = Complete(client, () => client.StartAsynchronousDataGet(false));
+				RunWorkerCompletedEventArgs posted = Complete(client, () => client.StartAsynchronousDataPost("lost", false));
+				Assert.IsType<WebException>(posted.Error);
+
+				// The failed post closes the client once its completion handlers have returned;
+				// the get then starts.
+				RunWorkerCompletedEventArgs got = Complete(client, () => Loopback.WaitUntil(() =>
+				{
+					try
+					{
+						client.StartAsynchronousDataGet(false);
+						return true;
+					}
+					catch (Exception)
+					{
+						return false;
+					}
+				}, "the client to close after the failed post"));
 				Assert.IsType<WebException>(got.Error);
 			}
 		}
