@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Reflection;
 using System.Threading;
 using CommonLibrary.Automation;
+using Tests.Ports;
 using Xunit;
 
 namespace Tests.Library
@@ -72,6 +74,25 @@ namespace Tests.Library
             Assert.Single(fired);
             Assert.Same(trigger, fired[0]);
             Assert.False(trigger.Armed);
+            trigger.Dispose();
+        }
+
+        [Fact]
+        public void TriggerBeyondTheTimerCapOnlyReArmsAtTheCap()
+        {
+            var fired = new List<object>();
+            var trigger = new ScheduleTrigger(DateTime.Now.AddMonths(2));
+            trigger.TimerElapsed = state => { lock (fired) fired.Add(state); };
+            trigger.Arm(DateTime.Now);
+
+            // The test cuts the wait of about 49.7 days short: the clamped timer elapses now.
+            var timerField = typeof(ScheduleTrigger).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance);
+            var capped = (Timer)timerField.GetValue(trigger);
+            capped.Change(0, Timeout.Infinite);
+            Loopback.WaitUntil(() => timerField.GetValue(trigger) != null && timerField.GetValue(trigger) != capped, "the trigger to re-arm");
+
+            Assert.Empty(fired);
+            Assert.True(trigger.Armed);
             trigger.Dispose();
         }
 
