@@ -364,8 +364,7 @@ namespace CommonLibrary
                 }
                 else if (option == FileTransferOption.Rename)
                 {
-                    string[] fileNameParts = this.RemoteFileName.Split('.');
-                    string newFileName = fileNameParts[0] + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + "." + fileNameParts[1];
+                    string newFileName = Path.GetFileNameWithoutExtension(this.RemoteFileName) + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + Path.GetExtension(this.RemoteFileName);
                     Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + strMethodName + ": File exists, renaming: " + newFileName);
                     this.renameTargetFile(this.RemoteFileName, newFileName);
                     Thread.Sleep(100);
