@@ -446,8 +446,7 @@ namespace CommonLibrary
                 }
                 else if (option == FileTransferOption.Rename)
                 {
-                    string[] fileNameParts = this.RemoteFileName.Split('.');
-                    string newFileName = fileNameParts[0] + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + "." + fileNameParts[1];
+                    string newFileName = Path.Combine(Path.GetDirectoryName(this.LocalFilePath), Path.GetFileNameWithoutExtension(this.LocalFilePath) + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + Path.GetExtension(this.LocalFilePath));
                     Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + strMethodName + ": File exists, renaming: " + newFileName);
                     File.Copy(this.LocalFilePath, newFileName);
                     File.Delete(this.LocalFilePath);
