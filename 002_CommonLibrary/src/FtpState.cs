@@ -28,6 +28,12 @@ namespace CommonLibrary
 
         //
         // Summary:
+        //     The remote file's size in bytes, against which a download's progress is reckoned.
+        public long RemoteFileSize
+        { get; set; }
+
+        //
+        // Summary:
         //     A System.Threading.ManualResetEvent object that can be used to synchronize
         //     access to the data stream that is the result of an asynchronous operation.
         //

@@ -454,6 +454,16 @@ namespace CommonLibrary
                 }
             }
 
+            // The remote file's size is asked first: it is the total for the download's progress,
+            // and Mono's RETR response leaves ContentLength at -1.
+            this.initializeRequest("ftp://" + this.RemoteIpAddress + this.RemoteDirectory + this.RemoteFileName);
+            Request.Method = WebRequestMethods.Ftp.GetFileSize;
+            long remoteFileSize;
+            using (FtpWebResponse response = (FtpWebResponse)Request.GetResponse())
+            {
+                remoteFileSize = response.ContentLength;
+            }
+
             this.initializeRequest("ftp://" + this.RemoteIpAddress + this.RemoteDirectory + this.RemoteFileName);
 
             Request.Method = "RETR";
@@ -462,6 +472,7 @@ namespace CommonLibrary
             State = new FtpState();
             State.Request = Request;
             State.LocalFilePath = LocalFilePath;
+            State.RemoteFileSize = remoteFileSize;
 
             //This object indicates whether the current download operation is complete.
             waitObject = State.OperationComplete;
@@ -744,8 +755,8 @@ namespace CommonLibrary
                                 bytesTotalRead += bytesRead;
 
                                 //Update user about our progress.
-                                float progress = bytesTotalRead / fs.Length;
-                                progress = (progress + 1) * 100;
+                                double progress = ((double)bytesTotalRead / state.RemoteFileSize);
+                                progress = (progress + 0.005) * 100;
                                 if (prevProgress != (int)progress)
                                 {
                                     prevProgress = (int)progress;
