@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -42,9 +43,13 @@ namespace Tests.Servers
 					Assert.Equal("measured values\n", File.ReadAllText(Path.Combine(peer.Folder, "outbox", "values.txt")));
 					Assert.Equal(100, lastProgress);
 
+					List<int> downloadProgress = new List<int>();
+					uploader.ProgressChanged += (sender, e) => downloadProgress.Add(e.ProgressPercentage);
 					uploader.LocalFilePath = download;
 					uploader.Download();
 					Assert.Equal("measured values\n", File.ReadAllText(download));
+					Assert.All(downloadProgress, percent => Assert.InRange(percent, 0, 100));
+					Assert.Equal(100, downloadProgress.Last());
 
 					uploader.RenameTargetFile("values.txt", "archived.txt");
 					Assert.Equal(new[] { "archived.txt" }, Directory.GetFiles(Path.Combine(peer.Folder, "outbox")).Select(Path.GetFileName));
@@ -82,37 +87,66 @@ namespace Tests.Servers
 		}
 
 		[Theory]
-		[InlineData(FileTransferOption.Abort, "old", null)]
-		[InlineData(FileTransferOption.Overwrite, "new", null)]
-		[InlineData(FileTransferOption.Rename, "new", "old")]
-		public void UploadOntoAnExistingFileFollowsItsOption(FileTransferOption option, string stored, string kept)
+		[InlineData(FileTransferOption.Abort, "log.txt", "old", null)]
+		[InlineData(FileTransferOption.Overwrite, "log.txt", "new", null)]
+		[InlineData(FileTransferOption.Rename, "log.txt", "new", "^log-[0-9]{8}-[0-9]{6}\\.txt$")]
+		[InlineData(FileTransferOption.Rename, "log", "new", "^log-[0-9]{8}-[0-9]{6}$")]
+		[InlineData(FileTransferOption.Rename, "log.2024.txt", "new", "^log\\.2024-[0-9]{8}-[0-9]{6}\\.txt$")]
+		public void UploadOntoAnExistingFileFollowsItsOption(FileTransferOption option, string name, string stored, string keptAs)
 		{
 			using (FtpPeer peer = new FtpPeer())
 			{
-				File.WriteAllText(Path.Combine(peer.Folder, "log.txt"), "old");
-				string upload = Local("log.txt", "new");
+				File.WriteAllText(Path.Combine(peer.Folder, name), "old");
+				string upload = Local(name, "new");
 				try
 				{
 					FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/", FtpPeer.User, FtpPeer.Password);
 					uploader.LocalFilePath = upload;
-					uploader.RemoteFileName = "log.txt";
+					uploader.RemoteFileName = name;
 					uploader.UpLoad(option);
-					Assert.Equal(stored, File.ReadAllText(Path.Combine(peer.Folder, "log.txt")));
-					string[] others = Directory.GetFiles(peer.Folder).Where(file => Path.GetFileName(file) != "log.txt").ToArray();
-					if (kept == null)
+					Assert.Equal(stored, File.ReadAllText(Path.Combine(peer.Folder, name)));
+					string[] others = Directory.GetFiles(peer.Folder).Where(file => Path.GetFileName(file) != name).ToArray();
+					if (keptAs == null)
 					{
 						Assert.Empty(others);
 					}
 					else
 					{
-						// Renamed to log-yyyyMMdd-HHmmss.txt.
-						Assert.Matches("^log-[0-9]{8}-[0-9]{6}\\.txt$", Path.GetFileName(Assert.Single(others)));
-						Assert.Equal(kept, File.ReadAllText(others[0]));
+						// The old file is kept under its name with -yyyyMMdd-HHmmss before the extension.
+						Assert.Matches(keptAs, Path.GetFileName(Assert.Single(others)));
+						Assert.Equal("old", File.ReadAllText(others[0]));
 					}
 				}
 				finally
 				{
 					File.Delete(upload);
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData("values.txt", "^values-[0-9]{8}-[0-9]{6}\\.txt$")]
+		[InlineData("values", "^values-[0-9]{8}-[0-9]{6}$")]
+		public void DownloadWithRenameKeepsTheOldLocalFileBesideIt(string name, string keptAs)
+		{
+			using (FtpPeer peer = new FtpPeer())
+			{
+				File.WriteAllText(Path.Combine(peer.Folder, name), "new");
+				string folder = Peers.NewFolder();
+				try
+				{
+					FtpUpLoader uploader = new FtpUpLoader(peer.Host, "/", FtpPeer.User, FtpPeer.Password);
+					uploader.LocalFilePath = Path.Combine(folder, name);
+					File.WriteAllText(uploader.LocalFilePath, "old");
+					uploader.Download(FileTransferOption.Rename);
+					Assert.Equal("new", File.ReadAllText(uploader.LocalFilePath));
+					string kept = Assert.Single(Directory.GetFiles(folder).Where(file => Path.GetFileName(file) != name));
+					Assert.Matches(keptAs, Path.GetFileName(kept));
+					Assert.Equal("old", File.ReadAllText(kept));
+				}
+				finally
+				{
+					Directory.Delete(folder, true);
 				}
 			}
 		}
