@@ -1970,17 +1970,25 @@ namespace WelveVel
 				if (!valid)
 				{
 					int start = this.textBoxRecordedFileName.SelectionStart;
-					// Removes the character just before the caret, that is, the character just
-					// typed. Pasting several invalid characters removes only one per TextChanged,
-					// and each removal raises TextChanged again.
-					this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(start - 1, 1);
+					// Removes the first invalid character wherever it stands (typed or pasted); a
+					// text invalid without one (blank) loses the character just before the caret,
+					// or the first one with the caret at 0. Setting Text moves the caret to 0 and
+					// raises TextChanged again, which removes the next one; the caret is then put
+					// back.
+					int index = this.textBoxRecordedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+					if (index < 0)
+						index = Math.Max(start - 1, 0);
+					this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(index, 1);
+					this.textBoxRecordedFileName.SelectionStart = index < start ? start - 1 : start;
 				}
 				else
 				{
 					if (!this.isValidFilename(this.textBoxRecordedFileName.Text))
 					{
 						int start = this.textBoxRecordedFileName.SelectionStart;
-						this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(start - 1, 1);
+						int index = this.textBoxRecordedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+						this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(index, 1);
+						this.textBoxRecordedFileName.SelectionStart = index < start ? start - 1 : start;
 					}
 				}
 
