@@ -2087,17 +2087,25 @@ namespace WelveVel
 			catch (ArgumentException) { }
 			catch (PathTooLongException) { }
 			catch (NotSupportedException) { }
+			// Same removal as in textBoxRecordedFileName_TextChanged: the first invalid character,
+			// else the one just typed, and the caret put back.
 			if (!valid)
 			{
 				int start = this.textBoxNormalizedFileName.SelectionStart;
-				this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(start - 1, 1);
+				int index = this.textBoxNormalizedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+				if (index < 0)
+					index = Math.Max(start - 1, 0);
+				this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(index, 1);
+				this.textBoxNormalizedFileName.SelectionStart = index < start ? start - 1 : start;
 			}
 			else
 			{
 				if (!this.isValidFilename(this.textBoxNormalizedFileName.Text))
 				{
 					int start = this.textBoxNormalizedFileName.SelectionStart;
-					this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(start - 1, 1);
+					int index = this.textBoxNormalizedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+					this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(index, 1);
+					this.textBoxNormalizedFileName.SelectionStart = index < start ? start - 1 : start;
 				}
 			}
 		}
