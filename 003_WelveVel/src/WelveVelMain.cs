@@ -2313,7 +2313,10 @@ namespace WelveVel
 						} while (!done);
 
 						// File.Move throws if the target exists. The overwriteFile calls above
-						// delete it only when automatic overwrite is off.
+						// delete it only when automatic overwrite is off, so with it on an existing
+						// target is deleted here, as recording straight to it would replace it.
+						if (this.automaticallyOverwriteOutputFile)
+							this.deleteFile(this.RecordedFilePathFull);
 						File.Move(this.tempRecordedAudioFilePath, this.RecordedFilePathFull);
 					}
 
