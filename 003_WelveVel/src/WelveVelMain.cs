@@ -894,7 +894,7 @@ namespace WelveVel
 			// Device 0 is the default output device.
 			this.waveOut.DeviceNumber = 0;
 			// Init must follow initializeAudioFileReader. If that reader failed to open, the field
-			// is null and Init throws, which callers catch or let propagate.
+			// is null and Init throws, which callers catch.
 			this.waveOut.Init(this.audioFileReader);
 			this.waveOut.PlaybackStopped += this.waveOutPlaybackStoppedEventHandler;
 
@@ -2747,10 +2747,25 @@ namespace WelveVel
 			}
 			else
 			{
-				// Unlike the recorded path, there is no try block here, so a failure to open the
-				// reader or player propagates from the click handler.
-				this.initializeAudioFileReader(this.NormalizedFilePathFull);
-				this.initializeWaveOut();
+				// As in the recorded path, a failure to open the reader (already shown to the
+				// user) or the player stops instead of propagating from the click handler.
+				try
+				{
+					this.initializeAudioFileReader(this.NormalizedFilePathFull);
+					this.initializeWaveOut();
+				}
+				catch (Exception ex)
+				{
+					DBG.TRACE_EVENT
+					(
+						TraceEventType.Warning,
+						DBG.TRACE_MSGTYPE.APPLICATION_EXCEPTION,
+						methodName + ": " + ex.ToString()
+					);
+
+					this.stop();
+					return;
+				}
 				this.AudioNormalizerState = AudioNormalizerStateType.Playing_Normalized;
 				this.buttonPlayNormalized.Image = WelveVel.Properties.Resources.stop;
 				this.stopwatch.Restart();
