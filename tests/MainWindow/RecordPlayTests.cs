@@ -111,6 +111,49 @@ namespace Tests.MainWindow
 		}
 
 		/// <summary>
+		/// Play Normalized on a normalized file that is no audio tells the user and stays
+		/// stopped.
+		/// </summary>
+		[Fact]
+		public void PlayNormalizedOnAFileThatIsNoAudioStaysStopped()
+		{
+			UseMicrophone();
+			int errors = 0;
+			WhenShown<MessageDialog>(dialog =>
+			{
+				errors++;
+				dialog.DialogResult = DialogResult.OK;
+			});
+
+			Run(window =>
+			{
+				Record(window, "take", 3);
+				File.WriteAllText(Path.Combine(Folder, "take_NORMALIZED.wav"), "not audio");
+				Click(window, "buttonPlayNormalized");
+				Assert.Equal(AudioNormalizerStateType.Stopped, window.AudioNormalizerState);
+			});
+
+			Assert.Equal(1, errors);
+		}
+
+		/// <summary>
+		/// A name pasted into either name box with an invalid character in the middle loses only
+		/// that character.
+		/// </summary>
+		[Theory]
+		[InlineData("textBoxRecordedFileName")]
+		[InlineData("textBoxNormalizedFileName")]
+		public void PastedNameLosesOnlyItsInvalidCharacter(string box)
+		{
+			Run(window =>
+			{
+				TextBox name = Field<TextBox>(window, box);
+				name.Text = "ta/ke";
+				Assert.Equal("take", name.Text);
+			});
+		}
+
+		/// <summary>
 		/// After a recording the File button (shown by its setting) is enabled again and
 		/// normalizes the file the user chooses.
 		/// </summary>
