@@ -1124,7 +1124,7 @@ namespace WelveVel
 			{
 				string msg;
 				msg = "An error occurred while trying to open the following audio file:" + Environment.NewLine +
-					this.RecordedFilePathFull + Environment.NewLine + e.Message;
+					filePath + Environment.NewLine + e.Message;
 				string caption = "Audio Format Error";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
