@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using CommonControls.Forms;
@@ -118,10 +119,10 @@ namespace Tests.MainWindow
 		public void PlayNormalizedOnAFileThatIsNoAudioStaysStopped()
 		{
 			UseMicrophone();
-			int errors = 0;
+			List<string> errors = new List<string>();
 			WhenShown<MessageDialog>(dialog =>
 			{
-				errors++;
+				errors.Add(dialog.Controls.Find("labelMessage", true)[0].Text);
 				dialog.DialogResult = DialogResult.OK;
 			});
 
@@ -133,7 +134,7 @@ namespace Tests.MainWindow
 				Assert.Equal(AudioNormalizerStateType.Stopped, window.AudioNormalizerState);
 			});
 
-			Assert.Equal(1, errors);
+			Assert.Contains("take_NORMALIZED.wav", Assert.Single(errors));
 		}
 
 		/// <summary>
