@@ -1161,7 +1161,9 @@ namespace CommonLibrary.Servers
                         {
                             return;
                         }
-                        if ( !client.Connected )
+                        // Connected stays true when the peer closes normally. Such a close shows
+                        // as a readable socket with nothing to read, and is handled the same way.
+                        if ( !client.Connected || ( client.Client.Poll( 0, SelectMode.SelectRead ) && client.Available == 0 ) )
                         {
                             try
                             {
@@ -1211,12 +1213,18 @@ namespace CommonLibrary.Servers
                             {
                                 return;
                             }
+                            // The peer closed: the next pass of the outer loop removes the client.
+                            if ( client.Client.Poll( 0, SelectMode.SelectRead ) && client.Available == 0 )
+                            {
+                                break;
+                            }
                             Thread.Sleep( 10 );
                         }
 #pragma warning disable CA1806 // Do not ignore method results
-                        // DataAvailable was true just above, so Available is at least 1 here. Read
-                        // returns at most this many bytes, and any bytes that arrive later are
-                        // picked up on the next pass of the outer loop.
+                        // Available is at least 1 here, unless the peer closed, when it is 0 and
+                        // the read below returns nothing. Read returns at most this many bytes, and
+                        // any bytes that arrive later are picked up on the next pass of the outer
+                        // loop.
                         var bytes = new byte[ client.Available ];
 #pragma warning restore CA1806 // Do not ignore method results
                         var count = stream.Read( bytes, 0, bytes.Length );
