@@ -717,9 +717,9 @@ namespace CommonLibrary.Servers
         }
 
         /// <summary>
-        /// Closes and removes every client matching the endpoint's address, and for loopback its
-        /// port as well. Raises ClientRemoved once, with the endpoint passed in, if anything was
-        /// removed. A null endpoint returns false.
+        /// Closes and removes every client matching the endpoint's address, and for loopback or in
+        /// multi-connect mode its port as well. Raises ClientRemoved once, with the endpoint passed
+        /// in, if anything was removed. A null endpoint returns false.
         /// </summary>
         protected bool RemoveClient( IPEndPoint remoteIpEndPoint )
         {
@@ -743,10 +743,11 @@ namespace CommonLibrary.Servers
                         var remoteAddress = remoteIpEndPoint.Address;
                         if ( address.ToString() == remoteAddress.ToString() )
                         {
-                            // Loopback connections all share one address, so they are told apart
-                            // by port. For any other address, every connection from that host
+                            // Loopback connections all share one address, and in multi-connect mode
+                            // so may several connections from one host, so these are told apart by
+                            // port. In single-connect mode, every connection from any other address
                             // matches, whatever its port.
-                            if (address .ToString() == "127.0.0.1" )
+                            if (AllowSameIpMultipleConnections || address .ToString() == "127.0.0.1" )
                             {
                                 var port =
                                     ( ( IPEndPoint ) tcpListenerClientList[ index ].Client.RemoteEndPoint ).Port;
@@ -1170,8 +1171,9 @@ namespace CommonLibrary.Servers
                                 Debugging.TRACE_EVENT( TraceEventType.Critical,
                                     ( int ) Debugging.PermissionLevel.Critical,
                                     $"{className}{method}: {Description} client not connected: {clientSocketDescription}" );
-                                // Removal is by endpoint, so in single-connect mode other
-                                // connections from the same host are removed too.
+                                // In multi-connect mode removal matches the port too, so other
+                                // connections from the same host stay. In single-connect mode the
+                                // host has no other connection.
                                 if ( removeClient( client ) )
                                 {
                                     OnPropertyChanged(nameof(TcpListenerClients));
@@ -2050,10 +2052,11 @@ namespace CommonLibrary.Servers
                     if ( address.ToString() == remoteAddress.ToString() )
                     {
                         // This is the same matching rule as RemoveClient. Several local
-                        // connections can share an address, so they are told apart by port, and
-                        // remote hosts are matched by address alone. Returns the first match
-                        // found, scanning from the end.
-                        if ( address.ToString() == "127.0.0.1" )
+                        // connections, and in multi-connect mode several connections from one
+                        // host, can share an address, so they are told apart by port. In
+                        // single-connect mode remote hosts are matched by address alone. Returns
+                        // the first match found, scanning from the end.
+                        if ( AllowSameIpMultipleConnections || address.ToString() == "127.0.0.1" )
                         {
                             var port = ( ( IPEndPoint ) tcpListenerClientList[ index ].Client.RemoteEndPoint ).Port;
                             var remotePort = remoteIpEndPoint.Port;
