@@ -369,6 +369,7 @@ namespace CommonLibrary.Servers
                                     $"{className}{methodName}: {Description} {exception2.Message}" );
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 continue;
                             }
@@ -1485,6 +1486,7 @@ namespace CommonLibrary.Servers
                                     $"{className}{methodName}: {Description} {exception2.Message}" );
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 continue;
                             }
@@ -1566,6 +1568,7 @@ namespace CommonLibrary.Servers
                                 // since only one client was targeted.
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 OnPropertyChanged(nameof(TcpListenerClients));
                                 return;
                             }
@@ -1633,6 +1636,7 @@ namespace CommonLibrary.Servers
                                 // is processed. The remaining endpoints are still served.
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 break;
                             }
@@ -1744,6 +1748,7 @@ namespace CommonLibrary.Servers
                 }
             }
             tcpListenerClients.RemoveAt( index );
+            dataStats.RemoveAt( index );
         }
 
         /// <summary>
