@@ -100,6 +100,22 @@ namespace Tests.Servers
 		}
 
 		[Fact]
+		public void ClientThatClosesLeavesTheList()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				server.Start();
+				using (TcpClient client = Peers.Connect(port))
+				{
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 1, "the client in the list");
+					client.Close();
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 0, "the closed client out of the list");
+				}
+			}
+		}
+
+		[Fact]
 		public void TcpServerSendsToTheClientOfAnEndPointOnly()
 		{
 			int port = Peers.FreeTcpPort();
