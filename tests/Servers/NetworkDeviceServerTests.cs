@@ -116,6 +116,33 @@ namespace Tests.Servers
 		}
 
 		[Fact]
+		public void ClosingOneOfTwoConnectionsFromAHostKeepsTheOther()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
+				server.ClientDataReceived += (sender, e) => received.Add(e.Data);
+				server.Start();
+				using (TcpClient first = Peers.Connect(port, "127.0.0.2"))
+				using (TcpClient second = Peers.Connect(port, "127.0.0.2"))
+				{
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients from one host");
+					Loopback.Write(first.GetStream(), "abc");
+					byte[] data;
+					Assert.True(received.TryTake(out data, 5000), "no data received");
+					Assert.Equal(3, server.DataStats[0].TotalBytes);
+					Assert.Equal(0, server.DataStats[1].TotalBytes);
+					first.Close();
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 1, "the closed connection out of the list");
+					server.SendStreamData("still here");
+					second.GetStream().ReadTimeout = 5000;
+					Assert.Equal("still here", ReadText(second.GetStream(), 10));
+				}
+			}
+		}
+
+		[Fact]
 		public void TcpServerSendsToTheClientOfAnEndPointOnly()
 		{
 			int port = Peers.FreeTcpPort();

@@ -40,19 +40,23 @@ namespace Tests.Servers
 		}
 
 		/// <summary>
-		/// Connects to a server that may still be binding its port.
+		/// Connects to a server that may still be binding its port, from the loopback address from
+		/// when it is given (127.0.0.2 is one that the servers take for another host).
 		/// </summary>
-		public static TcpClient Connect(int port)
+		public static TcpClient Connect(int port, string from = null)
 		{
 			Stopwatch watch = Stopwatch.StartNew();
 			while (true)
 			{
+				TcpClient client = from == null ? new TcpClient() : new TcpClient(new IPEndPoint(IPAddress.Parse(from), 0));
 				try
 				{
-					return new TcpClient(Loopback.Address, port);
+					client.Connect(Loopback.Address, port);
+					return client;
 				}
 				catch (SocketException)
 				{
+					client.Close();
 					if (watch.ElapsedMilliseconds > 5000)
 					{
 						throw;
