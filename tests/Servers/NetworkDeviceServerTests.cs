@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
+using CommonLibrary.Utilities;
 using Tests.Library;
 using Tests.Ports;
 using Xunit;
@@ -138,6 +139,58 @@ namespace Tests.Servers
 					server.SendStreamData("still here");
 					second.GetStream().ReadTimeout = 5000;
 					Assert.Equal("still here", ReadText(second.GetStream(), 10));
+				}
+			}
+		}
+
+		[Fact]
+		public void StatisticsStayWithTheirClientsWhenClosedOnesAreDropped()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				// A handler still at work keeps its client's read task from seeing the close, so the
+				// server drops that client on the next accept or on a failed send.
+				int busy = 0;
+				int added = 0;
+				ManualResetEventSlim release = new ManualResetEventSlim();
+				server.ClientDataReceived += (sender, e) => { Interlocked.Increment(ref busy); release.Wait(5000); };
+				server.ClientAdded += (sender, e) => Interlocked.Increment(ref added);
+				server.Start();
+				try
+				{
+					using (TcpClient kept = Peers.Connect(port))
+					using (TcpClient droppedOnAccept = Peers.Connect(port))
+					using (TcpClient droppedOnSend = Peers.Connect(port))
+					{
+						Loopback.WaitUntil(() => added == 3, "three clients");
+						Loopback.Write(droppedOnAccept.GetStream(), "x");
+						Loopback.WaitUntil(() => busy == 1, "the handler");
+						droppedOnAccept.Close();
+						using (TcpClient late = Peers.Connect(port))
+						{
+							Loopback.WaitUntil(() => added == 4, "the late client");
+							IDataTranscieverStatistics lateStats = server.DataStats[server.DataStats.Count - 1];
+							Loopback.Write(droppedOnSend.GetStream(), "x");
+							Loopback.WaitUntil(() => busy == 2, "the second handler");
+							droppedOnSend.Close();
+							Loopback.WaitUntil(() =>
+							{
+								server.SendStreamData("news");
+								return server.TcpListenerClients.Count == 2;
+							}, "the failed send");
+							Assert.Equal(2, server.DataStats.Count);
+							Assert.Same(lateStats, server.DataStats[1]);
+						}
+					}
+				}
+				finally
+				{
+					// The released read tasks then remove their clients, and the server's stop
+					// waits for its read tasks while holding the lock they need for that: give them
+					// time to end before disposing.
+					release.Set();
+					Thread.Sleep(200);
 				}
 			}
 		}
