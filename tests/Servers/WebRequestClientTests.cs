@@ -86,7 +86,20 @@ namespace Tests.Servers
 				completed = e;
 				done.Set();
 			};
-			start();
+			// The client closes only after its completion handlers have returned, so a start just
+			// after the previous request completed is tried again until the client takes it.
+			Loopback.WaitUntil(() =>
+			{
+				try
+				{
+					start();
+					return true;
+				}
+				catch (Exception)
+				{
+					return false;
+				}
+			}, "the client to take the request");
 			Assert.True(done.WaitOne(10000), "the request did not complete");
 			return completed;
 		}
@@ -197,20 +210,7 @@ namespace Tests.Servers
 				RunWorkerCompletedEventArgs posted = Complete(client, () => client.StartAsynchronousDataPost("lost", false));
 				Assert.IsType<WebException>(posted.Error);
 
-				// The failed post closes the client once its completion handlers have returned;
-				// the get then starts.
-				RunWorkerCompletedEventArgs got = Complete(client, () => Loopback.WaitUntil(() =>
-				{
-					try
-					{
-						client.StartAsynchronousDataGet(false);
-						return true;
-					}
-					catch (Exception)
-					{
-						return false;
-					}
-				}, "the client to close after the failed post"));
+				RunWorkerCompletedEventArgs got = Complete(client, () => client.StartAsynchronousDataGet(false));
 				Assert.IsType<WebException>(got.Error);
 			}
 		}
