@@ -1137,6 +1137,7 @@ namespace CommonLibrary.IO
 				catch (SocketException exception)
 				{
 					Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + s + ": Exception caught - " + exception.Message);
+					receiving = false;
 					OnResponseTimeout(new InterfaceTimeoutEventArgs(exception));
 					return;
 				} // end of catch
@@ -1146,7 +1147,7 @@ namespace CommonLibrary.IO
 				} // end of catch
 
 				// The flag is cleared here for the paths that did not return early; the early
-				// returns above clear it themselves, except after a socket error.
+				// returns above clear it themselves.
 				receiving = false;
 			} // end of lock
 
