@@ -390,6 +390,26 @@ namespace Tests.Ports
 					port.AddMessageToTransmitQueue(new DeviceMessage("bye"));
 					Assert.Equal("bye", Loopback.ReadText(second.GetStream(), 3));
 				}
+				Thread.Sleep(200);
+
+				// a client that resets its connection fails the pending receive with a socket error;
+				// closing its socket without the shutdown TcpClient sends first sends only the RST
+				using (TcpClient third = new TcpClient(Loopback.Address, listenPort))
+				{
+					third.LingerState = new LingerOption(true, 0);
+					Loopback.Write(third.GetStream(), "three");
+					Assert.True(received.TryTake(out text, 3000), "third client not heard");
+					Thread.Sleep(200);
+					third.Client.Close();
+				}
+				Thread.Sleep(200);
+
+				using (TcpClient fourth = new TcpClient(Loopback.Address, listenPort))
+				{
+					Loopback.Write(fourth.GetStream(), "four");
+					Assert.True(received.TryTake(out text, 3000), "client after a reset not heard");
+					Assert.Equal("four", text);
+				}
 			}
 		}
 
