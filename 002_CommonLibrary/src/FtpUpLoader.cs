@@ -364,8 +364,7 @@ namespace CommonLibrary
                 }
                 else if (option == FileTransferOption.Rename)
                 {
-                    string[] fileNameParts = this.RemoteFileName.Split('.');
-                    string newFileName = fileNameParts[0] + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + "." + fileNameParts[1];
+                    string newFileName = Path.GetFileNameWithoutExtension(this.RemoteFileName) + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + Path.GetExtension(this.RemoteFileName);
                     Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + strMethodName + ": File exists, renaming: " + newFileName);
                     this.renameTargetFile(this.RemoteFileName, newFileName);
                     Thread.Sleep(100);
@@ -447,13 +446,22 @@ namespace CommonLibrary
                 }
                 else if (option == FileTransferOption.Rename)
                 {
-                    string[] fileNameParts = this.RemoteFileName.Split('.');
-                    string newFileName = fileNameParts[0] + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + "." + fileNameParts[1];
+                    string newFileName = Path.Combine(Path.GetDirectoryName(this.LocalFilePath), Path.GetFileNameWithoutExtension(this.LocalFilePath) + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + Path.GetExtension(this.LocalFilePath));
                     Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + strMethodName + ": File exists, renaming: " + newFileName);
                     File.Copy(this.LocalFilePath, newFileName);
                     File.Delete(this.LocalFilePath);
                     Thread.Sleep(100);
                 }
+            }
+
+            // The remote file's size is asked first: it is the total for the download's progress,
+            // and Mono's RETR response leaves ContentLength at -1.
+            this.initializeRequest("ftp://" + this.RemoteIpAddress + this.RemoteDirectory + this.RemoteFileName);
+            Request.Method = WebRequestMethods.Ftp.GetFileSize;
+            long remoteFileSize;
+            using (FtpWebResponse response = (FtpWebResponse)Request.GetResponse())
+            {
+                remoteFileSize = response.ContentLength;
             }
 
             this.initializeRequest("ftp://" + this.RemoteIpAddress + this.RemoteDirectory + this.RemoteFileName);
@@ -464,6 +472,7 @@ namespace CommonLibrary
             State = new FtpState();
             State.Request = Request;
             State.LocalFilePath = LocalFilePath;
+            State.RemoteFileSize = remoteFileSize;
 
             //This object indicates whether the current download operation is complete.
             waitObject = State.OperationComplete;
@@ -746,8 +755,8 @@ namespace CommonLibrary
                                 bytesTotalRead += bytesRead;
 
                                 //Update user about our progress.
-                                float progress = bytesTotalRead / fs.Length;
-                                progress = (progress + 1) * 100;
+                                double progress = ((double)bytesTotalRead / state.RemoteFileSize);
+                                progress = (progress + 0.005) * 100;
                                 if (prevProgress != (int)progress)
                                 {
                                     prevProgress = (int)progress;

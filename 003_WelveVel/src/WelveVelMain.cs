@@ -894,7 +894,7 @@ namespace WelveVel
 			// Device 0 is the default output device.
 			this.waveOut.DeviceNumber = 0;
 			// Init must follow initializeAudioFileReader. If that reader failed to open, the field
-			// is null and Init throws, which callers catch or let propagate.
+			// is null and Init throws, which callers catch.
 			this.waveOut.Init(this.audioFileReader);
 			this.waveOut.PlaybackStopped += this.waveOutPlaybackStoppedEventHandler;
 
@@ -1124,7 +1124,7 @@ namespace WelveVel
 			{
 				string msg;
 				msg = "An error occurred while trying to open the following audio file:" + Environment.NewLine +
-					this.RecordedFilePathFull + Environment.NewLine + e.Message;
+					filePath + Environment.NewLine + e.Message;
 				string caption = "Audio Format Error";
 				System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Error;
 				System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
@@ -1970,17 +1970,25 @@ namespace WelveVel
 				if (!valid)
 				{
 					int start = this.textBoxRecordedFileName.SelectionStart;
-					// Removes the character just before the caret, that is, the character just
-					// typed. Pasting several invalid characters removes only one per TextChanged,
-					// and each removal raises TextChanged again.
-					this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(start - 1, 1);
+					// Removes the first invalid character wherever it stands (typed or pasted); a
+					// text invalid without one (blank) loses the character just before the caret,
+					// or the first one with the caret at 0. Setting Text moves the caret to 0 and
+					// raises TextChanged again, which removes the next one; the caret is then put
+					// back.
+					int index = this.textBoxRecordedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+					if (index < 0)
+						index = Math.Max(start - 1, 0);
+					this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(index, 1);
+					this.textBoxRecordedFileName.SelectionStart = index < start ? start - 1 : start;
 				}
 				else
 				{
 					if (!this.isValidFilename(this.textBoxRecordedFileName.Text))
 					{
 						int start = this.textBoxRecordedFileName.SelectionStart;
-						this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(start - 1, 1);
+						int index = this.textBoxRecordedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+						this.textBoxRecordedFileName.Text = this.textBoxRecordedFileName.Text.Remove(index, 1);
+						this.textBoxRecordedFileName.SelectionStart = index < start ? start - 1 : start;
 					}
 				}
 
@@ -2079,17 +2087,25 @@ namespace WelveVel
 			catch (ArgumentException) { }
 			catch (PathTooLongException) { }
 			catch (NotSupportedException) { }
+			// Same removal as in textBoxRecordedFileName_TextChanged: the first invalid character,
+			// else the one just typed, and the caret put back.
 			if (!valid)
 			{
 				int start = this.textBoxNormalizedFileName.SelectionStart;
-				this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(start - 1, 1);
+				int index = this.textBoxNormalizedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+				if (index < 0)
+					index = Math.Max(start - 1, 0);
+				this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(index, 1);
+				this.textBoxNormalizedFileName.SelectionStart = index < start ? start - 1 : start;
 			}
 			else
 			{
 				if (!this.isValidFilename(this.textBoxNormalizedFileName.Text))
 				{
 					int start = this.textBoxNormalizedFileName.SelectionStart;
-					this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(start - 1, 1);
+					int index = this.textBoxNormalizedFileName.Text.IndexOfAny(Path.GetInvalidFileNameChars());
+					this.textBoxNormalizedFileName.Text = this.textBoxNormalizedFileName.Text.Remove(index, 1);
+					this.textBoxNormalizedFileName.SelectionStart = index < start ? start - 1 : start;
 				}
 			}
 		}
@@ -2297,7 +2313,10 @@ namespace WelveVel
 						} while (!done);
 
 						// File.Move throws if the target exists. The overwriteFile calls above
-						// delete it only when automatic overwrite is off.
+						// delete it only when automatic overwrite is off, so with it on an existing
+						// target is deleted here, as recording straight to it would replace it.
+						if (this.automaticallyOverwriteOutputFile)
+							this.deleteFile(this.RecordedFilePathFull);
 						File.Move(this.tempRecordedAudioFilePath, this.RecordedFilePathFull);
 					}
 
@@ -2728,10 +2747,25 @@ namespace WelveVel
 			}
 			else
 			{
-				// Unlike the recorded path, there is no try block here, so a failure to open the
-				// reader or player propagates from the click handler.
-				this.initializeAudioFileReader(this.NormalizedFilePathFull);
-				this.initializeWaveOut();
+				// As in the recorded path, a failure to open the reader (already shown to the
+				// user) or the player stops instead of propagating from the click handler.
+				try
+				{
+					this.initializeAudioFileReader(this.NormalizedFilePathFull);
+					this.initializeWaveOut();
+				}
+				catch (Exception ex)
+				{
+					DBG.TRACE_EVENT
+					(
+						TraceEventType.Warning,
+						DBG.TRACE_MSGTYPE.APPLICATION_EXCEPTION,
+						methodName + ": " + ex.ToString()
+					);
+
+					this.stop();
+					return;
+				}
 				this.AudioNormalizerState = AudioNormalizerStateType.Playing_Normalized;
 				this.buttonPlayNormalized.Image = WelveVel.Properties.Resources.stop;
 				this.stopwatch.Restart();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using CommonControls.Forms;
@@ -108,6 +109,49 @@ namespace Tests.MainWindow
 			});
 
 			Assert.InRange(ReadSamples(speaker).Length, 1, ReadSamples(Path.Combine(Folder, "take.wav")).Length / 2);
+		}
+
+		/// <summary>
+		/// Play Normalized on a normalized file that is no audio tells the user and stays
+		/// stopped.
+		/// </summary>
+		[Fact]
+		public void PlayNormalizedOnAFileThatIsNoAudioStaysStopped()
+		{
+			UseMicrophone();
+			List<string> errors = new List<string>();
+			WhenShown<MessageDialog>(dialog =>
+			{
+				errors.Add(dialog.Controls.Find("labelMessage", true)[0].Text);
+				dialog.DialogResult = DialogResult.OK;
+			});
+
+			Run(window =>
+			{
+				Record(window, "take", 3);
+				File.WriteAllText(Path.Combine(Folder, "take_NORMALIZED.wav"), "not audio");
+				Click(window, "buttonPlayNormalized");
+				Assert.Equal(AudioNormalizerStateType.Stopped, window.AudioNormalizerState);
+			});
+
+			Assert.Contains("take_NORMALIZED.wav", Assert.Single(errors));
+		}
+
+		/// <summary>
+		/// A name pasted into either name box with an invalid character in the middle loses only
+		/// that character.
+		/// </summary>
+		[Theory]
+		[InlineData("textBoxRecordedFileName")]
+		[InlineData("textBoxNormalizedFileName")]
+		public void PastedNameLosesOnlyItsInvalidCharacter(string box)
+		{
+			Run(window =>
+			{
+				TextBox name = Field<TextBox>(window, box);
+				name.Text = "ta/ke";
+				Assert.Equal("take", name.Text);
+			});
 		}
 
 		/// <summary>

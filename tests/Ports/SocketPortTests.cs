@@ -154,7 +154,10 @@ namespace Tests.Ports
 			using (InterfaceSocketListener port = new InterfaceSocketListener())
 			{
 				var received = new BlockingCollection<string>();
+				var timeouts = new BlockingCollection<InterfaceTimeoutEventArgs>();
 				port.UnsolicitedDataReceived += (s, e) => received.Add(Text(e));
+				port.ResponseTimeout += (s, e) => timeouts.Add(e);
+				port.ResponseTimeoutTimerInterval = 200;
 				port.Loopback = true;
 				port.NetworkProtocol = NetworkProtocolType.TCP;
 				port.Connect(Loopback.Address, 0);
@@ -170,6 +173,18 @@ namespace Tests.Ports
 
 					port.AddMessageToTransmitQueue(new DeviceMessage("welcome"));
 					Assert.Equal("welcome", Loopback.ReadText(client.GetStream(), 7));
+
+					// a reply in time stops the response timeout
+					Loopback.Write(client.GetStream(), "ok");
+					Assert.True(received.TryTake(out text, 3000), "reply not passed on");
+					Assert.Equal("ok", text);
+					InterfaceTimeoutEventArgs timeout;
+					Assert.False(timeouts.TryTake(out timeout, 400), "response timeout raised after a reply");
+
+					// no reply raises it
+					port.AddMessageToTransmitQueue(new DeviceMessage("again"));
+					Assert.Equal("again", Loopback.ReadText(client.GetStream(), 5));
+					Assert.True(timeouts.TryTake(out timeout, 3000), "no response timeout without a reply");
 				}
 			}
 		}
@@ -374,6 +389,26 @@ namespace Tests.Ports
 
 					port.AddMessageToTransmitQueue(new DeviceMessage("bye"));
 					Assert.Equal("bye", Loopback.ReadText(second.GetStream(), 3));
+				}
+				Thread.Sleep(200);
+
+				// a client that resets its connection fails the pending receive with a socket error;
+				// closing its socket without the shutdown TcpClient sends first sends only the RST
+				using (TcpClient third = new TcpClient(Loopback.Address, listenPort))
+				{
+					third.LingerState = new LingerOption(true, 0);
+					Loopback.Write(third.GetStream(), "three");
+					Assert.True(received.TryTake(out text, 3000), "third client not heard");
+					Thread.Sleep(200);
+					third.Client.Close();
+				}
+				Thread.Sleep(200);
+
+				using (TcpClient fourth = new TcpClient(Loopback.Address, listenPort))
+				{
+					Loopback.Write(fourth.GetStream(), "four");
+					Assert.True(received.TryTake(out text, 3000), "client after a reset not heard");
+					Assert.Equal("four", text);
 				}
 			}
 		}

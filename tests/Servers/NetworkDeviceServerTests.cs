@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
+using CommonLibrary.Utilities;
 using Tests.Library;
 using Tests.Ports;
 using Xunit;
@@ -95,6 +96,101 @@ namespace Tests.Servers
 						Assert.Equal("news", ReadText(second.GetStream(), 4));
 						Assert.Equal("news", ReadText(third.GetStream(), 4));
 					}
+				}
+			}
+		}
+
+		[Fact]
+		public void ClientThatClosesLeavesTheList()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				server.Start();
+				using (TcpClient client = Peers.Connect(port))
+				{
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 1, "the client in the list");
+					client.Close();
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 0, "the closed client out of the list");
+				}
+			}
+		}
+
+		[Fact]
+		public void ClosingOneOfTwoConnectionsFromAHostKeepsTheOther()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
+				server.ClientDataReceived += (sender, e) => received.Add(e.Data);
+				server.Start();
+				using (TcpClient first = Peers.Connect(port, "127.0.0.2"))
+				using (TcpClient second = Peers.Connect(port, "127.0.0.2"))
+				{
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 2, "two clients from one host");
+					Loopback.Write(first.GetStream(), "abc");
+					byte[] data;
+					Assert.True(received.TryTake(out data, 5000), "no data received");
+					Assert.Equal(3, server.DataStats[0].TotalBytes);
+					Assert.Equal(0, server.DataStats[1].TotalBytes);
+					first.Close();
+					Loopback.WaitUntil(() => server.TcpListenerClients.Count == 1, "the closed connection out of the list");
+					server.SendStreamData("still here");
+					second.GetStream().ReadTimeout = 5000;
+					Assert.Equal("still here", ReadText(second.GetStream(), 10));
+				}
+			}
+		}
+
+		[Fact]
+		public void StatisticsStayWithTheirClientsWhenClosedOnesAreDropped()
+		{
+			int port = Peers.FreeTcpPort();
+			using (NetworkDeviceServer server = Server(NetworkProtocolType.TCP, port))
+			{
+				// A handler still at work keeps its client's read task from seeing the close, so the
+				// server drops that client on the next accept or on a failed send.
+				int busy = 0;
+				int added = 0;
+				ManualResetEventSlim release = new ManualResetEventSlim();
+				server.ClientDataReceived += (sender, e) => { Interlocked.Increment(ref busy); release.Wait(5000); };
+				server.ClientAdded += (sender, e) => Interlocked.Increment(ref added);
+				server.Start();
+				try
+				{
+					using (TcpClient kept = Peers.Connect(port))
+					using (TcpClient droppedOnAccept = Peers.Connect(port))
+					using (TcpClient droppedOnSend = Peers.Connect(port))
+					{
+						Loopback.WaitUntil(() => added == 3, "three clients");
+						Loopback.Write(droppedOnAccept.GetStream(), "x");
+						Loopback.WaitUntil(() => busy == 1, "the handler");
+						droppedOnAccept.Close();
+						using (TcpClient late = Peers.Connect(port))
+						{
+							Loopback.WaitUntil(() => added == 4, "the late client");
+							IDataTranscieverStatistics lateStats = server.DataStats[server.DataStats.Count - 1];
+							Loopback.Write(droppedOnSend.GetStream(), "x");
+							Loopback.WaitUntil(() => busy == 2, "the second handler");
+							droppedOnSend.Close();
+							Loopback.WaitUntil(() =>
+							{
+								server.SendStreamData("news");
+								return server.TcpListenerClients.Count == 2;
+							}, "the failed send");
+							Assert.Equal(2, server.DataStats.Count);
+							Assert.Same(lateStats, server.DataStats[1]);
+						}
+					}
+				}
+				finally
+				{
+					// The released read tasks then remove their clients, and the server's stop
+					// waits for its read tasks while holding the lock they need for that: give them
+					// time to end before disposing.
+					release.Set();
+					Thread.Sleep(200);
 				}
 			}
 		}

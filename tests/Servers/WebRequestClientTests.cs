@@ -86,7 +86,20 @@ namespace Tests.Servers
 				completed = e;
 				done.Set();
 			};
-			start();
+			// The client closes only after its completion handlers have returned, so a start just
+			// after the previous request completed is tried again until the client takes it.
+			Loopback.WaitUntil(() =>
+			{
+				try
+				{
+					start();
+					return true;
+				}
+				catch (Exception)
+				{
+					return false;
+				}
+			}, "the client to take the request");
 			Assert.True(done.WaitOne(10000), "the request did not complete");
 			return completed;
 		}
@@ -193,6 +206,9 @@ namespace Tests.Servers
 				client.Uri = new Uri("http://" + Loopback.Address + ":" + Peers.FreeTcpPort() + "/");
 				WebException thrown = Assert.Throws<WebException>(() => client.PostDataSynchronously("lost"));
 				Assert.Equal(WebExceptionStatus.ConnectFailure, thrown.Status);
+
+				RunWorkerCompletedEventArgs posted = Complete(client, () => client.StartAsynchronousDataPost("lost", false));
+				Assert.IsType<WebException>(posted.Error);
 
 				RunWorkerCompletedEventArgs got = Complete(client, () => client.StartAsynchronousDataGet(false));
 				Assert.IsType<WebException>(got.Error);

@@ -1115,6 +1115,9 @@ namespace CommonLibrary.IO
 
 					if (read > 0)
 					{
+						// Data from the client is its response, so the response timeout is stopped.
+						responseTimeoutTimerStop();
+
 						// StopIndex moves past the new bytes before processing; e.g. StopIndex 10
 						// and 6 bytes read gives 16.
 						receiveBuffer.StopIndex += read;
@@ -1134,6 +1137,7 @@ namespace CommonLibrary.IO
 				catch (SocketException exception)
 				{
 					Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + s + ": Exception caught - " + exception.Message);
+					receiving = false;
 					OnResponseTimeout(new InterfaceTimeoutEventArgs(exception));
 					return;
 				} // end of catch
@@ -1143,7 +1147,7 @@ namespace CommonLibrary.IO
 				} // end of catch
 
 				// The flag is cleared here for the paths that did not return early; the early
-				// returns above clear it themselves, except after a socket error.
+				// returns above clear it themselves.
 				receiving = false;
 			} // end of lock
 

@@ -369,6 +369,7 @@ namespace CommonLibrary.Servers
                                     $"{className}{methodName}: {Description} {exception2.Message}" );
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 continue;
                             }
@@ -717,9 +718,9 @@ namespace CommonLibrary.Servers
         }
 
         /// <summary>
-        /// Closes and removes every client matching the endpoint's address, and for loopback its
-        /// port as well. Raises ClientRemoved once, with the endpoint passed in, if anything was
-        /// removed. A null endpoint returns false.
+        /// Closes and removes every client matching the endpoint's address, and for loopback or in
+        /// multi-connect mode its port as well. Raises ClientRemoved once, with the endpoint passed
+        /// in, if anything was removed. A null endpoint returns false.
         /// </summary>
         protected bool RemoveClient( IPEndPoint remoteIpEndPoint )
         {
@@ -743,10 +744,11 @@ namespace CommonLibrary.Servers
                         var remoteAddress = remoteIpEndPoint.Address;
                         if ( address.ToString() == remoteAddress.ToString() )
                         {
-                            // Loopback connections all share one address, so they are told apart
-                            // by port. For any other address, every connection from that host
+                            // Loopback connections all share one address, and in multi-connect mode
+                            // so may several connections from one host, so these are told apart by
+                            // port. In single-connect mode, every connection from any other address
                             // matches, whatever its port.
-                            if (address .ToString() == "127.0.0.1" )
+                            if (AllowSameIpMultipleConnections || address .ToString() == "127.0.0.1" )
                             {
                                 var port =
                                     ( ( IPEndPoint ) tcpListenerClientList[ index ].Client.RemoteEndPoint ).Port;
@@ -1161,15 +1163,18 @@ namespace CommonLibrary.Servers
                         {
                             return;
                         }
-                        if ( !client.Connected )
+                        // Connected stays true when the peer closes normally. Such a close shows
+                        // as a readable socket with nothing to read, and is handled the same way.
+                        if ( !client.Connected || ( client.Client.Poll( 0, SelectMode.SelectRead ) && client.Available == 0 ) )
                         {
                             try
                             {
                                 Debugging.TRACE_EVENT( TraceEventType.Critical,
                                     ( int ) Debugging.PermissionLevel.Critical,
                                     $"{className}{method}: {Description} client not connected: {clientSocketDescription}" );
-                                // Removal is by endpoint, so in single-connect mode other
-                                // connections from the same host are removed too.
+                                // In multi-connect mode removal matches the port too, so other
+                                // connections from the same host stay. In single-connect mode the
+                                // host has no other connection.
                                 if ( removeClient( client ) )
                                 {
                                     OnPropertyChanged(nameof(TcpListenerClients));
@@ -1211,12 +1216,18 @@ namespace CommonLibrary.Servers
                             {
                                 return;
                             }
+                            // The peer closed: the next pass of the outer loop removes the client.
+                            if ( client.Client.Poll( 0, SelectMode.SelectRead ) && client.Available == 0 )
+                            {
+                                break;
+                            }
                             Thread.Sleep( 10 );
                         }
 #pragma warning disable CA1806 // Do not ignore method results
-                        // DataAvailable was true just above, so Available is at least 1 here. Read
-                        // returns at most this many bytes, and any bytes that arrive later are
-                        // picked up on the next pass of the outer loop.
+                        // Available is at least 1 here, unless the peer closed, when it is 0 and
+                        // the read below returns nothing. Read returns at most this many bytes, and
+                        // any bytes that arrive later are picked up on the next pass of the outer
+                        // loop.
                         var bytes = new byte[ client.Available ];
 #pragma warning restore CA1806 // Do not ignore method results
                         var count = stream.Read( bytes, 0, bytes.Length );
@@ -1475,6 +1486,7 @@ namespace CommonLibrary.Servers
                                     $"{className}{methodName}: {Description} {exception2.Message}" );
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 continue;
                             }
@@ -1556,6 +1568,7 @@ namespace CommonLibrary.Servers
                                 // since only one client was targeted.
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 OnPropertyChanged(nameof(TcpListenerClients));
                                 return;
                             }
@@ -1623,6 +1636,7 @@ namespace CommonLibrary.Servers
                                 // is processed. The remaining endpoints are still served.
                                 tcpListenerClientList.RemoveAt( index );
                                 tcpListenerClients.RemoveAt( index );
+                                dataStats.RemoveAt( index );
                                 isChanged = true;
                                 break;
                             }
@@ -1734,6 +1748,7 @@ namespace CommonLibrary.Servers
                 }
             }
             tcpListenerClients.RemoveAt( index );
+            dataStats.RemoveAt( index );
         }
 
         /// <summary>
@@ -2042,10 +2057,11 @@ namespace CommonLibrary.Servers
                     if ( address.ToString() == remoteAddress.ToString() )
                     {
                         // This is the same matching rule as RemoveClient. Several local
-                        // connections can share an address, so they are told apart by port, and
-                        // remote hosts are matched by address alone. Returns the first match
-                        // found, scanning from the end.
-                        if ( address.ToString() == "127.0.0.1" )
+                        // connections, and in multi-connect mode several connections from one
+                        // host, can share an address, so they are told apart by port. In
+                        // single-connect mode remote hosts are matched by address alone. Returns
+                        // the first match found, scanning from the end.
+                        if ( AllowSameIpMultipleConnections || address.ToString() == "127.0.0.1" )
                         {
                             var port = ( ( IPEndPoint ) tcpListenerClientList[ index ].Client.RemoteEndPoint ).Port;
                             var remotePort = remoteIpEndPoint.Port;
