@@ -393,7 +393,8 @@ namespace Tests.Ports
 				Thread.Sleep(200);
 
 				// a client that resets its connection fails the pending receive with a socket error;
-				// closing its socket without the shutdown TcpClient sends first sends only the RST
+				// closing its socket directly sends only the RST, where disposing the TcpClient would
+				// shut the connection down cleanly first
 				using (TcpClient third = new TcpClient(Loopback.Address, listenPort))
 				{
 					third.LingerState = new LingerOption(true, 0);
